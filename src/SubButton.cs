@@ -1,0 +1,11 @@
+/// <summary>
+/// NONE is last, so default(SubButton) is UP, not NONE.
+/// </summary>
+public enum SubButton
+{
+    UP,
+    DOWN,
+    LEFT,
+    RIGHT,
+    NONE
+}

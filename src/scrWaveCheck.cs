@@ -1,0 +1,97 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Shows or hides a set of objects depending on whether a wave flag is set in the save data.
+/// </summary>
+public class scrWaveCheck : MonoBehaviour
+{
+    public bool turnsOn = true;
+    public enum Waves
+    {
+        wave1 = 0,
+        wave2 = 1,
+    }
+
+    public Waves wave;
+    public List<GameObject> affectedObjects;
+
+    scrGameSaveManager gameSaveManager;
+
+    /// <summary>
+    /// Static and shared by every instance; once set, each instance runs its Update check a single
+    /// time.
+    /// </summary>
+    public static bool doCheck = false;
+
+    bool didCheck = false;
+
+    void Start()
+    {
+        // Objects start in the opposite state and switch to turnsOn only once the wave flag is
+        // confirmed true.
+        SetObjectsActive(!turnsOn);
+
+        gameSaveManager = GameObject.FindGameObjectWithTag("SystemMaster").GetComponent<scrGameSaveManager>();
+
+        StartCoroutine("RemoveIfObtained");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (doCheck && !didCheck)
+        {
+            if (wave == Waves.wave1)
+            {
+                if (gameSaveManager.gameData.generalGameData.wave1)
+                {
+                    SetObjectsActive(turnsOn);
+                }
+            }
+            else if (wave == Waves.wave2)
+            {
+                if (gameSaveManager.gameData.generalGameData.wave2)
+                {
+                    SetObjectsActive(turnsOn);
+                }
+            }
+
+            // Set even when the flag is false, so a wave set later is not picked up by this path.
+            didCheck = true;
+        }
+    }
+
+    IEnumerator RemoveIfObtained()
+    {
+        // Waits for the save to load, because reading gameData earlier would see default values.
+        while (!gameSaveManager.loaded)
+        {
+            yield return null;
+        }
+
+        if (wave == Waves.wave1)
+        {
+            if (gameSaveManager.gameData.generalGameData.wave1)
+            {
+                SetObjectsActive(turnsOn);
+            }
+        }
+        else if (wave == Waves.wave2)
+        {
+            if (gameSaveManager.gameData.generalGameData.wave2)
+            {
+                SetObjectsActive(turnsOn);
+            }
+        }
+    }
+
+    public void SetObjectsActive(bool on)
+    {
+        for (int i = 0; i < affectedObjects.Count; i++)
+        {
+            affectedObjects[i].SetActive(on);
+        }
+    }
+}
