@@ -140,3 +140,43 @@ public static class TMProCharArrayExtension {
         textMeshPro.SetCharArray(charArray.GetArray(), 0, charArray.count);
     }
 }
+
+/// <summary>
+/// A list over a plain array that callers may read and write directly: the indexer does no bounds
+/// check against count, and Clear only resets count.
+/// </summary>
+[System.Serializable]
+public class FastList<T> {
+    public T[] array;
+    public int count;
+
+    public FastList(int capacity) {
+        array = new T[capacity > 0 ? capacity : 1];
+    }
+
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public void Add(T item) {
+        // Doubles the array when full, so adding stays cheap on average.
+        if (count == array.Length) {
+            System.Array.Resize(ref array, array.Length * 2);
+        }
+        array[count++] = item;
+    }
+
+    public T this[int index] {
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        get { return array[index]; }
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        set { array[index] = value; }
+    }
+
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public void Clear() {
+        count = 0;
+    }
+
+    [MethodImpl(MethodImplOptions.AggressiveInlining)]
+    public T[] GetArray() {
+        return array;
+    }
+}

@@ -29,3 +29,10 @@ public interface IAllowedValuesModifier
     void Decrement(IOption option);
     void Increment(IOption option);
 }
+
+/// <summary>
+/// The rule that limits an option's values; Modifier&lt;T&gt; is the typed one.
+/// </summary>
+public interface IOptionModifier
+{
+}

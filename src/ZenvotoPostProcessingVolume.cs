@@ -1,3 +1,4 @@
+using Zenvoto;
 using UnityEngine;
 
 [ExecuteAlways]

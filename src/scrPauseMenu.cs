@@ -41,7 +41,7 @@ public class scrPauseMenu : MonoBehaviour {
         if (GameInput.GetButtonDown("Pause", GameInputFilter.GAME))
         {
             if (MenuHelpers.GetActiveMenu() == null)
-                MenuHelpers.SetActiveMenu(MainMenu.Instance);
+                MenuHelpers.SetActiveMenu(MainMenu.Instance, false);
         } 
         else if (GameInput.GetButtonDown("Pause", GameInputFilter.MENU)) 
         {

@@ -167,7 +167,7 @@ public class scrSnail : MonoBehaviour
         {
             // On keyboard the two move buttons are swapped compared with other devices. This
             // matches the swapped on-screen button positions set further down.
-            if(scrDeviceManager.inputType == GameInputType.keyboard)
+            if(scrDeviceManager.inputType == scrDeviceManager.InputTypes.keyboard)
             {
                 if(GameInput.GetButtonDown("Action", GameInputFilter.GAME))
                 {
@@ -227,7 +227,7 @@ public class scrSnail : MonoBehaviour
         }
         // On keyboard the Dive and Action icons trade places, so each icon stays on the side it
         // moves toward.
-        if(scrDeviceManager.inputType == GameInputType.keyboard)
+        if(scrDeviceManager.inputType == scrDeviceManager.InputTypes.keyboard)
         {
             buttonDive.transform.localPosition = buttonActionHomePos;
             buttonAction.transform.localPosition = buttonDiveHomePos;

@@ -13,23 +13,18 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string dataPath;
         /// <summary>The folder named by the environment variable GAME_PERSISTENT_DATA_PATH, else one under the user's home.</summary>
         public static string persistentDataPath
         {
             get
             {
-                if (dataPath == null)
-                {
-                    var env = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH");
-                    dataPath = string.IsNullOrEmpty(env)
-                        ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "HereComesNiko")
-                        : env;
-                }
-                Directory.CreateDirectory(dataPath);
-                return dataPath;
+                var env = Environment.GetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH");
+                var path = string.IsNullOrEmpty(env)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "Game")
+                    : env;
+                Directory.CreateDirectory(path);
+                return path;
             }
-            internal set => dataPath = value;
         }
         public static bool isPlaying => true;
         public static bool IsPlaying(Object obj) => true;
@@ -253,7 +248,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ImageEffectAllowedInSceneView : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ImageEffectUsesCommandBuffer : Attribute { }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ImageEffectUsesCommandBuffer : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {

@@ -40,6 +40,8 @@ namespace UnityEngine
             SceneRegistry.Reset();
             Resources.Reset();
             Physics.Reset();
+            UnityEngine.InputSystem.InputSystemHost.Reset();
+            RenderLoop.Reset();
         }
 
         /// <summary>Builds objects as a scene holds them: their Awake and OnEnable run once the build is done,
@@ -68,8 +70,12 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) => SceneRegistry.Register(name, build);
 
+        /// <summary>Clicks the immediate-mode GUI button with this label during the next frame's OnGUI.</summary>
+        public static void ClickGUI(string label) => GUI.clicks.Add(label);
+
         public static void Frame()
         {
+            UnityEngine.InputSystem.InputSystem.Update();
             Time.Advance();
             RunStarts();
             Time.inFixedStep = true;
@@ -85,6 +91,9 @@ namespace UnityEngine
             Resume(c => c.ReadyAfterUpdate());
             RunInvokes();
             Each("LateUpdate");
+            RenderLoop.Render();
+            Each("OnGUI");
+            GUI.clicks.Clear();
             SceneRegistry.ProcessLoads();
             Resume(c => c.Waiting is WaitForEndOfFrame);
             ProcessDestroyQueue();

@@ -13,6 +13,7 @@ namespace UnityEngine
         public const float Epsilon = float.Epsilon;
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Acos(float f) => (float)Math.Acos(f);
         public static float Asin(float f) => (float)Math.Asin(Math.Clamp(f, -1f, 1f));
@@ -402,6 +403,39 @@ namespace UnityEngine
                 }
             return r;
         }
+        public void SetColumn(int index, Vector4 column) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
+        public Matrix4x4 transpose
+        {
+            get
+            {
+                var r = new Matrix4x4();
+                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
+                return r;
+            }
+        }
+        /// <summary>The inverse by Gauss-Jordan elimination; a singular matrix gives the zero matrix.</summary>
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                var a = new double[4, 8];
+                for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, 4 + i] = 1; }
+                for (int c = 0; c < 4; c++)
+                {
+                    int p = c;
+                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                    if (Math.Abs(a[p, c]) < 1E-12) return new Matrix4x4();
+                    for (int j = 0; j < 8; j++) (a[c, j], a[p, j]) = (a[p, j], a[c, j]);
+                    double d = a[c, c];
+                    for (int j = 0; j < 8; j++) a[c, j] /= d;
+                    for (int r = 0; r < 4; r++)
+                        if (r != c && a[r, c] != 0) { double f = a[r, c]; for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j]; }
+                }
+                var m = new Matrix4x4();
+                for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = (float)a[i, 4 + j];
+                return m;
+            }
+        }
         public override string ToString() => $"{m00} {m01} {m02} {m03}\n{m10} {m11} {m12} {m13}\n{m20} {m21} {m22} {m23}\n{m30} {m31} {m32} {m33}";
     }
 
@@ -415,6 +449,9 @@ namespace UnityEngine
         public static Color clear => new Color(0, 0, 0, 0);
         public static Color green => new Color(0, 1, 0, 1);
         public static Color red => new Color(1, 0, 0, 1);
+        /// <summary>The colour in linear space, by the sRGB curve.</summary>
+        public Color linear => new Color(ToLinear(r), ToLinear(g), ToLinear(b), a);
+        static float ToLinear(float c) => c <= 0.04045f ? c / 12.92f : Mathf.Pow((c + 0.055f) / 1.055f, 2.4f);
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
@@ -438,6 +475,7 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
         public Vector2 size => new Vector2(width, height);
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);

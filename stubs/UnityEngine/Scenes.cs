@@ -82,7 +82,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => handle == SceneRegistry.KeptHandle ? -1 : handle;
         public bool isLoaded => true;
         public int handleValue => handle;
-        public GameObject[] GetRootGameObjects() => EngineHost.LiveObjects().Where(g => g.transform.parent == null && g.scene.handle == handle).ToArray();
+        public GameObject[] GetRootGameObjects() { int h = handle; return EngineHost.LiveObjects().Where(g => g.transform.parent == null && g.scene.handle == h).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;

@@ -80,6 +80,7 @@ public class scrTextboxTrigger : MonoBehaviour
         scrCamera = PlayerCamera.instance;
         actionButton = scrActionButtonPromt.instance;
         rndIcon = objIcon.GetComponent<SpriteRenderer>();
+        scrIcon = objIcon.GetComponent<scrNPCIcon>();
         // usesCamera is always true, so the follow point is always inserted.
         usesCamera = true;
         worldData = scrWorldSaveDataContainer.instance;

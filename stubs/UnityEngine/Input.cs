@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine's legacy input class (UnityEngine.Input) and KeyCode. Keys, mouse
+// buttons and joysticks are read from the Input System stand-in's devices (set by the host through
+// InputSystemHost); the named virtual axes and buttons of the old input manager ("Horizontal", "Jump",
+// "TriggerLeft"...) hold what the host sets with InputSystemHost.SetLegacyAxis.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        Space,
+    }
+
+    public static class Input
+    {
+        internal static readonly Dictionary<string, float> legacyAxes = new Dictionary<string, float>(StringComparer.Ordinal);
+
+        public static float GetAxis(string axisName) => legacyAxes.TryGetValue(axisName, out var v) ? v : 0f;
+
+        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
+
+        /// <summary>Keys by their old names: "escape", "space", "a", "9", "left shift"...</summary>
+        public static bool GetKey(string name) => Key(name).isPressed;
+
+        public static bool GetKeyDown(KeyCode key) => Key(key.ToString()).wasPressedThisFrame;
+
+        /// <summary>0 left, 1 right, 2 middle.</summary>
+        public static bool GetMouseButton(int button)
+        {
+            string control = button switch { 0 => "leftButton", 1 => "rightButton", 2 => "middleButton", _ => null };
+            if (control == null) throw new ArgumentException("Invalid mouse button index " + button + ".");
+            return Mouse.current.TryGetControl(control) is ButtonControl b && b.isPressed;
+        }
+
+        public static string[] GetJoystickNames() => Gamepad.all.Select(g => g.displayName).ToArray();
+
+        static ButtonControl Key(string name)
+        {
+            string control = (name ?? "").Replace(" ", "");
+            return Keyboard.current.TryGetControl(control) as ButtonControl
+                   ?? throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+    }
+}
