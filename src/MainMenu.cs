@@ -92,7 +92,7 @@ public class MainMenu : Menu
     public void OnExitButtonPressed()
     {
         // Write "settings"
-        var opt = GameOptions.GetOption(GameOptions.ResolutionOptionName);
+        var opt = (Option<System.ValueTuple<int, int>>)GameOptions.GetOption(GameOptions.ResolutionOptionName);
         // The chosen resolution is saved before quitting so that the next start uses it.
         GameOptions.WriteResolutionToPlayerPrefs(opt.Value.Item1, opt.Value.Item2);
 

@@ -45,6 +45,8 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>Takes the overrides off every binding of the action that the mask matches.</summary>
+        public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path) => action.SetOverride(bindingIndex, path);
+
         public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask)
         {
             foreach (int i in action.bindingIndices)

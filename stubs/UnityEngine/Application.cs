@@ -199,11 +199,15 @@ namespace UnityEngine
         public WrapMode preWrapMode = WrapMode.ClampForever, postWrapMode = WrapMode.ClampForever;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
         public AnimationCurve() : this(new Keyframe[0]) { }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
-            float s = (v1 - v0) / (t1 - t0);
-            return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
+            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
         }
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+            => new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+            => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         public int length => keys.Length;
 
         /// <summary>Hermite interpolation between keys, with the wrap modes outside them.</summary>

@@ -287,6 +287,9 @@ namespace UnityEngine
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Matrix4x4 localToWorldMatrix => parentT == null ? Matrix4x4.TRS(localPos, localRot, localScl) : parentT.localToWorldMatrix * Matrix4x4.TRS(localPos, localRot, localScl);
 
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+        public void SetPositionAndRotation(Vector3 p, Quaternion q) { position = p; rotation = q; }
+
         public Vector3 TransformPoint(Vector3 p)
         {
             var local = localPos + localRot * Vector3.Scale(localScl, p);

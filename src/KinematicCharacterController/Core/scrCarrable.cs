@@ -62,7 +62,7 @@ namespace KinematicCharacterController.Core
                 {
                     if (canPutback)
                     {
-                        actionButtonPromt.Show(putDownTextkey);
+                        actionButtonPromt.Show(putDownTextkey, false);
 
                         if (GameInput.GetButtonDown("Action", GameInputFilter.GAME))
                         {
@@ -114,7 +114,7 @@ namespace KinematicCharacterController.Core
 
         public void StartCarry()
         {
-            playerAnimator.StartCarry(txrOnBack);
+            playerAnimator.StartCarry(txrOnBack, 0.5f);
             isBeingCarried = true;
             transform.GetChild(0).gameObject.SetActive(false);
 

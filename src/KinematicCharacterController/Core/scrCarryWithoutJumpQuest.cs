@@ -87,7 +87,7 @@ namespace KinematicCharacterController.Core
 
             if (startTextboxTrigger.conversationStarted)
             {
-                startTextboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.quest);
+                startTextboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.quest, true);
                 // The flag is cleared so the icon is switched once for each started conversation.
                 startTextboxTrigger.conversationStarted = false; 
             }

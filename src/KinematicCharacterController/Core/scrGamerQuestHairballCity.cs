@@ -75,7 +75,7 @@ namespace KinematicCharacterController.Core
 
             if (characterController.Motor.GroundingStatus.IsStableOnGround)
             {
-                if (characterController.state == MyCharacterController.States.Default)
+                if (characterController.state == MyCharacterController.States.Normal)
                 {
                     // For TBH only snow or water ground ends the attempt, so other stable ground
                     // may be touched.

@@ -172,7 +172,7 @@ public class scrTextboxTrigger : MonoBehaviour
             {
                 // The prompt shows only while walking, running or swimming, with no textbox open
                 // and input free.
-                if (scrCharacter.state == MyCharacterController.States.Swimming || scrCharacter.state == MyCharacterController.States.WalkAndRun)
+                if (scrCharacter.state == MyCharacterController.States.Swimming || scrCharacter.state == MyCharacterController.States.Normal)
                 {
                     actionButton.Show(buttonPromtTextKey,isNewConversation);
                     if (GameInput.GetButton("Action", GameInputFilter.GAME))

@@ -274,7 +274,7 @@ namespace KinematicCharacterController.Core
                 {                
                     GetComponent<AudioSource>().Play();
                     textboxTrigger.conversation = convWin;
-                    textboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.reward);
+                    textboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.reward, true);
 
                     opponentAnimator.SetTexture(txrWow);
                     notificationDisplayer.AddNotification(note);
@@ -282,7 +282,7 @@ namespace KinematicCharacterController.Core
             }
             else if (gotReward == false && crashed)
             {
-                textboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.quest);
+                textboxTrigger.ChangeIcon(scrTextboxTrigger.IconType.quest, true);
             }
             else
             {
