@@ -1,4 +1,12 @@
+using System;
+using System.Collections.Generic;
+using KinematicCharacterController.Core;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -6,14 +14,173 @@ namespace Example
     /// The host's part: builds the objects that the game's scenes hold, with the fields a scene would
     /// set, and registers the content of the scenes the game loads by name.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
-        /// <summary>The object kept across loads that holds the save manager and the other managers.</summary>
+        /// <summary>The boot scene, then the "Startup" scene and every level scene, in build order.</summary>
+        public static void RegisterAll()
+        {
+            EngineHost.RegisterScene("Boot", Boot);
+            EngineHost.RegisterScene("Startup", Startup);
+            for (int i = 0; i < levelData.sceneNames.Count; i++)
+            {
+                int level = i;
+                EngineHost.RegisterScene(levelData.sceneNames[i], () => Level(level));
+            }
+        }
+
+        /// <summary>The splash screen's logos and the hopping boot icon.</summary>
+        public static void Boot()
+        {
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            var boot = Child(canvas, "BootIcon").AddComponent<scrBoot>();
+            boot.curveJump = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+            boot.curveSway = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+            var splash = canvas.AddComponent<scrSplashscreenUnityPro>();
+            splash.TimePerLogo = 1f;
+            splash.BootScript = boot;
+            splash.FadeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.25f, 1), new Keyframe(0.75f, 1), new Keyframe(1, 0));
+            splash._logos = new[] { Child(canvas, "Logo1").AddComponent<CanvasGroup>(), Child(canvas, "Logo2").AddComponent<CanvasGroup>() };
+        }
+
+        /// <summary>The Startup scene: the SystemMaster kept across loads, and the manager that starts the saved level.</summary>
+        public static void Startup()
+        {
+            var system = SystemMaster();
+            var startup = new GameObject("StartupManager").AddComponent<StartupManager>();
+            startup.saveManager = system.GetComponent<scrGameSaveManager>();
+            startup.trainManager = system.GetComponentInChildren<scrTrainManager>();
+            startup.snail = system.GetComponentInChildren<scrSnail>(true);
+        }
+
+        /// <summary>The object kept across loads: the save, audio, input and travel managers, and its canvas.</summary>
         public static GameObject SystemMaster()
         {
             var go = new GameObject("SystemMaster") { tag = "SystemMaster" };
             go.AddComponent<SystemMaster>();
             go.AddComponent<scrGameSaveManager>();
+            go.AddComponent<scrAudioMixerMaster>().mixer = new AudioMixer();
+            go.AddComponent<scrRumbleManager>();
+            go.AddComponent<scrDeviceManager>();
+            go.AddComponent<EventSystem>();
+            go.AddComponent<GameInput>().Actions = InputActionAsset.FromJson(Resources.Load<TextAsset>("Input/GameControls").text);
+
+            var localization = Child(go, "Localization");
+            localization.tag = "localizationManager";
+            var localizer = localization.AddComponent<LocalizationManager>();
+            var texts = new List<TextAsset> { Resources.Load<TextAsset>("Localization/English"), Resources.Load<TextAsset>("Localization/Japanese") };
+            localizer.locationTextAsset = texts;
+            localizer.generalTextAsset = texts;
+
+            var canvas = UI(go, "Canvas");
+            canvas.AddComponent<Canvas>();
+            var transition = UI(canvas, "Transition").AddComponent<scrTransitionManager>();
+            transition.transitionColorStandard = new Color(0.9f, 0.5f, 0.6f);
+            transition.animationCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            transition.screenObscured = new UnityEngine.Events.UnityEvent();
+            transition.screenRevealed = new UnityEngine.Events.UnityEvent();
+            transition.circle = UI(transition.gameObject, "Circle");
+            transition.hole = UI(transition.gameObject, "Hole");
+            transition.transitionImages = new List<Image> { transition.circle.AddComponent<Image>(), transition.hole.AddComponent<Image>() };
+
+            var train = Child(go, "TrainManager");
+            train.tag = "TrainManager";
+            var trainManager = train.AddComponent<scrTrainManager>();
+            trainManager.myTrans = transition;
+            trainManager.loadingIcon = UI(canvas, "LoadingIcon").AddComponent<scrUIhider>();
+
+            var snailCanvas = UI(canvas, "SnailCanvas");
+            snailCanvas.tag = "SnailCanvas";
+            snailCanvas.AddComponent<Canvas>();
+            Snail(snailCanvas.transform);
+            return go;
+        }
+
+        /// <summary>A level scene: its world's save data, the HUD, the player and the camera, and the level introduction.</summary>
+        public static void Level(int level)
+        {
+            var world = new GameObject("WorldMaster") { tag = "WorldMaster" };
+            world.AddComponent<scrWorldSaveDataContainer>().worldIndex = level < 16 ? level : 0;
+
+            var ground = new GameObject("Ground");
+            ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+
+            var hud = Hud();
+            var player = Player(Vector3.zero);
+
+            var intro = UI(hud, "LevelIntroduction");
+            intro.AddComponent<AudioSource>().clip = AudioClip.Create("startGame", 44100, 1, 44100, false);
+            var introduction = intro.AddComponent<scrLevelIntroduction>();
+            introduction.GameTitle = UI(intro, "GameTitle").AddComponent<Image>();
+            introduction.startGameHider = UI(intro, "PressStart").AddComponent<scrUIhider>();
+            introduction.titleHider = UI(intro, "Title").AddComponent<scrUIhider>();
+            introduction.titleTextMesh = introduction.titleHider.gameObject.AddComponent<TextMeshProUGUI>();
+            introduction.titleKey = levelData.sceneNames[level];
+            var positions = new GameObject("IntroCameraPositions");
+            Child(positions, "Overview").transform.position = new Vector3(0, 20, -30);
+            Child(positions, "Closeup").transform.position = new Vector3(5, 5, -10);
+            introduction.camPositionParent = positions.transform;
+            introduction.PanSpeeds = new List<Vector3> { new Vector3(1, 0, 0), new Vector3(0, 0, 1) };
+        }
+
+        /// <summary>The level's canvas: the textbox, the action prompt and the waypoint marker.</summary>
+        public static GameObject Hud()
+        {
+            var canvas = UI(null, "HUD");
+            canvas.AddComponent<Canvas>();
+
+            var textboxObject = UI(canvas, "Textbox");
+            textboxObject.tag = "Textbox";
+            textboxObject.AddComponent<AudioSource>();
+            var textbox = textboxObject.AddComponent<scrTextbox>();
+            textbox.imgBox = UI(textboxObject, "Box").AddComponent<Image>();
+            textbox.imgNamebox = UI(textboxObject, "NameBox").AddComponent<Image>();
+            textbox.imgNextboxIcon = UI(textboxObject, "NextIcon").AddComponent<Image>();
+            textbox.nameMesh = UI(textboxObject, "Name").AddComponent<TextMeshProUGUI>();
+            textbox.textMesh = UI(textbox.imgBox.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+
+            var prompt = UI(canvas, "ActionButtonPromt");
+            prompt.tag = "ActionButtonPromt";
+            var promt = prompt.AddComponent<scrActionButtonPromt>();
+            promt.image = prompt.AddComponent<Image>();
+            promt.textMesh = UI(prompt, "Text").AddComponent<TextMeshProUGUI>();
+            promt.uiButton = Button(prompt, "Action");
+
+            var waypoint = UI(canvas, "Waypoint").AddComponent<scrWaypointSystem>();
+            waypoint.iconImage = UI(waypoint.gameObject, "Icon");
+            waypoint.pointer = new GameObject("WaypointPointer");
+            waypoint.distanceText = UI(waypoint.gameObject, "Distance").AddComponent<TextMeshProUGUI>();
+            waypoint.distanceTextShadow = UI(waypoint.gameObject, "DistanceShadow").AddComponent<TextMeshProUGUI>();
+            waypoint.canvasGroup = waypoint.gameObject.AddComponent<CanvasGroup>();
+            return canvas;
+        }
+
+        /// <summary>A button glyph that shows the binding of an action.</summary>
+        public static scrBlankButton Button(GameObject parent, string action)
+        {
+            var go = UI(parent, action + "Button");
+            go.AddComponent<Image>();
+            UI(go, "Text").AddComponent<TextMeshProUGUI>();
+            var button = go.AddComponent<scrBlankButton>();
+            button.Action = action;
+            button.SubButtonBinding = SubButton.NONE;
+            button.UseActiveScheme = true;
+            return button;
+        }
+
+        /// <summary>An empty child object.</summary>
+        public static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>An empty UI child object, with a RectTransform.</summary>
+        public static GameObject UI(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<RectTransform>();
             return go;
         }
     }

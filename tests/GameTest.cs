@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,6 +25,9 @@ public abstract class GameTest : IDisposable
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
+        // As in a new process, the options are built and read from this run's folder.
+        typeof(GameOptions).GetMethod("Initialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        GameOptions.Load();
     }
 
     public void Dispose()
@@ -30,16 +36,83 @@ public abstract class GameTest : IDisposable
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 
+    static List<(FieldInfo field, object value)> snapshot;
+
+    /// <summary>
+    /// The engine keeps no statics between runs, but one test process holds many runs: so the first
+    /// values of every static field of the game, the stand-ins and the host (after their static
+    /// constructors ran) are kept, and each test starts from a deep copy of them.
+    /// </summary>
     static void ResetStatics()
     {
-        foreach (var asm in new[] { typeof(scrGameSaveManager).Assembly, typeof(Example.Scenes).Assembly })
-            foreach (var type in asm.GetTypes().Where(t => !t.ContainsGenericParameters))
+        if (snapshot == null)
+        {
+            var empty = Path.Combine(Path.GetTempPath(), "game-tests", "first-run");
+            Directory.CreateDirectory(empty);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", empty);
+            var fields = GameTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).ToList();
+            foreach (var t in GameTypes()) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            snapshot = fields.Select(f => (f, Copy(f.GetValue(null), map))).ToList();
+        }
+        var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+        foreach (var (field, value) in snapshot) field.SetValue(null, Copy(value, copies));
+    }
+
+    static IEnumerable<Type> GameTypes() => new[] { typeof(scrGameSaveManager).Assembly, typeof(Example.Scenes).Assembly }
+        .SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters);
+
+    static bool Mine(Type t) => t.Assembly == typeof(scrGameSaveManager).Assembly || t.Assembly == typeof(Example.Scenes).Assembly;
+
+    /// <summary>A deep copy of the game's own objects and of the collections and delegates that hold them.</summary>
+    static object Copy(object v, Dictionary<object, object> map)
+    {
+        if (v == null || v is string || v is UnityEngine.Object) return v;
+        var t = v.GetType();
+        if (t.IsPrimitive || t.IsEnum) return v;
+        if (map.TryGetValue(v, out var done)) return done;
+        if (v is Delegate d)
+        {
+            Delegate copy = null;
+            foreach (var part in d.GetInvocationList())
             {
-                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral && !f.IsInitOnly)
-                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                type.TypeInitializer?.Invoke(null, null);
+                var target = part.Target == null || part.Target.GetType().Name == "<>c" ? part.Target : Copy(part.Target, map);
+                copy = Delegate.Combine(copy, target == null ? Delegate.CreateDelegate(t, part.Method) : Delegate.CreateDelegate(t, target, part.Method));
             }
+            return map[v] = copy;
+        }
+        if (v is Array a)
+        {
+            var na = Array.CreateInstance(t.GetElementType(), a.Length);
+            map[v] = na;
+            for (int i = 0; i < a.Length; i++) na.SetValue(Copy(a.GetValue(i), map), i);
+            return na;
+        }
+        if (t.IsGenericType && t.Namespace == "System.Collections.Generic")
+        {
+            var items = ((IEnumerable)v).Cast<object>().ToList();
+            if (v is IDictionary dict)
+            {
+                var nd = (IDictionary)Activator.CreateInstance(t);
+                map[v] = nd;
+                foreach (DictionaryEntry e in dict) nd.Add(Copy(e.Key, map), Copy(e.Value, map));
+                return nd;
+            }
+            if (t.GetGenericTypeDefinition() == typeof(Stack<>)) items.Reverse();
+            var add = t.GetMethod("Add") ?? t.GetMethod("Push") ?? t.GetMethod("Enqueue");
+            var nc = Activator.CreateInstance(t);
+            map[v] = nc;
+            foreach (var item in items) add.Invoke(nc, new[] { Copy(item, map) });
+            return nc;
+        }
+        if (!Mine(t) && !t.Name.StartsWith("<")) return v;
+        var n = RuntimeHelpers.GetUninitializedObject(t);
+        map[v] = n;
+        for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
+            foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                f.SetValue(n, Copy(f.GetValue(v), map));
+        return n;
     }
 
     /// <summary>Runs frames until the condition holds, and fails the test if it never does.</summary>

@@ -85,6 +85,7 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { content = text; }
         public string text => content;
+        public override string ToString() => content;
     }
 
     /// <summary>Reads the assets under the Resources folder beside the program: text files as TextAssets,
@@ -121,6 +122,16 @@ namespace UnityEngine
             foreach (var kv in cache)
                 if (kv.Key.StartsWith(path + "/") && kv.Value is T t && !found.Contains(t)) found.Add(t);
             return found.ToArray();
+        }
+
+        /// <summary>The asset under this Resources path, else a blank asset of the type with that name.</summary>
+        internal static Object Placeholder(Type type, string name)
+        {
+            var found = Load(name, type);
+            if (found != null) return found;
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = name;
+            return blank;
         }
 
         static Object FromFile(string file, Type type)

@@ -97,7 +97,12 @@ namespace UnityEngine
             value = null;
             try
             {
-                if (typeof(Object).IsAssignableFrom(t)) { value = current; return true; }
+                if (typeof(Object).IsAssignableFrom(t))
+                {
+                    // an asset file names the assets it refers to; art that is not here is a blank placeholder
+                    value = e.ValueKind == JsonValueKind.String ? Resources.Placeholder(t, e.GetString()) : current;
+                    return true;
+                }
                 if (t == typeof(string)) { if (e.ValueKind != JsonValueKind.String) return false; value = e.GetString(); return true; }
                 if (t == typeof(bool))
                 {
