@@ -95,19 +95,10 @@ namespace Example
             return go;
         }
 
-        /// <summary>A level scene: its world's save data, the HUD, the player and the camera, and the level introduction.</summary>
+        /// <summary>A level scene: its world, and the level introduction.</summary>
         public static void Level(int level)
         {
-            var world = new GameObject("WorldMaster") { tag = "WorldMaster" };
-            world.AddComponent<scrWorldSaveDataContainer>().worldIndex = level < 16 ? level : 0;
-
-            var ground = new GameObject("Ground");
-            ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-            ground.transform.position = new Vector3(0, -0.5f, 0);
-
-            var hud = Hud();
-            var player = Player(Vector3.zero);
-
+            var hud = World(level);
             var intro = UI(hud, "LevelIntroduction");
             intro.AddComponent<AudioSource>().clip = AudioClip.Create("startGame", 44100, 1, 44100, false);
             var introduction = intro.AddComponent<scrLevelIntroduction>();
@@ -121,6 +112,21 @@ namespace Example
             Child(positions, "Closeup").transform.position = new Vector3(5, 5, -10);
             introduction.camPositionParent = positions.transform;
             introduction.PanSpeeds = new List<Vector3> { new Vector3(1, 0, 0), new Vector3(0, 0, 1) };
+        }
+
+        /// <summary>What every level holds: its world's save data, the ground, the HUD, the player and the camera. Returns the HUD.</summary>
+        public static GameObject World(int level)
+        {
+            var world = new GameObject("WorldMaster") { tag = "WorldMaster" };
+            world.AddComponent<scrWorldSaveDataContainer>().worldIndex = level < 16 ? level : 0;
+
+            var ground = new GameObject("Ground");
+            ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+            ground.transform.position = new Vector3(0, -0.5f, 0);
+
+            var hud = Hud();
+            Player(Vector3.zero);
+            return hud;
         }
 
         /// <summary>The level's canvas: the textbox, the action prompt and the waypoint marker.</summary>

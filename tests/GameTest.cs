@@ -5,7 +5,9 @@ using System.Runtime.CompilerServices;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using KinematicCharacterController.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -50,7 +52,8 @@ public abstract class GameTest : IDisposable
             var empty = Path.Combine(Path.GetTempPath(), "game-tests", "first-run");
             Directory.CreateDirectory(empty);
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", empty);
-            var fields = GameTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            // The input stand-in starts again through its own reset, in EngineHost.Reset.
+            var fields = GameTypes().Where(t => t.Namespace == null || !t.Namespace.StartsWith("UnityEngine.InputSystem")).SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Where(f => !f.IsLiteral && !f.IsInitOnly).ToList();
             foreach (var t in GameTypes()) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -113,6 +116,23 @@ public abstract class GameTest : IDisposable
             foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 f.SetValue(n, Copy(f.GetValue(v), map));
         return n;
+    }
+
+    /// <summary>
+    /// Starts a game in a level's world without its introduction: the SystemMaster, then a scene
+    /// with the example's World(level) and what extra builds, run until the save has loaded and the
+    /// player takes input. Returns the player.
+    /// </summary>
+    protected static MyCharacterController StartWorld(int level = 1, Action extra = null)
+    {
+        Example.Scenes.RegisterAll();
+        EngineHost.RegisterScene("TestWorld", () => { Example.Scenes.World(level); extra?.Invoke(); });
+        EngineHost.Build(() => Example.Scenes.SystemMaster());
+        SceneManager.LoadScene("TestWorld");
+        RunUntil(() => scrWorldSaveDataContainer.instance != null && scrGameSaveManager.instance.loaded, 60, "the world");
+        EngineHost.Frames(2);
+        MenuHelpers.SetMouseInputEnabled(false);
+        return MyCharacterController.instance;
     }
 
     /// <summary>Runs frames until the condition holds, and fails the test if it never does.</summary>
