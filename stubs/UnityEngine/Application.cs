@@ -30,7 +30,6 @@ namespace UnityEngine
         public static bool IsPlaying(Object obj) => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static int targetFrameRate { get; set; } = -1;
         public static int loadedLevel => SceneManagement.SceneManager.GetActiveScene().buildIndex;
         public static int levelCount => SceneRegistry.Count;
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
@@ -58,7 +57,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception e) => EngineHost.LogException(e);
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
     }
 
     public static class PlayerPrefs

@@ -467,10 +467,10 @@ namespace UnityEngine
         }
 
         // ---------- invoke ----------
-        class InvokeEntry { public MonoBehaviour owner; public string name; public float time; public float repeat; }
+        class InvokeEntry { public MonoBehaviour owner; public string name; public float time; }
 
-        internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
-            => invokes.Add(new InvokeEntry { owner = owner, name = name, time = Time.time + time, repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour owner, string name, float time)
+            => invokes.Add(new InvokeEntry { owner = owner, name = name, time = Time.time + time });
         internal static void CancelInvokes(MonoBehaviour owner, string name) => invokes.RemoveAll(i => i.owner == owner && (name == null || i.name == name));
         internal static bool IsInvoking(MonoBehaviour owner, string name) => invokes.Any(i => i.owner == owner && i.name == name);
 
@@ -479,7 +479,7 @@ namespace UnityEngine
             foreach (var i in invokes.OrderBy(i => i.time).ToList())
             {
                 if (i.time > Time.time + 1E-5f || !invokes.Contains(i)) continue;
-                if (i.repeat > 0) i.time += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (!i.owner.destroyed && i.owner.gameObject.activeInHierarchy) CallMethod(i.owner, i.name);
             }
         }

@@ -22,7 +22,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - SceneRegistry.levelLoadTime;
 
         internal static void Reset()
         {

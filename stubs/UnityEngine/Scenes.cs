@@ -14,9 +14,8 @@ namespace UnityEngine
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly List<(int index, LoadSceneMode mode, AsyncOperation op)> pending = new List<(int, LoadSceneMode, AsyncOperation)>();
         internal static int activeSceneHandle;
-        internal static float levelLoadTime;
 
-        internal static void Reset() { scenes.Clear(); pending.Clear(); activeSceneHandle = 0; levelLoadTime = 0; }
+        internal static void Reset() { scenes.Clear(); pending.Clear(); activeSceneHandle = 0; }
 
         internal static void Register(string name, Action build)
         {
@@ -62,7 +61,6 @@ namespace UnityEngine
                     EngineHost.DestroyNow(go);
             int prev = activeSceneHandle;
             activeSceneHandle = index;
-            levelLoadTime = Time.time;
             EngineHost.Build(scenes[index].build);
             if (mode == LoadSceneMode.Additive) activeSceneHandle = prev;
             SceneManager.RaiseLoaded(new Scene(index), mode);
@@ -80,9 +78,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
         public string name => handle == SceneRegistry.KeptHandle ? "DontDestroyOnLoad" : SceneRegistry.NameOf(handle);
         public int buildIndex => handle == SceneRegistry.KeptHandle ? -1 : handle;
-        public bool isLoaded => true;
-        public int handleValue => handle;
-        public GameObject[] GetRootGameObjects() { int h = handle; return EngineHost.LiveObjects().Where(g => g.transform.parent == null && g.scene.handle == h).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
@@ -93,7 +88,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void RaiseLoaded(Scene s, LoadSceneMode m) => sceneLoaded?.Invoke(s, m);
-        public static int sceneCountInBuildSettings => SceneRegistry.Count;
         public static Scene GetActiveScene() => new Scene(SceneRegistry.activeSceneHandle);
         public static void LoadScene(string name) => SceneRegistry.Queue(SceneRegistry.IndexOf(name), LoadSceneMode.Single);
         public static void LoadScene(string name, LoadSceneMode mode) => SceneRegistry.Queue(SceneRegistry.IndexOf(name), mode);
