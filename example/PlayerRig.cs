@@ -101,6 +101,9 @@ namespace Example
                 cc.JumpPreGroundingGraceTime = 0.1f;
                 cc.JumpPostGroundingGraceTime = 0.1f;
                 cc.DiveCancelVelocityDamp = 2f;
+                // the release that fires the secret move also halves its upward speed (jump release
+                // damping); the level's force leaves it above 40, fast enough to arm the hard landing
+                cc.secretMoveForce = 100f;
                 cc.backToDaisyCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
                 cc.levelBottom = levelBottom.transform;
 
@@ -151,7 +154,7 @@ namespace Example
                 anim.meshRenderer = sprite.GetComponent<MeshRenderer>();
                 anim.meshRendererFront = Animated(Child(sprite, "SpriteFront", Vector3.zero), bank);
                 anim.meshRendererBack = Animated(Child(sprite, "SpriteBack", Vector3.zero), bank);
-                anim.meshRendererCarry = Animated(Child(sprite, "SpriteCarry", new Vector3(0f, 1f, 0f)), bank);
+                anim.meshRendererCarry = Animated(Child(sprite, "SpriteCarry", new Vector3(0f, 1f, 0f), typeof(Squisher)), bank);
                 anim.meshRendererCarry.enabled = false;
                 anim.squisher = cc.squisher;
                 anim.deSquishCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
@@ -171,6 +174,8 @@ namespace Example
                 input.OrbitCamera = orbit;
                 input.Character = cc;
                 input.CameraFollowPoint = followPoint;
+                // the free-roam distance it hands the camera every frame
+                input.cameraDistance = 8f;
             });
             return cc;
 

@@ -26,6 +26,8 @@ namespace Example
                 int level = i;
                 EngineHost.RegisterScene(levelData.sceneNames[i], () => Level(level));
             }
+            // Scene 25 is the train ride between levels.
+            EngineHost.RegisterScene(levelData.sceneNames[25], () => InsideTrain());
         }
 
         /// <summary>The splash screen's logos and the hopping boot icon.</summary>
@@ -60,7 +62,7 @@ namespace Example
             go.AddComponent<scrGameSaveManager>();
             go.AddComponent<scrAudioMixerMaster>().mixer = new AudioMixer();
             go.AddComponent<scrRumbleManager>();
-            go.AddComponent<scrDeviceManager>();
+            ButtonIcons(go.AddComponent<scrDeviceManager>());
             go.AddComponent<EventSystem>();
             go.AddComponent<GameInput>().Actions = InputActionAsset.FromJson(Resources.Load<TextAsset>("Input/GameControls").text);
 
@@ -72,8 +74,12 @@ namespace Example
             localizer.generalTextAsset = texts;
 
             var canvas = UI(go, "Canvas");
+            // The canvas of the loading icon and the transitions.
+            canvas.tag = "loadingUI";
             canvas.AddComponent<Canvas>();
+            Achievements(go, canvas);
             var transition = UI(canvas, "Transition").AddComponent<scrTransitionManager>();
+            transition.tag = "TransitionManager";
             transition.transitionColorStandard = new Color(0.9f, 0.5f, 0.6f);
             transition.animationCurve = AnimationCurve.Linear(0, 0, 1, 1);
             transition.screenObscured = new UnityEngine.Events.UnityEvent();
@@ -99,6 +105,7 @@ namespace Example
         public static void Level(int level)
         {
             var hud = World(level);
+            PauseMenu();
             var intro = UI(hud, "LevelIntroduction");
             intro.AddComponent<AudioSource>().clip = AudioClip.Create("startGame", 44100, 1, 44100, false);
             var introduction = intro.AddComponent<scrLevelIntroduction>();
@@ -119,12 +126,14 @@ namespace Example
         {
             var world = new GameObject("WorldMaster") { tag = "WorldMaster" };
             world.AddComponent<scrWorldSaveDataContainer>().worldIndex = level < 16 ? level : 0;
+            world.AddComponent<scrCullingManager>();
 
             var ground = new GameObject("Ground");
             ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
             ground.transform.position = new Vector3(0, -0.5f, 0);
 
             var hud = Hud();
+            LetterViewer(world, hud);
             Player(Vector3.zero);
             return hud;
         }
@@ -133,17 +142,22 @@ namespace Example
         public static GameObject Hud()
         {
             var canvas = UI(null, "HUD");
+            canvas.tag = "MainUI";
             canvas.AddComponent<Canvas>();
 
             var textboxObject = UI(canvas, "Textbox");
             textboxObject.tag = "Textbox";
             textboxObject.AddComponent<AudioSource>();
             var textbox = textboxObject.AddComponent<scrTextbox>();
+            textbox.conversationLocalized = new List<string>();
+            textbox.endEvent = new UnityEngine.Events.UnityEvent();
+            textbox.effectEvent = new UnityEngine.Events.UnityEvent();
             textbox.imgBox = UI(textboxObject, "Box").AddComponent<Image>();
             textbox.imgNamebox = UI(textboxObject, "NameBox").AddComponent<Image>();
             textbox.imgNextboxIcon = UI(textboxObject, "NextIcon").AddComponent<Image>();
             textbox.nameMesh = UI(textboxObject, "Name").AddComponent<TextMeshProUGUI>();
             textbox.textMesh = UI(textbox.imgBox.gameObject, "Text").AddComponent<TextMeshProUGUI>();
+            TextboxParts(textbox);
 
             var prompt = UI(canvas, "ActionButtonPromt");
             prompt.tag = "ActionButtonPromt";
@@ -158,6 +172,9 @@ namespace Example
             waypoint.distanceText = UI(waypoint.gameObject, "Distance").AddComponent<TextMeshProUGUI>();
             waypoint.distanceTextShadow = UI(waypoint.gameObject, "DistanceShadow").AddComponent<TextMeshProUGUI>();
             waypoint.canvasGroup = waypoint.gameObject.AddComponent<CanvasGroup>();
+            Counters(canvas);
+            // The minigames find the notification displayer by its tag.
+            canvas.GetComponentInChildren<scrNotificationDisplayer>().tag = "NoteDisplayer";
             return canvas;
         }
 

@@ -34,6 +34,9 @@ public class ButtonRebinder : OptionContainer
 
         GameInput.IsRebindingKey = true;
         GameInput.Instance.ToggleUIMap(false);
+        // The action's map is off while the row listens, as the Input System rebinds only disabled
+        // actions, so the control pressed (Escape too) does not also act in the menu.
+        GameInput.Instance.ActionMap.Disable();
         GameInput.OnButtonReboundBegin.Invoke(Action, bindingIndex);
 
         _rebindOperation = action.PerformInteractiveRebinding(bindingIndex)
@@ -74,6 +77,7 @@ public class ButtonRebinder : OptionContainer
         _rebindOperation.Dispose();
         _rebindOperation = null;
 
+        GameInput.Instance.ActionMap.Enable();
         GameInput.Instance.ToggleUIMap(true);
         GameInput.IsRebindingKey = false;
 

@@ -529,8 +529,7 @@ public class GameInput : MonoBehaviour
             return Vector2.zero;
         }
 
-        // This checks LookAxis although MoveAxis is read, so both must be found in the Game map.
-        if (LookAxis == null)
+        if (MoveAxis == null)
         {
             return Vector2.zero;
         }

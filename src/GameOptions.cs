@@ -153,12 +153,12 @@ public class Option<T> : Option
     public override void Revert()
     {
         Debug.Log("Reverting value from " + _value + " to " + _previousValue);
-        // Revert writes the field directly, skipping the modifier and OnValueChanged; listeners
-        // get OnValueReverted instead.
+        // Revert writes the field directly, skipping the modifier; ForceUpdate hands the old value
+        // back to the option's callback and listeners.
         _value = _previousValue;
         Apply();
         OnValueReverted?.Invoke(true);
-        OnOptionChanged.Invoke(this);
+        ForceUpdate();
     }
 
     public override void ResetToDefault()

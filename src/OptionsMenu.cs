@@ -178,6 +178,7 @@ public class OptionsMenu : Menu
                 {
                     // Reverting the resolution leaves the options menu open.
                     resolutionOption.Value = previousResolution;
+                    resolutionOption.ForceUpdate();
                     resolutionOption.Apply();
                 }, ResolutionCheck());
             }, () =>

@@ -30,12 +30,12 @@ public class SavegameDeleterPopupMenu : Menu {
     }
 
     /// <summary>
-    /// Waits while the transition reports obscured, then clears the save and calls UseTrain, so the
-    /// erase only happens once that loop exits.
+    /// Waits until the transition reports obscured, then clears the save and calls UseTrain, so the
+    /// erase happens behind the covered screen.
     /// </summary>
     private IEnumerator WaitForTransition() {
         scrTransitionManager.instance.SwitchState(scrTransitionManager.States.obscuring);
-        while (scrTransitionManager.instance.state == scrTransitionManager.States.obscured)
+        while (scrTransitionManager.instance.state != scrTransitionManager.States.obscured)
             yield return null;
 
         scrGameSaveManager.instance.ClearSaveData();

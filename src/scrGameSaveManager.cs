@@ -50,7 +50,11 @@ public class scrGameSaveManager : MonoBehaviour
         {
             gameData.worldsData.Add(new WorldData());
         }
-        // The sizes 16 and 32 are fixed here, separately from worldAmount.
+        // The sizes 12, 16 and 32 are fixed here, separately from worldAmount.
+        while (gameData.generalGameData.handsomeFrogs.Count < 12)
+        {
+            gameData.generalGameData.handsomeFrogs.Add(false);
+        }
         while (gameData.generalGameData.unlockedLevels.Count < 16)
         {
             gameData.generalGameData.unlockedLevels.Add(false);

@@ -131,6 +131,8 @@ public abstract class GameTest : IDisposable
         SceneManager.LoadScene("TestWorld");
         RunUntil(() => scrWorldSaveDataContainer.instance != null && scrGameSaveManager.instance.loaded, 60, "the world");
         EngineHost.Frames(2);
+        // No introduction runs here, so the game is as it is once one has ended.
+        scrLevelIntroduction.isOn = false;
         MenuHelpers.SetMouseInputEnabled(false);
         return MyCharacterController.instance;
     }

@@ -1,11 +1,32 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using Xunit;
 
 public class SaveTests : GameTest
 {
     string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
+
+    /// <summary>A save from an earlier run, as the engine wrote it: two worlds with coins, letters and a graffiti paint.</summary>
+    const string EarlierSave = @"{""worldsData"":[
+        {""coinFlags"":[""0|coinTree""],""cassetteFlags"":[],""fishFlags"":[],""letterFlags"":[""stamp|0|frog|1|2""],""conversationFlags"":[],""miscFlags"":[],
+         ""graffitiPaints"":[],""volleyHighscore"":0,""bugAmount"":0,""keyAmount"":0,""bugsStatus"":[],""talkStatus"":[]},
+        {""coinFlags"":[""1|coinRoof"",""1|coinWell""],""cassetteFlags"":[],""fishFlags"":[],""letterFlags"":[""stamp|1|cat|3|4""],""conversationFlags"":[],""miscFlags"":[],
+         ""graffitiPaints"":[{""position"":{""x"":1.5,""y"":2.0,""z"":-3.0},""angle"":90.0,""sprayIndex"":2,""color"":0.25,""size"":1.5}],
+         ""volleyHighscore"":12,""bugAmount"":0,""keyAmount"":1,""bugsStatus"":[],""talkStatus"":[]}],
+      ""generalGameData"":{""currentLevel"":1,""coinAmount"":7,""handsomeFrogs"":[true],""unlockedLevels"":[true,true]}}";
+
+    GameData SavedFile() => JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
+
+    /// <summary>Runs frames until the check loop has taken the dirty data, then waits for its write,
+    /// which runs on a worker thread in real time rather than in frames.</summary>
+    static void RunUntilSaved()
+    {
+        RunUntil(() => !scrGameSaveManager.IsDirty, 200, "the check loop taking the save");
+        Assert.True(scrGameSaveManager.instance.SaveGameTask.Wait(10000), "the write did not finish");
+    }
 
     [Fact]
     public void NewGameWritesTheSaveFile()
@@ -17,6 +38,133 @@ public class SaveTests : GameTest
         var written = JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
         Assert.Equal(16, written.worldsData.Count);
         Assert.Equal(16, written.generalGameData.unlockedLevels.Count);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AWorldLoadsTheSaveAndTheLoopWritesItsNewFlag()
+    {
+        File.WriteAllText(SavePath, EarlierSave);
+        StartWorld(1);
+        var world = scrWorldSaveDataContainer.instance;
+        var general = scrGameSaveManager.instance.gameData.generalGameData;
+        Assert.Equal(new[] { "1|coinRoof", "1|coinWell" }, world.coinFlags);
+        Assert.Equal(new[] { "stamp|1|cat|3|4" }, world.letterFlags);
+        Assert.Equal(7, general.coinAmount);
+        Assert.Equal(1, general.currentLevel);
+        // The level lists are padded: the first slot past the saved ones unlocks.
+        Assert.Equal(new[] { true, true, true, false }, general.unlockedLevels.Take(4));
+        Assert.Equal(16, general.unlockedLevels.Count);
+
+        world.coinFlags.Add("1|coinBench");
+        world.keyAmount = 2;
+        world.SaveWorld();
+        RunUntilSaved();
+
+        var saved = SavedFile();
+        Assert.Equal(16, saved.worldsData.Count);
+        Assert.Equal(new[] { "1|coinRoof", "1|coinWell", "1|coinBench" }, saved.worldsData[1].coinFlags);
+        Assert.Equal(2, saved.worldsData[1].keyAmount);
+        Assert.Equal(12, saved.worldsData[1].volleyHighscore);
+        Assert.Equal(new[] { "0|coinTree" }, saved.worldsData[0].coinFlags);
+        Assert.Equal(new[] { "stamp|0|frog|1|2" }, saved.worldsData[0].letterFlags);
+        var paint = Assert.Single(saved.worldsData[1].graffitiPaints);
+        Assert.Equal(new Vector3(1.5f, 2f, -3f), paint.position);
+        Assert.Equal((90f, 2, 0.25f, 1.5f), (paint.angle, paint.sprayIndex, paint.color, paint.size));
+        Assert.Equal(7, saved.generalGameData.coinAmount);
+        Assert.Equal(1, saved.generalGameData.currentLevel);
+        Assert.Equal(12, saved.generalGameData.handsomeFrogs.Count);
+        Assert.True(saved.generalGameData.handsomeFrogs[0]);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AFileThatIsNotJsonKeepsTheDefaultsAndIsOverwritten()
+    {
+        File.WriteAllText(SavePath, "NikoSave v1: coins=7; level=3");
+        EngineHost.Build(() => Example.Scenes.SystemMaster());
+        RunUntil(() => scrGameSaveManager.instance.loaded, 10, "the save loaded");
+
+        var data = scrGameSaveManager.instance.gameData;
+        Assert.Equal(0, data.generalGameData.coinAmount);
+        Assert.Equal(16, data.worldsData.Count);
+        var written = SavedFile();
+        Assert.Equal(16, written.worldsData.Count);
+        Assert.Equal(0, written.generalGameData.currentLevel);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ANewGameKeepsTheHandsomeFrogMetInThisWorld()
+    {
+        scrHandsomefrogSaver frog = null;
+        StartWorld(3, () => frog = Example.Scenes.HandsomeFrog(new Vector3(0, 0, 1)));
+
+        InputSystemHost.Press("<Keyboard>/e");
+        RunUntil(() => !frog.textboxTrigger.isNewConversation, 30, "the talk with the frog");
+        InputSystemHost.Release("<Keyboard>/e");
+        EngineHost.Frames(2);
+
+        var frogs = scrGameSaveManager.instance.gameData.generalGameData.handsomeFrogs;
+        Assert.True(frogs[3]);
+        Assert.Equal(1, frogs.Count(met => met));
+        AssertNoErrors();
+    }
+
+    /// <summary>Clicks a menu button with the mouse and runs frames until its press animation has run its action.</summary>
+    static void Click(CustomButton button, System.Func<bool> done, string what)
+    {
+        button.OnPointerClick(new PointerEventData(EventSystem.current));
+        RunUntil(done, 60, what);
+        EngineHost.Frames(20);
+    }
+
+    [Fact]
+    public void TheDeletePopupClearsTheSaveBehindTheWipe()
+    {
+        File.WriteAllText(SavePath, EarlierSave);
+        StartWorld(1, () => Example.Scenes.PauseMenu());
+        var before = scrGameSaveManager.instance.gameData;
+        InputSystemHost.Press("<Keyboard>/escape");
+        RunUntil(() => MainMenu.Instance.IsOpen, 10, "the main menu");
+        InputSystemHost.Release("<Keyboard>/escape");
+        EngineHost.Frames(20);
+        var options = (OptionsMenu)MainMenu.Instance.OptionsMenu;
+        Click(MainMenu.Instance.OptionsButton, () => options.IsOpen, "the options");
+        Click(options.SavegameButton, () => options.SavegameMenu.IsOpen, "the savegame tab");
+        var delete = options.SavegameMenu.GetComponentInChildren<ButtonContainer>();
+        var popup = (SavegameDeleterPopupMenu)delete.GetComponent<scrOpenMenu>().Target;
+        Click(delete.Button, () => popup.IsOpen, "the popup");
+
+        GameData underTheWipe = null;
+        scrTransitionManager.instance.screenObscured.AddListener(() => underTheWipe ??= scrGameSaveManager.instance.gameData);
+        popup.OKButton.OnPointerClick(new PointerEventData(EventSystem.current));
+        RunUntil(() => scrGameSaveManager.instance.gameData != before, 120, "the save cleared");
+
+        // The screen was covered while the old save was still there.
+        Assert.Same(before, underTheWipe);
+        Assert.Equal(0, MenuHelpers.GetActiveMenuCount());
+        RunUntilSaved();
+        var saved = SavedFile();
+        Assert.Equal(0, saved.generalGameData.coinAmount);
+        Assert.Equal(20, saved.generalGameData.currentLevel);
+        Assert.All(saved.worldsData, w => Assert.Empty(w.coinFlags));
+        Assert.Equal(12, saved.generalGameData.handsomeFrogs.Count);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void QuittingWaitsForTheRunningWrite()
+    {
+        StartWorld(1);
+        scrWorldSaveDataContainer.instance.coinFlags.Add("1|coinRoof");
+        scrWorldSaveDataContainer.instance.SaveWorld();
+        RunUntil(() => !scrGameSaveManager.IsDirty, 200, "the write started");
+
+        Application.Quit();
+
+        Assert.True(scrGameSaveManager.instance.SaveGameTask.IsCompleted);
+        Assert.Equal(new[] { "1|coinRoof" }, SavedFile().worldsData[1].coinFlags);
         AssertNoErrors();
     }
 }

@@ -21,7 +21,7 @@ namespace Steamworks
 
     public static class SteamUserStats
     {
-        static readonly HashSet<string> achieved = new HashSet<string>();
+        static HashSet<string> achieved = new HashSet<string>();
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {

@@ -165,7 +165,7 @@ namespace UnityEngine.InputSystem
                     if (candidate == null)
                     {
                         candidate = c;
-                        candidateTime = Time.realtimeSinceStartup;
+                        candidateTime = Time.unscaledTime;
                     }
                 }
                 if (candidate != null && wait <= 0f) Complete();
@@ -173,7 +173,7 @@ namespace UnityEngine.InputSystem
 
             internal void CheckWait()
             {
-                if (!done && candidate != null && Time.realtimeSinceStartup >= candidateTime + wait) Complete();
+                if (!done && candidate != null && Time.unscaledTime >= candidateTime + wait) Complete();
             }
 
             void Complete()

@@ -34,6 +34,8 @@ namespace UnityEngine.Rendering
         internal readonly List<(string command, object[] args)> commands = new List<(string, object[])>();
 
         public string name { get; set; } = "";
+        /// <summary>For the host, which has no GPU to run them: the commands recorded since the last Clear.</summary>
+        public IReadOnlyList<(string command, object[] args)> Commands => commands;
 
         internal void Record(string command, params object[] args) => commands.Add((command, args));
 

@@ -46,7 +46,8 @@ namespace UnityEngine
         static void Write(string prefix, object message)
         {
             var line = prefix + message;
-            EngineHost.LogLines.Add(line);
+            // the save manager logs from its worker thread, as the engine allows
+            lock (EngineHost.LogLines) EngineHost.LogLines.Add(line);
             Console.WriteLine(line);
         }
         public static void Log(object message) => Write("", message);

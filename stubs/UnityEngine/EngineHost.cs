@@ -459,7 +459,7 @@ namespace UnityEngine
                 if (cur is IEnumerator nested) { c.Stack.Push(nested); continue; }
                 c.Waiting = cur;
                 c.WaitStart = Time.time;
-                c.WaitStartReal = Time.realtimeSinceStartup;
+                c.WaitStartReal = Time.unscaledTime;
                 c.WaitFrame = Time.frameCount;
                 return;
             }

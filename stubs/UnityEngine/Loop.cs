@@ -21,7 +21,11 @@ namespace UnityEngine
         public static float fixedTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
+        /// <summary>This machine's clock since the run started: it goes on while the game blocks the thread
+        /// inside a frame, as a frame limiter does. The loop's own waits follow unscaledTime instead, so a
+        /// run takes the same frames on any machine.</summary>
+        public static float realtimeSinceStartup => (float)realClock.Elapsed.TotalSeconds;
+        static readonly System.Diagnostics.Stopwatch realClock = System.Diagnostics.Stopwatch.StartNew();
 
         internal static void Reset()
         {
@@ -30,6 +34,7 @@ namespace UnityEngine
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
             frameCount = 0;
+            realClock.Restart();
         }
 
         internal static void Advance()
@@ -75,7 +80,7 @@ namespace UnityEngine
             {
                 case null: return Time.frameCount > WaitFrame;
                 case WaitForSeconds w: return Time.time >= WaitStart + w.seconds - 1E-5f;
-                case WaitForSecondsRealtime r: return Time.realtimeSinceStartup >= WaitStartReal + r.waitTime - 1E-5f;
+                case WaitForSecondsRealtime r: return Time.unscaledTime >= WaitStartReal + r.waitTime - 1E-5f;
                 case CustomYieldInstruction cy: return !cy.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.Done;
@@ -107,8 +112,8 @@ namespace UnityEngine
     {
         public float waitTime { get; set; }
         readonly float start;
-        public WaitForSecondsRealtime(float time) { waitTime = time; start = Time.realtimeSinceStartup; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < start + waitTime - 1E-5f;
+        public WaitForSecondsRealtime(float time) { waitTime = time; start = Time.unscaledTime; }
+        public override bool keepWaiting => Time.unscaledTime < start + waitTime - 1E-5f;
     }
 
     public sealed class WaitUntil : CustomYieldInstruction

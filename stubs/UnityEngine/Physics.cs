@@ -71,7 +71,7 @@ namespace UnityEngine
     /// <summary>Without mesh data, a mesh collider is the unit box of its transform.</summary>
     public class MeshCollider : Collider { }
 
-    public class Rigidbody : Component
+    public class Rigidbody : Component, IEngineComponent
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -93,6 +93,14 @@ namespace UnityEngine
             }
         }
         public void AddTorque(Vector3 torque) { if (!isKinematic) angularVelocity += torque / mass * Time.fixedDeltaTime; }
+        void IEngineComponent.OnActivated() { }
+        void IEngineComponent.OnDestroyed() { }
+        void IEngineComponent.CopiedFrom(Component source)
+        {
+            var s = (Rigidbody)source;
+            velocity = s.velocity; angularVelocity = s.angularVelocity;
+            isKinematic = s.isKinematic; useGravity = s.useGravity; mass = s.mass;
+        }
     }
 
     public struct RaycastHit

@@ -46,6 +46,9 @@ namespace UnityEngine
         public static void SetGlobalColor(int nameID, Color value) => globals[nameID] = value;
         public static void SetGlobalMatrix(int nameID, Matrix4x4 value) => globals[nameID] = value;
         public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
+        /// <summary>For the host, which has no GPU to hand the globals to: a global vector or colour as set.</summary>
+        public static Vector4 GetGlobalVector(string name)
+            => globals.TryGetValue(PropertyToID(name), out var v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
 
         internal static void Reset() { globals.Clear(); byName.Clear(); }
     }
@@ -111,6 +114,8 @@ namespace UnityEngine
 
         public void SetFloat(int nameID, float value) => props.Set(nameID, value);
         public void SetFloat(string name, float value) => props.Set(Shader.PropertyToID(name), value);
+        /// <summary>For the host: a float (or int) as set.</summary>
+        public float GetFloat(string name) => props.Float(Shader.PropertyToID(name));
         /// <summary>An int is kept as a float, as a property block does.</summary>
         public void SetInt(int nameID, int value) => props.Set(nameID, (float)value);
         public void SetColor(int nameID, Color value) => props.Set(nameID, value);

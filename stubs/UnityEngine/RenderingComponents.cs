@@ -52,6 +52,8 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock properties) => SetBlock(-1, properties);
         /// <summary>Keeps a copy of the block's values, for one of its materials.</summary>
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) => SetBlock(materialIndex, properties);
+        /// <summary>For the host: the block set for the whole renderer.</summary>
+        public void GetPropertyBlock(MaterialPropertyBlock dest) => GetPropertyBlock(dest, -1);
         public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
         {
             if (blocks.TryGetValue(materialIndex, out var b)) dest.props.CopyFrom(b);
@@ -186,6 +188,8 @@ namespace UnityEngine
             if (!commandBuffers.TryGetValue(evt, out var list)) commandBuffers[evt] = list = new List<CommandBuffer>();
             list.Add(buffer);
         }
+        /// <summary>For the host: the command buffers attached at this point of the camera's rendering.</summary>
+        public CommandBuffer[] GetCommandBuffers(CameraEvent evt) => commandBuffers.TryGetValue(evt, out var list) ? list.ToArray() : new CommandBuffer[0];
         public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
         {
             if (commandBuffers.TryGetValue(evt, out var list)) list.Remove(buffer);

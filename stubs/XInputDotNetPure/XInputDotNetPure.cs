@@ -18,7 +18,7 @@ namespace XInputDotNetPure
 
     public static class GamePad
     {
-        static readonly Dictionary<PlayerIndex, (float leftMotor, float rightMotor)> vibrations = new Dictionary<PlayerIndex, (float, float)>();
+        static Dictionary<PlayerIndex, (float leftMotor, float rightMotor)> vibrations = new Dictionary<PlayerIndex, (float, float)>();
 
         public static void SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor) => vibrations[playerIndex] = (leftMotor, rightMotor);
 

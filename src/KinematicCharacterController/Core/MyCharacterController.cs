@@ -158,7 +158,7 @@ namespace KinematicCharacterController.Core
         public float WallUpwardsJumpSpeed = 5f;
         public float WallJumpMoveBlockDuration = 0.5f;
         public float PrewalljumpUpslideForce = 5f;
-        private float PrewalljumpReleaseTimer;
+        private float PrewalljumpReleaseTimer = Mathf.Infinity;
         private float PrewalljumpReleaseDuration = 0.3f;
         private float PrewalljumpSlideTimer = 0;
         private bool stoppedPrewalljump;

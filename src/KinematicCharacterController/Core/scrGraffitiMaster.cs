@@ -160,13 +160,11 @@ namespace KinematicCharacterController.Core
             {
                 if (spraycansSprayedCount[spraycanBeingCarried] < maxSpraysPerSpraycan)
                 {
-                    // An entry is added first so the new paint can be linked to it, then replaced
-                    // with the filled data. The paint is linked to the blank placeholder, not the
-                    // stored entry.
-                    worldData.graffitiPaints.Add(new graffitiPaint());
+                    // The entry is stored filled, and the new paint is linked to that same data, so
+                    // cleaning the paint finds and removes it.
                     // Taking the angle modulo 360 keeps the saved value in 0 to 360 degrees.
+                    worldData.graffitiPaints.Add(new graffitiPaint(characterController.transform.position, paintExample.transform.eulerAngles.y % 360, spraycanBeingCarried, colorHue, paintSize));
                     Spray(characterController.transform.position, paintExample.transform.eulerAngles.y % 360, spraycanBeingCarried, colorHue, paintSize, worldData.graffitiPaints[worldData.graffitiPaints.Count - 1]);
-                    worldData.graffitiPaints[worldData.graffitiPaints.Count - 1] = new graffitiPaint(characterController.transform.position, paintExample.transform.eulerAngles.y % 360, spraycanBeingCarried, colorHue, paintSize);
 
                     worldData.SaveWorld();
 

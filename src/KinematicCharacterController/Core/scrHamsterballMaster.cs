@@ -366,9 +366,9 @@ namespace KinematicCharacterController.Core
             }
             else if (!isInWater && transform.position.y + transform.lossyScale.y / 2 < waterSurface.position.y) //was above water
             {
-                splash.Instantiate();
-                splash.transform.position = transform.position + new Vector3(0f, transform.lossyScale.y / 2, 0f);
-                splash.GetComponent<scrSplashAnimator>().Activate();
+                GameObject newSplash = splash.Instantiate();
+                newSplash.transform.position = transform.position + new Vector3(0f, transform.lossyScale.y / 2, 0f);
+                newSplash.GetComponent<scrSplashAnimator>().Activate();
                 isInWater = true;
             }
         }
