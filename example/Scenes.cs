@@ -173,8 +173,6 @@ namespace Example
             waypoint.distanceTextShadow = UI(waypoint.gameObject, "DistanceShadow").AddComponent<TextMeshProUGUI>();
             waypoint.canvasGroup = waypoint.gameObject.AddComponent<CanvasGroup>();
             Counters(canvas);
-            // The minigames find the notification displayer by its tag.
-            canvas.GetComponentInChildren<scrNotificationDisplayer>().tag = "NoteDisplayer";
             return canvas;
         }
 

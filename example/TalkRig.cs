@@ -43,8 +43,8 @@ namespace Example
         }
 
         /// <summary>
-        /// The HUD's counters, each shown and hidden by its scrUIhider: coins (found by name), cassettes
-        /// (tag UIcassettes), fish, bugs (tag UIbugs), keys and apples; and the notification displayer.
+        /// The HUD's counters, each shown and hidden by its scrUIhider: coins (tag UIcoins, found by name too), cassettes
+        /// (tag UIcassettes), fish, bugs (tag UIbugs), keys and apples; and the notification displayer (tag NoteDisplayer).
         /// </summary>
         public static void Counters(GameObject canvas)
         {
@@ -56,6 +56,7 @@ namespace Example
             }
 
             var coins = Hider("CoinDisplayer").gameObject.AddComponent<scrCoinDisplayer>();
+            coins.tag = "UIcoins";
             coins.hider = coins.GetComponent<scrUIhider>();
             coins.textMesh = UI(coins.gameObject, "Text").AddComponent<TextMeshProUGUI>();
 
@@ -85,6 +86,7 @@ namespace Example
             apples.shakeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.25f, 1), new Keyframe(0.75f, -1), new Keyframe(1, 0));
 
             var note = UI(canvas, "NotificationDisplayer");
+            note.tag = "NoteDisplayer";
             var notes = note.AddComponent<scrNotificationDisplayer>();
             notes.avatar = UI(note, "Avatar").AddComponent<Image>();
             notes.textMesh = UI(note, "Text").AddComponent<TextMeshProUGUI>();

@@ -343,10 +343,6 @@ namespace Example
         /// </summary>
         public static scrJukebox Jukebox(Vector3 position, List<Cassette> cassettes)
         {
-            // The HUD's coin counter carries the tag the jukebox looks it up by.
-            var coins = GameObject.Find("CoinDisplayer");
-            if (coins != null) coins.tag = "UIcoins";
-
             var go = new GameObject("Jukebox");
             go.transform.position = position;
             go.AddComponent<AudioSource>();

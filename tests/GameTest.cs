@@ -22,8 +22,8 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        EngineHost.Reset();
         ResetStatics();
+        EngineHost.Reset();
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);

@@ -40,6 +40,7 @@ namespace UnityEngine
             SceneRegistry.Reset();
             Resources.Reset();
             Physics.Reset();
+            Random.Reset();
             UnityEngine.InputSystem.InputSystemHost.Reset();
             RenderLoop.Reset();
         }

@@ -504,6 +504,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random(12345);
+        internal static void Reset() => rng = new System.Random(12345);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float value => (float)rng.NextDouble();
