@@ -33,11 +33,6 @@ namespace Example
             return go.AddComponent<TriggerChecker>();
         }
 
-        static List<AudioClip> QuestClips(string name) => new List<AudioClip> { AudioClip.Create(name, 44100, 1, 44100, false) };
-
-        /// <summary>The oneshot sound prefab that the quests instantiate.</summary>
-        static GameObject QuestOneShot() => EngineHost.Prefab("AudioOneShot", go => { go.AddComponent<AudioSource>(); go.AddComponent<scrAudioOneShot>(); });
-
         /// <summary>A smoke puff prefab.</summary>
         static GameObject QuestSmoke() => EngineHost.Prefab("SmokeParticle", go => go.AddComponent<ParticleSystem>());
 
@@ -506,6 +501,138 @@ namespace Example
             quest.pointerMelissa = QuestObject(root, "PointerMelissa", melissa + new Vector3(0, 3, 0)).transform;
             quest.pointerDate = QuestObject(root, "PointerDate", date + new Vector3(0, 3, 0)).transform;
             return quest;
+        }
+
+        /// <summary>
+        /// The detective's quest: the frogtective (detectiveQuest) at detective sends the player to
+        /// the crime scene at crimeScene, where there is something to inspect; coming back finds
+        /// him rewarding (detectiveReward, giving the main coin), after which the culprit is caught.
+        /// </summary>
+        public static scrDetectiveManager Detective(Vector3 detective, Vector3 crimeScene, Vector3 culprit, scrTextboxTrigger pepper)
+        {
+            var root = new GameObject("DetectiveManager");
+            var manager = root.AddComponent<scrDetectiveManager>();
+            manager.FrogtectiveQuestText = QuestNPC(root, "Frogtective", detective, "detectiveQuest");
+            manager.FrogtectiveQuest = manager.FrogtectiveQuestText.gameObject;
+            manager.FrogtectiveRewardText = QuestNPC(root, "FrogtectiveReward", detective, "detectiveReward");
+            CoinsAfterConversation(manager.FrogtectiveRewardText, "main", "detectiveReward", "detectivePost");
+            manager.FrogtectiveReward = manager.FrogtectiveRewardText.gameObject;
+            manager.rewardTrigger = manager.FrogtectiveRewardText;
+            manager.Culprit = QuestObject(root, "Culprit", culprit);
+            manager.CulpritPost = QuestObject(root, "CulpritCaught", culprit);
+            manager.CrimesceneTrigger = QuestTrigger(root, "CrimeScene", crimeScene, new Vector3(4, 2, 4));
+            manager.inspect = QuestObject(root, "Inspect", crimeScene);
+            manager.inspect.AddComponent<MeshRenderer>();
+            manager.pepperText = pepper;
+            manager.waypointInit = QuestObject(root, "WaypointDetective", detective + new Vector3(0, 3, 0)).transform;
+            manager.waypointCrime = QuestObject(root, "WaypointCrime", crimeScene + new Vector3(0, 3, 0)).transform;
+            return manager;
+        }
+
+        /// <summary>
+        /// The shrine quest: Poppy (poppyQuest) sends the player to Paul (paulQuest), whose kid
+        /// the skeleton took; the torii at the given positions open the spirit realm (its zone at
+        /// realm), where the skeleton with the kid (gashadokuroKid) rises. Its talk brings
+        /// everyone to their thankful selves; Paul's then (paulReward) gives the main coin.
+        /// </summary>
+        public static scrPoppyQuestMaster PoppyQuest(Vector3 poppy, Vector3 paul, Vector3 realm, params Vector3[] torii)
+        {
+            var root = new GameObject("PoppyQuestMaster");
+            var master = root.AddComponent<scrPoppyQuestMaster>();
+            master.poppyQuestTextbox = QuestNPC(root, "Poppy", poppy, "poppyQuest");
+            master.poppyQuest = master.poppyQuestTextbox.gameObject;
+            master.poppyPost = QuestNPC(root, "PoppyPost", poppy, "poppyPost").gameObject;
+            master.pennyQuest = QuestObject(root, "PennyQuest", poppy + new Vector3(3, 0, 0));
+            master.pennyPost = QuestObject(root, "PennyPost", poppy + new Vector3(3, 0, 0));
+            master.paulPre = QuestObject(root, "PaulPre", paul);
+            master.paulQuestTextbox = QuestNPC(root, "Paul", paul, "paulQuest");
+            master.paulQuest = master.paulQuestTextbox.gameObject;
+            master.paulPanic = QuestNPC(root, "PaulPanic", paul, "paulPanic").gameObject;
+            master.rewardTrigger = QuestNPC(root, "PaulReward", paul, "paulReward");
+            CoinsAfterConversation(master.rewardTrigger, "main", "paulReward", "paulPost");
+            master.paulReward = master.rewardTrigger.gameObject;
+            master.tippyTrigger = QuestNPC(root, "Tippy", new Vector3(-20, 0, 0), "tippyQuest");
+            master.tippyQuest = master.tippyTrigger.gameObject;
+            master.tippyPost = QuestObject(root, "TippyPost", new Vector3(-20, 0, 0));
+            master.skippy = QuestObject(root, "Skippy", new Vector3(-22, 0, 0));
+            master.pepperTrigger = QuestNPC(root, "Pepper", new Vector3(20, 0, 0), "pepperTalk");
+
+            master.gashadokuroParent = QuestObject(root, "GashadokuroParent", realm);
+            master.gashadokuro = QuestObject(master.gashadokuroParent, "Gashadokuro", realm + new Vector3(0, 0, 4));
+            master.gashadokuroWithKidTextbox = QuestNPC(master.gashadokuroParent, "GashadokuroWithKid", realm, "gashadokuroKid");
+            master.gashadokuroWithKid = master.gashadokuroWithKidTextbox.gameObject;
+            master.spiritrealm = QuestObject(root, "SpiritRealm", realm);
+            master.spiritrealmTrigger = QuestTrigger(root, "SpiritRealmZone", realm, new Vector3(10, 4, 10));
+            master.toriiTriggers = torii.Select((p, i) => QuestTrigger(root, "Torii" + i, p, new Vector3(3, 3, 1))).ToList();
+
+            master.initWaypoint = QuestObject(root, "WaypointPoppy", poppy + new Vector3(0, 3, 0)).transform;
+            master.paulWaypoint = QuestObject(root, "WaypointPaul", paul + new Vector3(0, 3, 0)).transform;
+            master.toriiWaypoint = QuestObject(root, "WaypointTorii", torii[0] + new Vector3(0, 3, 0)).transform;
+            return master;
+        }
+
+        /// <summary>
+        /// The gamer's challenge (the goal kind of it): the gamer (gamerQuest) at npc dares the
+        /// player to go from the top (a zone at top) to the goal (a zone at goal) without
+        /// touching the ground on the way. Done, a notification tells of it and the gamer is found
+        /// thankful (gamerReward, giving the coin saved under "gamerQuest").
+        /// </summary>
+        public static scrGamerQuestHairballCity GamerQuest(Vector3 npc, Vector3 top, Vector3 goal)
+        {
+            var root = new GameObject("GamerQuest");
+            root.AddComponent<AudioSource>().clip = AudioClip.Create("sndGamerWin", 44100, 1, 44100, false);
+            var quest = root.AddComponent<scrGamerQuestHairballCity>();
+            quest.winCondition = scrGamerQuestHairballCity.WinConditions.SCF;
+            quest.NPCTrigger = QuestNPC(root, "Gamer", npc, "gamerQuest");
+            quest.NPC = quest.NPCTrigger.gameObject;
+            quest.NPCRewardTrigger = QuestNPC(root, "GamerReward", npc, "gamerReward");
+            CoinsAfterConversation(quest.NPCRewardTrigger, "gamerQuest", "gamerReward", "gamerPost");
+            quest.NPCReward = quest.NPCRewardTrigger.gameObject;
+            quest.triggerTop = QuestTrigger(root, "Top", top, new Vector3(3, 2, 3));
+            quest.triggerEnd = QuestTrigger(root, "Goal", goal, new Vector3(3, 2, 1));
+            quest.waterSurface = QuestObject(root, "WaterSurface", new Vector3(0, -5, 0));
+            quest.note = ScriptableObject.CreateInstance<Notification>();
+            quest.note.name = "notGamerQuest";
+            quest.note.key = "noteGamerQuest";
+            var icon = UI(GameObject.Find("HUD"), "GamerIcon");
+            icon.AddComponent<CanvasGroup>();
+            quest.UIIcon = icon.AddComponent<scrUIhider>();
+            return quest;
+        }
+
+        /// <summary>
+        /// The planter a blue seed drops: planted into a pot, it sends an echo planter one cell
+        /// out in each of the four directions, and each echo walks on a cell every time it plants
+        /// a pot. Planters are found by pots through their tag and kinematic body.
+        /// </summary>
+        public static GameObject BluePlanter() => EngineHost.Prefab("SeedPlanterBlue", prefab =>
+        {
+            Planter(prefab, scrPot.States.blue, false);
+            var blue = prefab.AddComponent<scrFlowerPlanterBlue>();
+            blue.particles = Child(prefab, "Particles");
+            blue.particles.AddComponent<ParticleSystem>();
+            blue.particles.SetActive(false);
+            blue.echo = EngineHost.Prefab("SeedPlanterBlueEcho", echo =>
+            {
+                Planter(echo, scrPot.States.blue, true);
+                echo.AddComponent<scrFlowerPlanterBlueEcho>();
+            });
+        });
+
+        static scrFlowerPlanter Planter(GameObject go, scrPot.States state, bool isEcho)
+        {
+            go.tag = "flowerPlanter";
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = new Vector3(0, 0.25f, 0);
+            box.size = new Vector3(0.5f, 0.5f, 0.5f);
+            var body = go.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.useGravity = false;
+            var planter = go.AddComponent<scrFlowerPlanter>();
+            planter.state = state;
+            planter.isEcho = isEcho;
+            return planter;
         }
 
         /// <summary>

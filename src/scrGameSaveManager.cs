@@ -133,11 +133,12 @@ public class scrGameSaveManager : MonoBehaviour
         {
             if (IsDirty)
             {
-                // If a write is still running, the dirty flag stays set and the save is retried
-                // two seconds later, so saves are merged rather than lost. Clearing the flag
+                // If a write is still running, or still waiting for its thread, the dirty flag stays
+                // set and the save is retried two seconds later, so saves are merged rather than
+                // lost and an older snapshot never lands after a newer one. Clearing the flag
                 // before taking the copy means a change made after the copy marks the data dirty
                 // again.
-                if ((SaveGameTask == null || SaveGameTask.Status != TaskStatus.Running) == true)
+                if ((SaveGameTask == null || SaveGameTask.IsCompleted) == true)
                 {
                     IsDirty = false;
                     // Copied on the main thread before the task starts, so the worker never reads

@@ -9,25 +9,10 @@ using Xunit;
 
 public class CollectibleTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
     static GeneralGameData General => scrGameSaveManager.instance.gameData.generalGameData;
 
-    /// <summary>The save file, once the save loop has written the last change.</summary>
-    GameData SavedGame()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty, 300, "the save taken");
-        scrGameSaveManager.instance.SaveGameTask.Wait();
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-    }
 
-    static void Tap(string key)
-    {
-        InputSystemHost.Press(key);
-        EngineHost.Frames(3);
-        InputSystemHost.Release(key);
-        EngineHost.Frame();
-    }
 
     [Fact]
     public void WalkingIntoACoinAndACassetteSavesThemAndShowsTheirCounters()
@@ -58,7 +43,7 @@ public class CollectibleTests : GameTest
         Assert.Equal(1f, cassettes.GetComponent<CanvasGroup>().alpha);
         Assert.Equal("1", cassettes.textMesh.text);
 
-        var saved = SavedGame();
+        var saved = SavedFile();
         Assert.Equal(new[] { "coinPier" }, saved.worldsData[1].coinFlags);
         Assert.Equal(new[] { "cassetteRoof" }, saved.worldsData[1].cassetteFlags);
         Assert.Equal(1, saved.generalGameData.coinAmount);
@@ -117,7 +102,7 @@ public class CollectibleTests : GameTest
         Assert.Equal("1", bugs.GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.Equal(1, General.appleAmount);
 
-        var saved = SavedGame();
+        var saved = SavedFile();
         Assert.Equal(1, saved.generalGameData.appleAmount);
         Assert.Equal(1, saved.worldsData[1].bugAmount);
         EngineHost.RunFor(2.5f);
@@ -177,7 +162,7 @@ public class CollectibleTests : GameTest
         Assert.Equal("Bottled Up", popup.nameMesh.text);
         Assert.Equal("sprAchBottledUp", popup.icon.sprite.name);
         Assert.True(popup.audioSource.isPlaying);
-        Assert.Contains("achBottledUp", SavedGame().generalGameData.generalFlags);
+        Assert.Contains("achBottledUp", SavedFile().generalGameData.generalFlags);
         AssertNoErrors();
     }
 

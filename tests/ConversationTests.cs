@@ -7,24 +7,9 @@ using Xunit;
 
 public class ConversationTests : GameTest
 {
-    /// <summary>The save file, once the save loop has written the last change.</summary>
-    GameData SavedGame()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty, 300, "the save taken");
-        scrGameSaveManager.instance.SaveGameTask.Wait();
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(Path.Combine(DataPath, scrGameSaveManager.saveName + ".json")));
-    }
 
     static scrTextbox Textbox => scrTextbox.instance;
 
-    /// <summary>Presses a key for a few frames (so a physics step sees it too) and lets it go.</summary>
-    static void Tap(string key)
-    {
-        InputSystemHost.Press(key);
-        EngineHost.Frames(3);
-        InputSystemHost.Release(key);
-        EngineHost.Frame();
-    }
 
     /// <summary>Runs until the shown box is typed out to its end.</summary>
     static void RunUntilTyped(string what)
@@ -81,7 +66,7 @@ public class ConversationTests : GameTest
         Assert.True(PlayerCamera.instance.scriptIsOn);
         Assert.False(frog.isNewConversation);
         Assert.False(frog.objIcon.activeSelf);
-        Assert.Equal(new[] { "talkedFrog" }, SavedGame().worldsData[1].miscFlags);
+        Assert.Equal(new[] { "talkedFrog" }, SavedFile().worldsData[1].miscFlags);
         AssertNoErrors();
     }
 
@@ -217,7 +202,7 @@ public class ConversationTests : GameTest
         RunUntil(() => viewer.lettersParent.transform.localPosition.y > -1, 120, "the letters slid up");
         EngineHost.Frame();
         Assert.Null(Object.FindObjectOfType<scrEnvelope>());
-        var saved = SavedGame();
+        var saved = SavedFile();
         Assert.Equal(new[] { "letter1" }, saved.worldsData[1].letterFlags);
         Assert.Equal(1, saved.generalGameData.bottles);
 

@@ -34,6 +34,8 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        // A write still running would land in the next test's save.
+        if (scrGameSaveManager.instance != null) scrGameSaveManager.instance.SaveGameTask?.Wait(10000);
         EngineHost.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
@@ -135,6 +137,54 @@ public abstract class GameTest : IDisposable
         scrLevelIntroduction.isOn = false;
         MenuHelpers.SetMouseInputEnabled(false);
         return MyCharacterController.instance;
+    }
+
+    protected string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
+
+    /// <summary>Writes a save of sixteen worlds, as an earlier game left it, changed as given.</summary>
+    protected void WriteSave(Action<GameData> change)
+    {
+        var data = new GameData();
+        for (int i = 0; i < 16; i++)
+        {
+            data.worldsData.Add(new WorldData());
+            data.generalGameData.unlockedLevels.Add(i < 2);
+            data.generalGameData.newIconLevels.Add(false);
+        }
+        for (int i = 0; i < 32; i++) data.generalGameData.snailBoughtClothes.Add(false);
+        change(data);
+        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
+    }
+
+    /// <summary>
+    /// Runs frames until the check loop has taken the last change and its write, which runs on a
+    /// worker thread in real time rather than in frames, has finished.
+    /// </summary>
+    protected static void WaitForSave()
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (scrGameSaveManager.IsDirty || !(scrGameSaveManager.instance.SaveGameTask?.IsCompleted ?? true))
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "the save was not written");
+            EngineHost.Frame();
+            scrGameSaveManager.instance.SaveGameTask?.Wait(5);
+        }
+    }
+
+    /// <summary>The save file, once the game has written its last change.</summary>
+    protected GameData SavedFile()
+    {
+        WaitForSave();
+        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
+    }
+
+    /// <summary>Presses a key for a few frames, so a physics step sees it too, and lets it go.</summary>
+    protected static void Tap(string control)
+    {
+        UnityEngine.InputSystem.InputSystemHost.Press(control);
+        EngineHost.Frames(2);
+        UnityEngine.InputSystem.InputSystemHost.Release(control);
+        EngineHost.Frames(2);
     }
 
     /// <summary>Runs frames until the condition holds, and fails the test if it never does.</summary>

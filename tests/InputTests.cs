@@ -29,13 +29,6 @@ public class InputTests : GameTest
         GameOptions.Load();
     }
 
-    static void Tap(string control)
-    {
-        InputSystemHost.Press(control);
-        EngineHost.Frame();
-        InputSystemHost.Release(control);
-        EngineHost.Frame();
-    }
 
     /// <summary>Starts a level with the pause menu, opens Options, then its Keyboard (or Controller) tab, and submits the tab's Jump row.</summary>
     static ButtonRebinder SubmitJumpRow(bool controller = false)

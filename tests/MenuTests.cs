@@ -37,14 +37,6 @@ public class MenuTests : GameTest
 
     internal static GameObject Selected => EventSystem.current.currentSelectedGameObject;
 
-    /// <summary>Presses and lets go of a key, a frame each.</summary>
-    internal static void Tap(string key)
-    {
-        InputSystemHost.Press(key);
-        EngineHost.Frame();
-        InputSystemHost.Release(key);
-        EngineHost.Frame();
-    }
 
     /// <summary>Submit (Enter, or the pad's south button) on the selected object.</summary>
     internal static void Submit()

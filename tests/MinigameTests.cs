@@ -7,24 +7,12 @@ using Xunit;
 
 public class MinigameTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
     /// <summary>The world's data as the save file holds it, once the save loop has written what was marked.</summary>
-    WorldData SavedWorld(int level = 1)
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty && (scrGameSaveManager.instance.SaveGameTask?.IsCompleted ?? true), 150, "the save written");
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath)).worldsData[level];
-    }
+    WorldData SavedWorld(int level = 1) => SavedFile().worldsData[level];
 
     /// <summary>Writes a save, before the game starts, whose level 1 world is changed as given.</summary>
-    void SaveBeforeTheStart(System.Action<WorldData> change)
-    {
-        var data = new GameData();
-        data.worldsData.Add(new WorldData());
-        data.worldsData.Add(new WorldData());
-        change(data.worldsData[1]);
-        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
-    }
+    void SaveBeforeTheStart(System.Action<WorldData> change) => WriteSave(data => change(data.worldsData[1]));
 
     /// <summary>Presses Action box after box until the open conversation ends, then lets the textbox close.</summary>
     static void ReadToTheEnd()

@@ -7,24 +7,8 @@ using Xunit;
 
 public class QuestTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
-    /// <summary>The save file, once the autosave loop has written the last change.</summary>
-    GameData Saved()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty, 300, "the autosave taken");
-        Assert.True(scrGameSaveManager.instance.SaveGameTask.Wait(10000), "the autosave did not finish");
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-    }
 
-    /// <summary>Writes a save of sixteen worlds, as a game before this one left it.</summary>
-    void SaveWith(System.Action<GameData> fill)
-    {
-        var data = new GameData();
-        for (int i = 0; i < 16; i++) data.worldsData.Add(new WorldData());
-        fill(data);
-        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
-    }
 
     static scrTextbox Textbox => scrTextbox.instance;
 
@@ -42,14 +26,6 @@ public class QuestTests : GameTest
     /// <summary>Holds W (forward, away from the camera) until the condition holds.</summary>
     static void WalkUntil(System.Func<bool> condition, int maxFrames, string what) => HoldUntil("<Keyboard>/w", condition, maxFrames, what);
 
-    /// <summary>Presses a key for one frame and lets it go.</summary>
-    static void Tap(string key)
-    {
-        InputSystemHost.Press(key);
-        EngineHost.Frame();
-        InputSystemHost.Release(key);
-        EngineHost.Frame();
-    }
 
     /// <summary>Jumps (Space) and runs until the player has landed again.</summary>
     static void JumpAndLand(MyCharacterController player)
@@ -105,7 +81,7 @@ public class QuestTests : GameTest
         RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("hat"), 300, "the coin");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
         Assert.Equal("hatPost", quest.NPCsReward.GetComponent<scrTextboxTrigger>().conversation);
-        var saved = Saved();
+        var saved = SavedFile();
         Assert.Equal(new[] { "hat" }, saved.worldsData[3].coinFlags);
         Assert.Equal(1, saved.generalGameData.coinAmount);
         AssertNoLoggedExceptions();
@@ -136,7 +112,7 @@ public class QuestTests : GameTest
         Assert.True(cat.gunterJump.activeSelf);
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
         Assert.False(scrWaypointSystem.instance.iconImage.activeSelf);
-        Assert.Equal(new[] { "gunter" }, Saved().worldsData[4].coinFlags);
+        Assert.Equal(new[] { "gunter" }, SavedFile().worldsData[4].coinFlags);
         AssertNoLoggedExceptions();
         AssertNoErrors();
     }
@@ -178,7 +154,7 @@ public class QuestTests : GameTest
         RunUntil(() => world.coinFlags.Contains("graffiti"), 300, "the coin");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
 
-        var saved = Saved().worldsData[5];
+        var saved = SavedFile().worldsData[5];
         Assert.Equal(new[] { "graffiti" }, saved.coinFlags);
         Assert.Equal(5, saved.graffitiPaints.Count);
         Assert.All(saved.graffitiPaints, p => Assert.Equal(0, p.sprayIndex));
@@ -207,7 +183,7 @@ public class QuestTests : GameTest
 
         RunUntil(() => paint == null, 10, "the paint cleaned");
         Assert.Empty(world.graffitiPaints);
-        Assert.Empty(Saved().worldsData[5].graffitiPaints);
+        Assert.Empty(SavedFile().worldsData[5].graffitiPaints);
         Assert.Equal(0, graffiti.spraycansSprayedCount[0]);
         AssertNoLoggedExceptions();
         AssertNoErrors();
@@ -244,7 +220,7 @@ public class QuestTests : GameTest
         Assert.Equal("pellyReward", Talk());
         RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("main"), 300, "the coin");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
-        Assert.Equal(new[] { "main" }, Saved().worldsData[6].coinFlags);
+        Assert.Equal(new[] { "main" }, SavedFile().worldsData[6].coinFlags);
         AssertNoLoggedExceptions();
         AssertNoErrors();
     }
@@ -320,7 +296,7 @@ public class QuestTests : GameTest
     [Fact]
     public void ObjectsFollowTheSavedFlagsTheConversationsCuesAndTheTimers()
     {
-        SaveWith(data => data.worldsData[9].coinFlags.Add("hat"));
+        WriteSave(data => data.worldsData[9].coinFlags.Add("hat"));
         GameObject hatOn = null, hatOff = null, notMisc = null, bridge = null, bell = null;
         scrTextboxTrigger builder = null;
         StartWorld(9, () =>
@@ -372,14 +348,14 @@ public class QuestTests : GameTest
         Assert.Null(GameObject.Find("Dog"));
         WalkUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("bones"), 300, "the coin taken");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
-        Assert.Equal(new[] { "bones" }, Saved().worldsData[10].coinFlags);
+        Assert.Equal(new[] { "bones" }, SavedFile().worldsData[10].coinFlags);
         AssertNoErrors();
     }
 
     [Fact]
     public void PepperTalksByHerselfAndShowsTheFirstCoinNotFound()
     {
-        SaveWith(data =>
+        WriteSave(data =>
         {
             data.worldsData[11].coinFlags.AddRange(new[] { "main", "hat" });
             data.generalGameData.generalFlags.Add("pepperInterview");
@@ -416,7 +392,7 @@ public class QuestTests : GameTest
         EngineHost.Frame();
         Assert.Contains("Dustan", general.generalFlags);
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
-        var saved = Saved();
+        var saved = SavedFile();
         Assert.Equal(new[] { "Dustan" }, saved.generalGameData.generalFlags);
         Assert.Equal(new[] { "distanttraveler" }, saved.worldsData[12].coinFlags);
         Assert.Equal("DustanPost", dustan.rewardScript.textboxTrigger.conversation);
@@ -443,7 +419,35 @@ public class QuestTests : GameTest
         RunUntil(() => tree.objects[1].gameObject.activeSelf, 120, "the coin shaken out");
         HoldUntil("<Keyboard>/a", () => scrWorldSaveDataContainer.instance.coinFlags.Contains("tree"), 240, "the coin taken");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
-        Assert.Equal(new[] { "tree" }, Saved().worldsData[13].coinFlags);
+        Assert.Equal(new[] { "tree" }, SavedFile().worldsData[13].coinFlags);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ABlueSeedPlantedInAPotSendsEchoesThatPlantTheRowsAroundIt()
+    {
+        scrFlowerSeed seed = null;
+        var player = StartWorld(14, () =>
+        {
+            var cells = new[] { new Vector3(0, 0, -1), new Vector3(1, 0, -1), new Vector3(2, 0, -1), new Vector3(-1, 0, -1), new Vector3(0, 0, 0) };
+            Example.Scenes.FlowerPuzzle(new Vector3(0, 0, 10), new Vector3(10, 0, 0), cells, new[] { new Vector3(0, 0, -6) });
+            seed = Object.FindObjectOfType<scrFlowerSeed>(true);
+            seed.SeedPlanter = Example.Scenes.BluePlanter();
+        });
+
+        WalkUntil(() => seed.GetComponent<scrCarrable>().isBeingCarried, 240, "the seed picked up");
+        WalkUntil(() => player.transform.position.z > 8.8f, 240, "the first pot's cell");
+        RunUntil(() => player.Motor.Velocity.magnitude < 0.1f, 60, "the player standing");
+        JumpAndLand(player);
+
+        // the seed's planter fills the pot under it and gives up the seed; its echoes walk out
+        // a cell a pot, so the row's pots further out fill too
+        RunUntil(() => Object.FindObjectsOfType<scrFlowerPlanterBlueEcho>().Length == 4, 30, "the echoes");
+        Assert.False(seed.GetComponent<scrCarrable>().isBeingCarried);
+        RunUntil(() => Object.FindObjectsOfType<scrPot>().All(p => p.state != scrPot.States.empty), 120, "every pot planted");
+        var east = Object.FindObjectsOfType<scrFlowerPlanterBlueEcho>().Single(e => e.transform.position.x > 0.5f);
+        RunUntil(() => east.transform.position.x > 2.9f, 30, "the east echo past the row's last pot");
+        AssertNoLoggedExceptions();
         AssertNoErrors();
     }
 
@@ -465,7 +469,7 @@ public class QuestTests : GameTest
         WalkUntil(() => world.miscFlags.Count == 2, 180, "the second seed");
         EngineHost.Frames(2);
 
-        Assert.Equal(new[] { "gardenSeed1", "gardenSeed2" }, Saved().worldsData[2].miscFlags);
+        Assert.Equal(new[] { "gardenSeed1", "gardenSeed2" }, SavedFile().worldsData[2].miscFlags);
         Assert.Empty(Object.FindObjectsOfType<scrScissor>());
         Assert.Same(garden.endDaisy, player.currentDaisy);
         Assert.True(scrDaisy.alwaysOpen);

@@ -7,7 +7,6 @@ using Xunit;
 
 public class SaveTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
     /// <summary>A save from an earlier run, as the engine wrote it: two worlds with coins, letters and a graffiti paint.</summary>
     const string EarlierSave = @"{""worldsData"":[
@@ -17,16 +16,6 @@ public class SaveTests : GameTest
          ""graffitiPaints"":[{""position"":{""x"":1.5,""y"":2.0,""z"":-3.0},""angle"":90.0,""sprayIndex"":2,""color"":0.25,""size"":1.5}],
          ""volleyHighscore"":12,""bugAmount"":0,""keyAmount"":1,""bugsStatus"":[],""talkStatus"":[]}],
       ""generalGameData"":{""currentLevel"":1,""coinAmount"":7,""handsomeFrogs"":[true],""unlockedLevels"":[true,true]}}";
-
-    GameData SavedFile() => JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-
-    /// <summary>Runs frames until the check loop has taken the dirty data, then waits for its write,
-    /// which runs on a worker thread in real time rather than in frames.</summary>
-    static void RunUntilSaved()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty, 200, "the check loop taking the save");
-        Assert.True(scrGameSaveManager.instance.SaveGameTask.Wait(10000), "the write did not finish");
-    }
 
     [Fact]
     public void NewGameWritesTheSaveFile()
@@ -59,7 +48,7 @@ public class SaveTests : GameTest
         world.coinFlags.Add("1|coinBench");
         world.keyAmount = 2;
         world.SaveWorld();
-        RunUntilSaved();
+        WaitForSave();
 
         var saved = SavedFile();
         Assert.Equal(16, saved.worldsData.Count);
@@ -144,7 +133,7 @@ public class SaveTests : GameTest
         // The screen was covered while the old save was still there.
         Assert.Same(before, underTheWipe);
         Assert.Equal(0, MenuHelpers.GetActiveMenuCount());
-        RunUntilSaved();
+        WaitForSave();
         var saved = SavedFile();
         Assert.Equal(0, saved.generalGameData.coinAmount);
         Assert.Equal(20, saved.generalGameData.currentLevel);

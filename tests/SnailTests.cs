@@ -8,40 +8,13 @@ using Xunit;
 
 public class SnailTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
     static GeneralGameData Progress => scrGameSaveManager.instance.gameData.generalGameData;
 
     /// <summary>Writes a save as the game would have left it, then lets the test change it first.</summary>
-    void Saved(System.Action<GeneralGameData> change)
-    {
-        var data = new GameData();
-        for (int i = 0; i < 16; i++)
-        {
-            data.worldsData.Add(new WorldData());
-            data.generalGameData.unlockedLevels.Add(i < 2);
-            data.generalGameData.newIconLevels.Add(false);
-        }
-        for (int i = 0; i < 32; i++) data.generalGameData.snailBoughtClothes.Add(false);
-        change(data.generalGameData);
-        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
-    }
+    void Saved(System.Action<GeneralGameData> change) => WriteSave(data => change(data.generalGameData));
 
-    /// <summary>The save file once the game's last write has finished.</summary>
-    GameData SavedFile()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty && (scrGameSaveManager.instance.SaveGameTask == null || scrGameSaveManager.instance.SaveGameTask.IsCompleted), 300, "the save written");
-        scrGameSaveManager.instance.SaveGameTask?.Wait();
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-    }
 
-    static void Tap(string control)
-    {
-        InputSystemHost.Press(control);
-        EngineHost.Frames(2);
-        InputSystemHost.Release(control);
-        EngineHost.Frames(2);
-    }
 
     /// <summary>Walks forward until the prompt offers to talk, talks, and reads the conversation to its end.</summary>
     static void TalkTo(string conversation, bool alreadyTalking = false)
@@ -205,10 +178,7 @@ public class SnailTests : GameTest
     public void TheJukeboxPlaysTheCollectedCassettesInTurnAndABumpSkipsASong()
     {
         var cassettes = Example.Scenes.JukeboxCassettes(3f);
-        Saved(g => { });
-        var data = JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-        data.worldsData[1].cassetteFlags.AddRange(new[] { "cassette3", "cassette1" });
-        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
+        WriteSave(data => data.worldsData[1].cassetteFlags.AddRange(new[] { "cassette3", "cassette1" }));
         scrJukebox jukebox = null;
         StartWorld(1, () => jukebox = Example.Scenes.Jukebox(new Vector3(0, 0, 8), cassettes));
         var speaker = jukebox.GetComponent<AudioSource>();

@@ -6,8 +6,6 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
-
     static scrLevelIntroduction Boot()
     {
         Example.Scenes.RegisterAll();
@@ -23,7 +21,7 @@ public class StartTests : GameTest
 
         Assert.Equal("Level21", SceneManager.GetActiveScene().name);
         Assert.Equal("Level 21", introduction.titleTextMesh.text);
-        var saved = JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
+        var saved = SavedFile();
         Assert.Equal(21, saved.generalGameData.currentLevel);
         AssertNoErrors();
     }

@@ -8,39 +8,11 @@ using Xunit;
 
 public class TravelTests : GameTest
 {
-    string SavePath => Path.Combine(DataPath, scrGameSaveManager.saveName + ".json");
 
     static GeneralGameData Progress => scrGameSaveManager.instance.gameData.generalGameData;
 
-    /// <summary>Writes a save as the game would have left it, then lets the test change it first.</summary>
-    void Saved(System.Action<GameData> change)
-    {
-        var data = new GameData();
-        for (int i = 0; i < 16; i++)
-        {
-            data.worldsData.Add(new WorldData());
-            data.generalGameData.unlockedLevels.Add(i < 2);
-            data.generalGameData.newIconLevels.Add(false);
-        }
-        change(data);
-        File.WriteAllText(SavePath, JsonUtility.ToJson(data));
-    }
 
-    /// <summary>The save file once the game's last write has finished.</summary>
-    GameData SavedFile()
-    {
-        RunUntil(() => !scrGameSaveManager.IsDirty && (scrGameSaveManager.instance.SaveGameTask == null || scrGameSaveManager.instance.SaveGameTask.IsCompleted), 300, "the save written");
-        scrGameSaveManager.instance.SaveGameTask?.Wait();
-        return JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
-    }
 
-    static void Tap(string control)
-    {
-        InputSystemHost.Press(control);
-        EngineHost.Frames(2);
-        InputSystemHost.Release(control);
-        EngineHost.Frames(2);
-    }
 
     /// <summary>Walks forward until the prompt offers to talk, talks, and reads the conversation to its end.</summary>
     static void TalkTo(string conversation)
@@ -61,7 +33,7 @@ public class TravelTests : GameTest
     [Fact]
     public void TheTrainMapTakesThePlayerToAnotherUnlockedLevel()
     {
-        Saved(data =>
+        WriteSave(data =>
         {
             data.generalGameData.unlockedLevels[4] = true;
             data.worldsData[3].coinFlags.AddRange(new[] { "coin1", "coin2" });
@@ -117,7 +89,7 @@ public class TravelTests : GameTest
     public void AKioskSellsTheNextLevelForItsPriceInCoins()
     {
         int price = levelData.levelPrices[3];
-        Saved(data => data.generalGameData.coinAmount = price);
+        WriteSave(data => data.generalGameData.coinAmount = price);
         scrKioskManager kiosk = null;
         StartWorld(1, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
         EngineHost.Frames(2);
@@ -144,7 +116,7 @@ public class TravelTests : GameTest
     [Fact]
     public void AKioskRefusesTheSaleWithoutEnoughCoins()
     {
-        Saved(data => data.generalGameData.coinAmount = levelData.levelPrices[3] - 1);
+        WriteSave(data => data.generalGameData.coinAmount = levelData.levelPrices[3] - 1);
         scrKioskManager kiosk = null;
         StartWorld(1, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
         EngineHost.Frames(2);
@@ -191,7 +163,7 @@ public class TravelTests : GameTest
     [Fact]
     public void ProgressTakesBarriersAwayAndAWaveBringsItsContent()
     {
-        Saved(data => data.generalGameData.unlockedLevels[3] = true);
+        WriteSave(data => data.generalGameData.unlockedLevels[3] = true);
         scrCheckForLevelUnlock open = null, closed = null;
         scrWaveCheck content = null, leftovers = null, later = null;
         StartWorld(1, () =>
