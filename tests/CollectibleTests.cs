@@ -12,8 +12,6 @@ public class CollectibleTests : GameTest
 
     static GeneralGameData General => scrGameSaveManager.instance.gameData.generalGameData;
 
-
-
     [Fact]
     public void WalkingIntoACoinAndACassetteSavesThemAndShowsTheirCounters()
     {

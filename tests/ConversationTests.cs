@@ -10,7 +10,6 @@ public class ConversationTests : GameTest
 
     static scrTextbox Textbox => scrTextbox.instance;
 
-
     /// <summary>Runs until the shown box is typed out to its end.</summary>
     static void RunUntilTyped(string what)
     {

@@ -187,6 +187,25 @@ public abstract class GameTest : IDisposable
         EngineHost.Frames(2);
     }
 
+    /// <summary>Walks forward until the prompt offers to talk, talks, and reads the conversation to its end.</summary>
+    protected static void TalkTo(string conversation, bool alreadyTalking = false)
+    {
+        if (!alreadyTalking)
+        {
+            UnityEngine.InputSystem.InputSystemHost.Press("<Keyboard>/w");
+            RunUntil(() => scrActionButtonPromt.instance.textMesh.text == "Talk", 240, "the talk prompt");
+            UnityEngine.InputSystem.InputSystemHost.Release("<Keyboard>/w");
+            EngineHost.Frames(2);
+            Tap("<Keyboard>/e");
+        }
+        Assert.Equal(conversation, scrTextbox.instance.conversation);
+        while (scrTextbox.instance != null && scrTextbox.instance.isOn && !scrTextbox.instance.isDying)
+        {
+            RunUntil(() => scrTextbox.instance == null || scrTextbox.instance.imgNextboxIcon.gameObject.activeSelf || scrTextbox.instance.isDying, 300, "the box typed");
+            if (scrTextbox.instance != null && !scrTextbox.instance.isDying) Tap("<Keyboard>/e");
+        }
+    }
+
     /// <summary>Runs frames until the condition holds, and fails the test if it never does.</summary>
     protected static void RunUntil(Func<bool> condition, int maxFrames = 3000, string what = "the condition")
     {

@@ -29,7 +29,6 @@ public class InputTests : GameTest
         GameOptions.Load();
     }
 
-
     /// <summary>Starts a level with the pause menu, opens Options, then its Keyboard (or Controller) tab, and submits the tab's Jump row.</summary>
     static ButtonRebinder SubmitJumpRow(bool controller = false)
     {

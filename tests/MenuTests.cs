@@ -37,7 +37,6 @@ public class MenuTests : GameTest
 
     internal static GameObject Selected => EventSystem.current.currentSelectedGameObject;
 
-
     /// <summary>Submit (Enter, or the pad's south button) on the selected object.</summary>
     internal static void Submit()
     {

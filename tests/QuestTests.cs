@@ -8,8 +8,6 @@ using Xunit;
 public class QuestTests : GameTest
 {
 
-
-
     static scrTextbox Textbox => scrTextbox.instance;
 
     /// <summary>Fails on an exception that the game caught and logged (the carry logs what it catches).</summary>
@@ -25,7 +23,6 @@ public class QuestTests : GameTest
 
     /// <summary>Holds W (forward, away from the camera) until the condition holds.</summary>
     static void WalkUntil(System.Func<bool> condition, int maxFrames, string what) => HoldUntil("<Keyboard>/w", condition, maxFrames, what);
-
 
     /// <summary>Jumps (Space) and runs until the player has landed again.</summary>
     static void JumpAndLand(MyCharacterController player)

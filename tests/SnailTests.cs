@@ -14,27 +14,6 @@ public class SnailTests : GameTest
     /// <summary>Writes a save as the game would have left it, then lets the test change it first.</summary>
     void Saved(System.Action<GeneralGameData> change) => WriteSave(data => change(data.generalGameData));
 
-
-
-    /// <summary>Walks forward until the prompt offers to talk, talks, and reads the conversation to its end.</summary>
-    static void TalkTo(string conversation, bool alreadyTalking = false)
-    {
-        if (!alreadyTalking)
-        {
-            InputSystemHost.Press("<Keyboard>/w");
-            RunUntil(() => scrActionButtonPromt.instance.textMesh.text == "Talk", 240, "the talk prompt");
-            InputSystemHost.Release("<Keyboard>/w");
-            EngineHost.Frames(2);
-            Tap("<Keyboard>/e");
-        }
-        Assert.Equal(conversation, scrTextbox.instance.conversation);
-        while (scrTextbox.instance.isOn && !scrTextbox.instance.isDying)
-        {
-            RunUntil(() => scrTextbox.instance.imgNextboxIcon.gameObject.activeSelf || scrTextbox.instance.isDying, 300, "the box typed");
-            if (!scrTextbox.instance.isDying) Tap("<Keyboard>/e");
-        }
-    }
-
     static float Mixer(string parameter)
     {
         scrAudioMixerMaster.instance.mixer.GetFloat(parameter, out var value);

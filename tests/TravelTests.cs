@@ -11,25 +11,6 @@ public class TravelTests : GameTest
 
     static GeneralGameData Progress => scrGameSaveManager.instance.gameData.generalGameData;
 
-
-
-
-    /// <summary>Walks forward until the prompt offers to talk, talks, and reads the conversation to its end.</summary>
-    static void TalkTo(string conversation)
-    {
-        InputSystemHost.Press("<Keyboard>/w");
-        RunUntil(() => scrActionButtonPromt.instance.textMesh.text == "Talk", 240, "the talk prompt");
-        InputSystemHost.Release("<Keyboard>/w");
-        EngineHost.Frames(2);
-        Tap("<Keyboard>/e");
-        Assert.Equal(conversation, scrTextbox.instance.conversation);
-        while (scrTextbox.instance != null && scrTextbox.instance.isOn && !scrTextbox.instance.isDying)
-        {
-            RunUntil(() => scrTextbox.instance == null || scrTextbox.instance.imgNextboxIcon.gameObject.activeSelf, 300, "the box typed");
-            Tap("<Keyboard>/e");
-        }
-    }
-
     [Fact]
     public void TheTrainMapTakesThePlayerToAnotherUnlockedLevel()
     {
