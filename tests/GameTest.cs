@@ -22,13 +22,21 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        ResetStatics();
-        EngineHost.Reset();
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
+        NewRun();
+    }
+
+    /// <summary>
+    /// A new run of the game on this test's persistentDataPath: every object gone, every static as a
+    /// fresh process has it, and the options read from the run's folder.
+    /// </summary>
+    protected void NewRun()
+    {
+        ResetStatics();
+        EngineHost.Reset();
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", DataPath);
-        // As in a new process, the options are built and read from this run's folder.
-        typeof(GameOptions).GetMethod("Initialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        typeof(GameOptions).GetMethod("SetSavePath", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
         GameOptions.Load();
     }
 

@@ -20,15 +20,6 @@ public class InputTests : GameTest
     static string Binding(string action) =>
         GameInput.GetInputAction(action).bindings.First(b => b.groups.Contains("KeyboardMouse")).effectivePath;
 
-    /// <summary>A new run of the game on the same persistentDataPath: every object gone, every static as a fresh process has it.</summary>
-    static void NewRun()
-    {
-        EngineHost.Reset();
-        typeof(GameTest).GetMethod("ResetStatics", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        typeof(GameOptions).GetMethod("Initialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        GameOptions.Load();
-    }
-
     /// <summary>Starts a level with the pause menu, opens Options, then its Keyboard (or Controller) tab, and submits the tab's Jump row.</summary>
     static ButtonRebinder SubmitJumpRow(bool controller = false)
     {

@@ -59,7 +59,7 @@ public class SettingsTests : GameTest
     public void ASettingsFileWithAKeyMissingAndOneOfTheWrongTypeLoadsTheRestAndDefaultsThose()
     {
         File.WriteAllText(SettingsPath, "{\"Resolution\":[1280,720],\"VSync\":0,\"MasterVolume\":\"loud\",\"CameraFov\":85,\"CameraSensitivity\":1.5}");
-        typeof(GameOptions).GetMethod("Initialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        NewRun();
 
         Assert.True(GameOptions.Load());
 
