@@ -162,7 +162,7 @@ namespace Example
                 cc.playerAnimationManager = anim;
                 var image = Child(player, "ImageAboveCharacter", new Vector3(0f, 3f, 0f), typeof(MeshRenderer));
                 image.tag = "ImageAboveCharacter";
-                image.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Here Comes Niko/RealToon/Lite")) { name = "ImageAboveCharacter" };
+                image.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture")) { name = "ImageAboveCharacter" };
                 image.GetComponent<MeshRenderer>().enabled = false;
 
                 // the main camera, and the input reader that drives camera and character

@@ -205,7 +205,7 @@ public class RenderingTests : GameTest
             RenderSettings.ambientLight = new Color(0.5f, 0.5f, 0.5f, 1f);
             Camera.main.gameObject.AddComponent<scrGlobalShaderVariableManager>();
             var water = new GameObject("River", typeof(MeshRenderer));
-            water.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Here Comes Niko/Water")) { name = "Water" } };
+            water.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Water")) { name = "Water" } };
             river = water.AddComponent<scrScrollTexture>();
             river.speed = new Vector2(0.5f, -0.25f);
         });
@@ -222,9 +222,17 @@ public class RenderingTests : GameTest
         Assert.Equal(0.5f, after.z - st.z, 2);
         Assert.Equal(-0.25f, after.w - st.w, 2);
 
-        Assert.Equal((Vector4)player.transform.position, Shader.GetGlobalVector("_HereComesNiko_PlayerWorldSpacePos"));
-        Assert.Equal((Vector4)Camera.main.transform.forward, Shader.GetGlobalVector("_HereComesNiko_CameraForward"));
-        Assert.Equal(Mathf.Pow(0.5f, 2.2f), Shader.GetGlobalVector("_HereComesNiko_AmbientColor").x, 5);
+        Assert.Equal((Vector4)player.transform.position, Global("PlayerWorldSpacePos"));
+        Assert.Equal((Vector4)Camera.main.transform.forward, Global("CameraForward"));
+        Assert.Equal(Mathf.Pow(0.5f, 2.2f), Global("AmbientColor").x, 5);
         AssertNoErrors();
+    }
+
+    /// <summary>The global that scrGlobalShaderVariableManager sets under the property its field ending in this name holds.</summary>
+    static Vector4 Global(string property)
+    {
+        var field = typeof(scrGlobalShaderVariableManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+            .Single(f => f.Name.EndsWith(property));
+        return Shader.GetGlobalVector((int)field.GetValue(null));
     }
 }

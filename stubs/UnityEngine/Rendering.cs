@@ -47,8 +47,8 @@ namespace UnityEngine
         public static void SetGlobalMatrix(int nameID, Matrix4x4 value) => globals[nameID] = value;
         public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
         /// <summary>For the host, which has no GPU to hand the globals to: a global vector or colour as set.</summary>
-        public static Vector4 GetGlobalVector(string name)
-            => globals.TryGetValue(PropertyToID(name), out var v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
+        public static Vector4 GetGlobalVector(int nameID)
+            => globals.TryGetValue(nameID, out var v) ? (v is Vector4 w ? w : v is Color c ? (Vector4)c : Vector4.zero) : Vector4.zero;
 
         internal static void Reset() { globals.Clear(); byName.Clear(); }
     }
