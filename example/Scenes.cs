@@ -125,7 +125,8 @@ namespace Example
         public static GameObject World(int level)
         {
             var world = new GameObject("WorldMaster") { tag = "WorldMaster" };
-            world.AddComponent<scrWorldSaveDataContainer>().worldIndex = level < 16 ? level : 0;
+            // The train map sends map index i to level i + 1, so a level's world is one below it.
+            world.AddComponent<scrWorldSaveDataContainer>().worldIndex = Mathf.Clamp(level - 1, 0, 15);
             world.AddComponent<scrCullingManager>();
 
             var ground = new GameObject("Ground");

@@ -16,7 +16,7 @@ public class CameraTests : GameTest
 
     static MyCharacterController Standing(System.Action extra = null)
     {
-        var player = StartWorld(1, extra);
+        var player = StartWorld(2, extra);
         RunUntil(() => player.CheckIfOnGround(), 60, "the player standing");
         return player;
     }
@@ -136,7 +136,7 @@ public class CameraTests : GameTest
     public void BillboardsTurnToTheCameraAndFlatOnesStayUpright()
     {
         GameObject flat = null, full = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             flat = Example.Scenes.Billboard(new Vector3(3f, 1f, 3f), true);
             full = Example.Scenes.Billboard(new Vector3(-3f, 1f, 3f), false);

@@ -15,7 +15,7 @@ public class CollectibleTests : GameTest
     [Fact]
     public void WalkingIntoACoinAndACassetteSavesThemAndShowsTheirCounters()
     {
-        var player = StartWorld(1, () =>
+        var player = StartWorld(2, () =>
         {
             Example.Scenes.Coin(new Vector3(-0.7f, 0, 3), "coinPier");
             Example.Scenes.Cassette(new Vector3(0.7f, 0, 3), "cassetteRoof");
@@ -58,7 +58,7 @@ public class CollectibleTests : GameTest
     [Fact]
     public void ACollectedCoinStaysGoneWhenTheWorldIsLoadedAgain()
     {
-        StartWorld(1, () => Example.Scenes.Coin(new Vector3(0, 0, 3), "coinPier"));
+        StartWorld(2, () => Example.Scenes.Coin(new Vector3(0, 0, 3), "coinPier"));
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("coinPier"), 480, "the coin recorded");
         InputSystemHost.Release("<Keyboard>/w");
@@ -80,7 +80,7 @@ public class CollectibleTests : GameTest
     [Fact]
     public void AnAppleAndABugAreTakenByTouchAndShownOnTheirCounters()
     {
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             Example.Scenes.Apple(new Vector3(0, 0.5f, 3));
             Example.Scenes.Bug(new Vector3(0, 0, 6));
@@ -113,7 +113,7 @@ public class CollectibleTests : GameTest
     [Fact]
     public void NotificationsShowNewestFirstAndATimedOneRunsOut()
     {
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             Example.Scenes.Note("noteWelcome", 0, false);
             Example.Scenes.Note("noteFishing", 1, true, 1);
@@ -145,7 +145,7 @@ public class CollectibleTests : GameTest
         var data = new GameData();
         data.generalGameData.bottles = 11;
         File.WriteAllText(SavePath, JsonUtility.ToJson(data));
-        StartWorld(1, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter2"));
+        StartWorld(2, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter2"));
         var popup = AchievementPopup.instance;
         Assert.False(popup.UIhider.visible);
 

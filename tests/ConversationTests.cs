@@ -29,7 +29,7 @@ public class ConversationTests : GameTest
     public void TalkingToAnNpcTypesItsBoxesAndAnAnswerSkipsToTheBoxItNames()
     {
         scrTextboxTrigger frog = null;
-        var player = StartWorld(1, () => frog = Example.Scenes.NPC("Frog", new Vector3(0, 0, 4), "frogTalk", "talkedFrog"));
+        var player = StartWorld(2, () => frog = Example.Scenes.NPC("Frog", new Vector3(0, 0, 4), "frogTalk", "talkedFrog"));
         Assert.True(frog.objIcon.activeSelf);
 
         WalkIntoTalkZone();
@@ -77,7 +77,7 @@ public class ConversationTests : GameTest
         Transform camPoint = null;
         GameObject gate = null;
         scrMoveUp rock = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             crab = Example.Scenes.NPC("Crab", new Vector3(0, 0, 4), "crabTalk");
             face = Example.Scenes.NPCFace(crab, "CrabIdle", "CrabTalk", "CrabShout");
@@ -126,7 +126,7 @@ public class ConversationTests : GameTest
     public void AForcedIconShowsItsTypeAgainAfterTheTalk()
     {
         scrTextboxTrigger frog = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             frog = Example.Scenes.NPC("Frog", new Vector3(0, 0, 4), "frogTalk");
             Example.Scenes.NPCForcedIcon(frog, scrTextboxTrigger.IconType.quest);
@@ -155,7 +155,7 @@ public class ConversationTests : GameTest
     [Fact]
     public void WalkingAwayEndsATalkButNotAQuestion()
     {
-        var player = StartWorld(1, () => Example.Scenes.NPC("Frog", new Vector3(0, 0, 4), "frogTalk", "talkedFrog"));
+        var player = StartWorld(2, () => Example.Scenes.NPC("Frog", new Vector3(0, 0, 4), "frogTalk", "talkedFrog"));
         WalkIntoTalkZone();
 
         // held past a second, the stick ends the talk with the walk-away sound
@@ -188,7 +188,7 @@ public class ConversationTests : GameTest
     [Fact]
     public void AnEnvelopeSavesItsLetterAndTheViewerShowsIt()
     {
-        var player = StartWorld(1, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter1"));
+        var player = StartWorld(2, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter1"));
         var viewer = scrLetterDisplayer.instance;
 
         InputSystemHost.Press("<Keyboard>/w");

@@ -7,7 +7,7 @@ public class GadgetTests : GameTest
 {
     static MyCharacterController Standing(System.Action extra)
     {
-        var player = StartWorld(1, extra);
+        var player = StartWorld(2, extra);
         RunUntil(() => player.CheckIfOnGround(), 60, "the player standing");
         return player;
     }
@@ -176,7 +176,7 @@ public class GadgetTests : GameTest
         scrSpin spinner = null;
         scrLockAngles sign = null;
         scrForceHomeY shadow = null;
-        var player = StartWorld(1, () =>
+        var player = StartWorld(2, () =>
         {
             cloud = new GameObject("Cloud").AddComponent<scrJustMove>();
             cloud.speed = new Vector3(6f, 0f, 0f);

@@ -133,7 +133,7 @@ public abstract class GameTest : IDisposable
     /// with the example's World(level) and what extra builds, run until the save has loaded and the
     /// player takes input. Returns the player.
     /// </summary>
-    protected static MyCharacterController StartWorld(int level = 1, Action extra = null)
+    protected static MyCharacterController StartWorld(int level = 2, Action extra = null)
     {
         Example.Scenes.RegisterAll();
         EngineHost.RegisterScene("TestWorld", () => { Example.Scenes.World(level); extra?.Invoke(); });

@@ -23,7 +23,7 @@ public class InputTests : GameTest
     /// <summary>Starts a level with the pause menu, opens Options, then its Keyboard (or Controller) tab, and submits the tab's Jump row.</summary>
     static ButtonRebinder SubmitJumpRow(bool controller = false)
     {
-        StartWorld(1, () => Example.Scenes.PauseMenu());
+        StartWorld(2, () => Example.Scenes.PauseMenu());
         Tap("<Keyboard>/escape");
         RunUntil(() => MainMenu.Instance.IsOpen, 60, "the main menu");
         var options = (OptionsMenu)MainMenu.Instance.OptionsMenu;
@@ -131,7 +131,7 @@ public class InputTests : GameTest
     [Fact]
     public void TheGlyphsFollowTheDeviceInUse()
     {
-        StartWorld(1, () => Example.Scenes.ControlHints(scrDeviceManager.Buttons.Jump));
+        StartWorld(2, () => Example.Scenes.ControlHints(scrDeviceManager.Buttons.Jump));
         var prompt = scrActionButtonPromt.instance.uiButton;
         var promptImage = prompt.GetComponent<Image>();
         var promptText = prompt.GetComponentInChildren<TextMeshProUGUI>();

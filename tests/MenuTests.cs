@@ -19,7 +19,7 @@ public class MenuTests : GameTest
     internal static scrPauseMenu StartWithPauseMenu()
     {
         scrPauseMenu pause = null;
-        StartWorld(1, () => pause = Example.Scenes.PauseMenu());
+        StartWorld(2, () => pause = Example.Scenes.PauseMenu());
         return pause;
     }
 

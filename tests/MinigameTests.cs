@@ -32,7 +32,7 @@ public class MinigameTests : GameTest
     public void VolleyballPassesSetANewHighscoreThatIsSavedAndShown()
     {
         scrVolleyball ball = null;
-        StartWorld(1, () => ball = Example.Scenes.Volleyball(new Vector3(0, 1, 2), new Vector3(0, 0, 14), 3));
+        StartWorld(2, () => ball = Example.Scenes.Volleyball(new Vector3(0, 1, 2), new Vector3(0, 0, 14), 3));
         Assert.Equal("2", ball.highscoreTextRight.text);
 
         InputSystemHost.Press("<Keyboard>/w");
@@ -56,7 +56,7 @@ public class MinigameTests : GameTest
     public void CatchingTheRequestedBugsBringsOutTheRewardNPC()
     {
         scrBugCatchingMaster challenge = null;
-        StartWorld(1, () => challenge = Example.Scenes.BugChallenge(new Vector3(8, 0, 0), 2, new Vector3(0, 0, 3), new Vector3(0, 0, 6)));
+        StartWorld(2, () => challenge = Example.Scenes.BugChallenge(new Vector3(8, 0, 0), 2, new Vector3(0, 0, 3), new Vector3(0, 0, 6)));
         Assert.True(challenge.NPCQuest.activeSelf);
 
         InputSystemHost.Press("<Keyboard>/w");
@@ -74,7 +74,7 @@ public class MinigameTests : GameTest
     public void PlantingASeedInEveryPotSolvesTheFlowerPuzzle()
     {
         scrFlowerPuzzleMaster master = null;
-        StartWorld(1, () => master = Example.Scenes.FlowerPuzzle(Vector3.zero, new Vector3(8, 0, 0), new[] { new Vector3(0, 0, 4) }, new[] { new Vector3(0, 0, 2) }));
+        StartWorld(2, () => master = Example.Scenes.FlowerPuzzle(Vector3.zero, new Vector3(8, 0, 0), new[] { new Vector3(0, 0, 4) }, new[] { new Vector3(0, 0, 2) }));
         var puzzle = master.PuzzleParent.GetComponentInChildren<scrFlowerPuzzle>();
         var pot = puzzle.pots.GetComponentInChildren<scrPot>();
         var seed = puzzle.seeds.GetComponentInChildren<scrCarrable>();
@@ -102,7 +102,7 @@ public class MinigameTests : GameTest
     public void AHamsterballRunTakesEverySeedAndEndsAtTheExit()
     {
         scrHamsterballMaster course = null;
-        var player = StartWorld(1, () => course = Example.Scenes.HamsterballCourse(new Vector3(0, 2, 6), 6, new Vector3(8, 0, 0), new Vector3(-3, 0, 0), new Vector3(0, 1, 14), new Vector3(0, 1, 20)));
+        var player = StartWorld(2, () => course = Example.Scenes.HamsterballCourse(new Vector3(0, 2, 6), 6, new Vector3(8, 0, 0), new Vector3(-3, 0, 0), new Vector3(0, 1, 14), new Vector3(0, 1, 20)));
 
         InputSystemHost.Press("<Keyboard>/w");
         EngineHost.Frames(10);
@@ -132,7 +132,7 @@ public class MinigameTests : GameTest
     public void TheArcadeCoinIsWonAndThePlayerSentOut()
     {
         scrArcadeManager arcade = null;
-        var player = StartWorld(1, () => arcade = Example.Scenes.Arcade(new Vector3(0, 0, 2), new Vector3(0, 0, 4), new Vector3(20, 0, 0), "arcade"));
+        var player = StartWorld(2, () => arcade = Example.Scenes.Arcade(new Vector3(0, 0, 2), new Vector3(0, 0, 4), new Vector3(20, 0, 0), "arcade"));
 
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => arcade.coin == null, 120, "the coin taken");
@@ -152,7 +152,7 @@ public class MinigameTests : GameTest
     public void AFishCaughtInThePondIsSavedUnderItsFlag()
     {
         scrFishingMaster fishing = null;
-        StartWorld(1, () => fishing = Example.Scenes.FishingSpot(Vector3.zero));
+        StartWorld(2, () => fishing = Example.Scenes.FishingSpot(Vector3.zero));
         var textbox = scrTextbox.instance;
 
         InputSystemHost.Press("<Keyboard>/e");
@@ -180,7 +180,7 @@ public class MinigameTests : GameTest
     public void WinningTheRallyAndTalkingToTheOpponentGivesTheCoin()
     {
         scrVolleyball ball = null;
-        StartWorld(1, () => ball = Example.Scenes.Volleyball(new Vector3(0, 1, 2), new Vector3(0, 0, 9), 1));
+        StartWorld(2, () => ball = Example.Scenes.Volleyball(new Vector3(0, 1, 2), new Vector3(0, 0, 9), 1));
         var notes = Object.FindObjectOfType<scrNotificationDisplayer>();
 
         InputSystemHost.Press("<Keyboard>/w");
@@ -209,7 +209,7 @@ public class MinigameTests : GameTest
     [Fact]
     public void TheBugCounterShowsWhileTheBugNPCTalks()
     {
-        StartWorld(1, () => Example.Scenes.BugChallenge(new Vector3(1.5f, 0, 0), 2));
+        StartWorld(2, () => Example.Scenes.BugChallenge(new Vector3(1.5f, 0, 0), 2));
         var counter = GameObject.FindGameObjectWithTag("UIbugs").GetComponent<scrUIhider>();
 
         InputSystemHost.Press("<Keyboard>/e");
@@ -229,7 +229,7 @@ public class MinigameTests : GameTest
     {
         SaveBeforeTheStart(world => world.fishFlags.Add("fish0"));
         scrFishingMaster fishing = null;
-        StartWorld(1, () => fishing = Example.Scenes.FishingSpot(Vector3.zero));
+        StartWorld(2, () => fishing = Example.Scenes.FishingSpot(Vector3.zero));
         Assert.True(fishing.pondFish[0].JumpFreely);
         Assert.False(fishing.seaFish[0].JumpFreely);
         Assert.True(fishing.seaFish[1].JumpFreely);
@@ -255,7 +255,7 @@ public class MinigameTests : GameTest
     {
         SaveBeforeTheStart(world => world.coinFlags.Add("arcade"));
         scrArcadeManager arcade = null;
-        var player = StartWorld(1, () => arcade = Example.Scenes.Arcade(new Vector3(0, 0, 2), new Vector3(0, 0, 4), new Vector3(20, 0, 0), "arcade"));
+        var player = StartWorld(2, () => arcade = Example.Scenes.Arcade(new Vector3(0, 0, 2), new Vector3(0, 0, 4), new Vector3(20, 0, 0), "arcade"));
         EngineHost.Frames(10);
 
         Assert.True(arcade.coin == null);

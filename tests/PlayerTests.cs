@@ -16,7 +16,7 @@ public class PlayerTests : GameTest
 
     static MyCharacterController Standing(System.Action extra = null)
     {
-        var player = StartWorld(1, extra);
+        var player = StartWorld(2, extra);
         RunUntil(() => player.CheckIfOnGround(), 60, "the player standing");
         return player;
     }

@@ -55,7 +55,7 @@ public class QuestTests : GameTest
     public void AFetchQuestGoesFromTheAskToTheCarriedThingToTheCoin()
     {
         scrFetchQuest quest = null;
-        var player = StartWorld(3, () => quest = Example.Scenes.FetchQuest("hat", new Vector3(0, 0, 9), new Vector3(0, 0, 4)));
+        var player = StartWorld(4, () => quest = Example.Scenes.FetchQuest("hat", new Vector3(0, 0, 9), new Vector3(0, 0, 4)));
         var hat = quest.item;
         var animations = PlayerAnimations.instance;
 
@@ -89,7 +89,7 @@ public class QuestTests : GameTest
     public void TheRoofCatsChainOfTalksEndsInItsCoin()
     {
         scrRoofCat cat = null;
-        var player = StartWorld(4, () => cat = Example.Scenes.RoofCat(new Vector3(0, 0, 10), Example.Scenes.NPC("Pepper", new Vector3(0, 0, 4), "pepperTalk")));
+        var player = StartWorld(5, () => cat = Example.Scenes.RoofCat(new Vector3(0, 0, 10), Example.Scenes.NPC("Pepper", new Vector3(0, 0, 4), "pepperTalk")));
 
         // the guide's talk sends the waypoint to the roof
         WalkToTalk();
@@ -118,7 +118,7 @@ public class QuestTests : GameTest
     public void GraffitiSprayedOnEachLandingFinishesTheQuestAtFiveAndIsSaved()
     {
         scrGraffitiMaster graffiti = null;
-        var player = StartWorld(5, () => graffiti = Example.Scenes.Graffiti(new Vector3(0, 0, 4), new Vector3(12, 0, 0), new Vector3(0, 0, 8)));
+        var player = StartWorld(6, () => graffiti = Example.Scenes.Graffiti(new Vector3(0, 0, 4), new Vector3(12, 0, 0), new Vector3(0, 0, 8)));
         var world = scrWorldSaveDataContainer.instance;
         var can = graffiti.spraycans[0];
 
@@ -163,7 +163,7 @@ public class QuestTests : GameTest
     public void LandingOnPaintWithTheMopCleansItOutOfTheSave()
     {
         scrGraffitiMaster graffiti = null;
-        var player = StartWorld(5, () => graffiti = Example.Scenes.Graffiti(new Vector3(8, 0, 0), new Vector3(0, 0, 9), new Vector3(0, 0, 4)));
+        var player = StartWorld(6, () => graffiti = Example.Scenes.Graffiti(new Vector3(8, 0, 0), new Vector3(0, 0, 9), new Vector3(0, 0, 4)));
         var world = scrWorldSaveDataContainer.instance;
 
         WalkUntil(() => graffiti.spraycans[0].isBeingCarried, 240, "the can picked up");
@@ -190,7 +190,7 @@ public class QuestTests : GameTest
     public void PassingEveryToriiOpensTheRealmWhereTheDragonsWindEarnsPellysCoin()
     {
         scrWindDragonManager dragon = null;
-        var player = StartWorld(6, () => dragon = Example.Scenes.WindDragon(new Vector3(0, 0, 22), new Vector3(0, 0, 15), new Vector3(8, 0, 0),
+        var player = StartWorld(7, () => dragon = Example.Scenes.WindDragon(new Vector3(0, 0, 22), new Vector3(0, 0, 15), new Vector3(8, 0, 0),
             new Vector3(0, 0, 3), new Vector3(0, 0, 6), new Vector3(0, 0, 9)));
         Assert.False(dragon.spiritRealm.activeSelf);
 
@@ -226,7 +226,7 @@ public class QuestTests : GameTest
     public void CarryingWithoutJumpingThrowsLouistOffOnTheJumpTooManyAndDeliversHimWithJumpsLeft()
     {
         scrCarryWithoutJumpQuest quest = null;
-        var player = StartWorld(7, () => quest = Example.Scenes.CarryWithoutJump(new Vector3(0, 0, 3), new Vector3(0, 0, 7), new Vector3(0, 0, 14), 1));
+        var player = StartWorld(8, () => quest = Example.Scenes.CarryWithoutJump(new Vector3(0, 0, 3), new Vector3(0, 0, 7), new Vector3(0, 0, 14), 1));
         var louist = quest.carrable;
 
         WalkToTalk();
@@ -263,7 +263,7 @@ public class QuestTests : GameTest
         scrDoor door = null;
         scrHopOnBump frog = null;
         scrColorSwitch colours = null;
-        StartWorld(8, () =>
+        StartWorld(9, () =>
         {
             door = Example.Scenes.Door(new Vector3(0, 0, 5), new Vector3(0, 90, 0));
             frog = Example.Scenes.BumpFrog(new Vector3(0, 0, 10));
@@ -296,7 +296,7 @@ public class QuestTests : GameTest
         WriteSave(data => data.worldsData[9].coinFlags.Add("hat"));
         GameObject hatOn = null, hatOff = null, notMisc = null, bridge = null, bell = null;
         scrTextboxTrigger builder = null;
-        StartWorld(9, () =>
+        StartWorld(10, () =>
         {
             hatOn = new GameObject("HatOnShelf");
             hatOff = new GameObject("EmptyShelf");
@@ -330,7 +330,7 @@ public class QuestTests : GameTest
     public void TheLastBoneFoundBringsOutTheDogsCoin()
     {
         scrBoneQuest quest = null;
-        var player = StartWorld(10, () => quest = Example.Scenes.BoneQuest(new Vector3(6, 0, 0), new Vector3(0, 0, 12), "bones", new Vector3(0, 0, 4), new Vector3(0, 0, 8)));
+        var player = StartWorld(11, () => quest = Example.Scenes.BoneQuest(new Vector3(6, 0, 0), new Vector3(0, 0, 12), "bones", new Vector3(0, 0, 4), new Vector3(0, 0, 8)));
         var coin = quest.coin;
         Assert.False(coin.activeSelf);
 
@@ -359,7 +359,7 @@ public class QuestTests : GameTest
         });
         scrPepperAdvice pepper = null;
         scrPepperInterview interview = null;
-        StartWorld(11, () =>
+        StartWorld(12, () =>
         {
             pepper = Example.Scenes.Pepper(new Vector3(0, 0, 8), new[] { "hat", "gunter", "graffiti" }, new[] { new Vector3(20, 0, 0), new Vector3(-20, 0, 0), new Vector3(0, 0, 30) });
             interview = Example.Scenes.PepperInterview(new Vector3(5, 0, 8), "pepperInterview");
@@ -379,7 +379,7 @@ public class QuestTests : GameTest
     public void DustansFirstMeetingIsSavedOnceHisCoinIsGiven()
     {
         scrDustanCheck dustan = null;
-        var player = StartWorld(12, () => dustan = Example.Scenes.Dustan(new Vector3(0, 0, 4)));
+        var player = StartWorld(13, () => dustan = Example.Scenes.Dustan(new Vector3(0, 0, 4)));
         var general = scrGameSaveManager.instance.gameData.generalGameData;
 
         WalkToTalk();
@@ -400,7 +400,7 @@ public class QuestTests : GameTest
     public void DivingIntoTheTreeAfterEachTalkShakesOutItsThingsAndLastItsCoin()
     {
         scrTreeQuest tree = null;
-        var player = StartWorld(13, () => tree = Example.Scenes.TreeQuest(new Vector3(0, 0, 5), new Vector3(3, 0, 3), new Vector3(-4, 0, 5)));
+        var player = StartWorld(14, () => tree = Example.Scenes.TreeQuest(new Vector3(0, 0, 5), new Vector3(3, 0, 3), new Vector3(-4, 0, 5)));
         EngineHost.RunFor(4);
         Assert.False(tree.objects[0].gameObject.activeSelf);
 
@@ -424,7 +424,7 @@ public class QuestTests : GameTest
     public void ABlueSeedPlantedInAPotSendsEchoesThatPlantTheRowsAroundIt()
     {
         scrFlowerSeed seed = null;
-        var player = StartWorld(14, () =>
+        var player = StartWorld(15, () =>
         {
             var cells = new[] { new Vector3(0, 0, -1), new Vector3(1, 0, -1), new Vector3(2, 0, -1), new Vector3(-1, 0, -1), new Vector3(0, 0, 0) };
             Example.Scenes.FlowerPuzzle(new Vector3(0, 0, 10), new Vector3(10, 0, 0), cells, new[] { new Vector3(0, 0, -6) });
@@ -452,7 +452,7 @@ public class QuestTests : GameTest
     public void GardenSeedsAreSavedAndTheLastOneEndsTheScissors()
     {
         scrMiscFlagCountSwitch garden = null;
-        var player = StartWorld(2, () => garden = Example.Scenes.Garden(Vector3.zero, new Vector3(0, 0, 5), new Vector3(0, 0, 9)));
+        var player = StartWorld(3, () => garden = Example.Scenes.Garden(Vector3.zero, new Vector3(0, 0, 5), new Vector3(0, 0, 9)));
         var world = scrWorldSaveDataContainer.instance;
 
         WalkUntil(() => world.miscFlags.Count == 1, 120, "the first seed");

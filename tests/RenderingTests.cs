@@ -35,7 +35,7 @@ public class RenderingTests : GameTest
     /// <summary>A world whose main camera carries the post-processing stack, with a global volume and what extra adds.</summary>
     static Camera WorldWithPostProcessing(System.Action extra = null)
     {
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             Example.Scenes.PostProcessing(Camera.main);
             Example.Scenes.PostProcessVolume("Global", Example.Scenes.PostProcessProfile("Global", postExposure: 0.5f), 1f);
@@ -120,7 +120,7 @@ public class RenderingTests : GameTest
     public void CullingSwitchesAFarBehaviourOffAndOnAgainWhenThePlayerComesNear()
     {
         scrSpin far = null, kept = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             far = new GameObject("FarWindmill").AddComponent<scrSpin>();
             far.transform.position = new Vector3(0f, 0f, 30f);
@@ -200,7 +200,7 @@ public class RenderingTests : GameTest
     public void ScrollingTexturesAndTheShaderGlobalsAreSetEachFrame()
     {
         scrScrollTexture river = null;
-        var player = StartWorld(1, () =>
+        var player = StartWorld(2, () =>
         {
             RenderSettings.ambientLight = new Color(0.5f, 0.5f, 0.5f, 1f);
             Camera.main.gameObject.AddComponent<scrGlobalShaderVariableManager>();

@@ -34,7 +34,7 @@ public class SaveTests : GameTest
     public void AWorldLoadsTheSaveAndTheLoopWritesItsNewFlag()
     {
         File.WriteAllText(SavePath, EarlierSave);
-        StartWorld(1);
+        StartWorld(2);
         var world = scrWorldSaveDataContainer.instance;
         var general = scrGameSaveManager.instance.gameData.generalGameData;
         Assert.Equal(new[] { "1|coinRoof", "1|coinWell" }, world.coinFlags);
@@ -87,7 +87,7 @@ public class SaveTests : GameTest
     public void ANewGameKeepsTheHandsomeFrogMetInThisWorld()
     {
         scrHandsomefrogSaver frog = null;
-        StartWorld(3, () => frog = Example.Scenes.HandsomeFrog(new Vector3(0, 0, 1)));
+        StartWorld(4, () => frog = Example.Scenes.HandsomeFrog(new Vector3(0, 0, 1)));
 
         InputSystemHost.Press("<Keyboard>/e");
         RunUntil(() => !frog.textboxTrigger.isNewConversation, 30, "the talk with the frog");
@@ -112,7 +112,7 @@ public class SaveTests : GameTest
     public void TheDeletePopupClearsTheSaveBehindTheWipe()
     {
         File.WriteAllText(SavePath, EarlierSave);
-        StartWorld(1, () => Example.Scenes.PauseMenu());
+        StartWorld(2, () => Example.Scenes.PauseMenu());
         var before = scrGameSaveManager.instance.gameData;
         InputSystemHost.Press("<Keyboard>/escape");
         RunUntil(() => MainMenu.Instance.IsOpen, 10, "the main menu");
@@ -145,7 +145,7 @@ public class SaveTests : GameTest
     [Fact]
     public void QuittingWaitsForTheRunningWrite()
     {
-        StartWorld(1);
+        StartWorld(2);
         scrWorldSaveDataContainer.instance.coinFlags.Add("1|coinRoof");
         scrWorldSaveDataContainer.instance.SaveWorld();
         RunUntil(() => !scrGameSaveManager.IsDirty, 200, "the write started");

@@ -127,7 +127,7 @@ public class SnailTests : GameTest
     {
         Saved(g => g.cassetteAmount = 5);
         scrCassetteBuyer buyer = null;
-        StartWorld(1, () => buyer = Example.Scenes.CassetteBuyer(new Vector3(0, 0, 5), 5));
+        StartWorld(2, () => buyer = Example.Scenes.CassetteBuyer(new Vector3(0, 0, 5), 5));
         EngineHost.Frames(2);
         Assert.True(buyer.parentNotBought.activeSelf);
         Assert.False(buyer.parentCantBuy.activeSelf);
@@ -159,7 +159,7 @@ public class SnailTests : GameTest
         var cassettes = Example.Scenes.JukeboxCassettes(3f);
         WriteSave(data => data.worldsData[1].cassetteFlags.AddRange(new[] { "cassette3", "cassette1" }));
         scrJukebox jukebox = null;
-        StartWorld(1, () => jukebox = Example.Scenes.Jukebox(new Vector3(0, 0, 8), cassettes));
+        StartWorld(2, () => jukebox = Example.Scenes.Jukebox(new Vector3(0, 0, 8), cassettes));
         var speaker = jukebox.GetComponent<AudioSource>();
 
         // The collected ones, in the jukebox's order: song 1, then song 3; the first turn steps to the second.
@@ -182,7 +182,7 @@ public class SnailTests : GameTest
     [Fact]
     public void ACutsceneCueSilencesTheMusicThroughTheMixerUntilItEnds()
     {
-        StartWorld(1, () => Example.Scenes.CutsceneTalker(new Vector3(0, 0, 4)));
+        StartWorld(2, () => Example.Scenes.CutsceneTalker(new Vector3(0, 0, 4)));
         EngineHost.Frames(2);
         Assert.Equal(0f, Mixer("MusicState"));
 

@@ -36,7 +36,7 @@ public class StartTests : GameTest
         Boot();
 
         Assert.Equal("Level3", SceneManager.GetActiveScene().name);
-        Assert.Equal(3, scrWorldSaveDataContainer.instance.worldIndex);
+        Assert.Equal(2, scrWorldSaveDataContainer.instance.worldIndex);
         AssertNoErrors();
     }
 }

@@ -35,7 +35,7 @@ public class ToolTests : GameTest
     {
         scrTrailerTools tools = null;
         GameObject counter = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             tools = Example.Scenes.TrailerTools();
             counter = Example.Scenes.UI(GameObject.FindGameObjectWithTag("MainUI"), "TrailerHiddenCounter");
@@ -79,7 +79,7 @@ public class ToolTests : GameTest
     public void TheTrailerCameraTurnsOnFliesZoomsAndFocusesOnItsKeys()
     {
         scrTrailerTools tools = null;
-        StartWorld(1, () => tools = Example.Scenes.TrailerTools());
+        StartWorld(2, () => tools = Example.Scenes.TrailerTools());
         var cam = tools.GetComponent<Camera>();
         var playerCam = PlayerCamera.instance;
         var depth = tools.GetComponent<PostProcessVolume>().profile.GetSetting<DepthOfField>();
@@ -146,7 +146,7 @@ public class ToolTests : GameTest
     public void TheFunctionKeysLoadLevelsByBuildIndexAndTheTrailerToolsStay()
     {
         scrTrailerTools tools = null;
-        StartWorld(1, () => tools = Example.Scenes.TrailerTools());
+        StartWorld(2, () => tools = Example.Scenes.TrailerTools());
 
         // Boot, Startup, then the levels: index 3 is Level1, index 22 is Level20.
         Tap("f3");
@@ -169,7 +169,7 @@ public class ToolTests : GameTest
     public void TheDollyFliesTheCameraAlongItsCurve()
     {
         scrTrailerDolly dolly = null;
-        StartWorld(1, () => dolly = Example.Scenes.TrailerDolly(new Vector3(0, 10, -10), new Vector3(10, 10, 0), new Vector3(0, 10, 10), 1f));
+        StartWorld(2, () => dolly = Example.Scenes.TrailerDolly(new Vector3(0, 10, -10), new Vector3(10, 10, 0), new Vector3(0, 10, 10), 1f));
         var main = GameObject.FindGameObjectWithTag("MainCamera");
 
         Assert.Equal(2, Tagged("MainUI").targetDisplay);
@@ -192,7 +192,7 @@ public class ToolTests : GameTest
     public void TestingControlsQuitAndLoadTheNextLevelForEnoughCoins()
     {
         TestingControls controls = null;
-        StartWorld(1, () => controls = Example.Scenes.TestingControls("Level2", 5));
+        StartWorld(2, () => controls = Example.Scenes.TestingControls("Level2", 5));
         var save = scrGameSaveManager.instance.gameData.generalGameData;
         save.coinAmount = 4;
 
@@ -214,7 +214,7 @@ public class ToolTests : GameTest
     {
         scrBenchmarkTester tester = null;
         DrawCallText fps = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             tester = Example.Scenes.BenchmarkTester(new Vector3(0, 5, 0), new Vector3(0, 0, 4), 2, 1);
             fps = Example.Scenes.DrawCallText();
@@ -246,7 +246,7 @@ public class ToolTests : GameTest
     public void TheBuildManagerTakesTheCatalogsPlaceAsItsHomeAtStart()
     {
         scrBuildManager build = null;
-        StartWorld(1, () => build = Example.Scenes.BuildManager(new Vector3(0, 2, 0), 3));
+        StartWorld(2, () => build = Example.Scenes.BuildManager(new Vector3(0, 2, 0), 3));
 
         Assert.Equal(new Vector3(0, 2, 0), build.catalogItemsParentHomePosition);
         AssertNoErrors();

@@ -21,7 +21,7 @@ public class TravelTests : GameTest
             data.worldsData[3].cassetteFlags.Add("cassette1");
         });
         scrTrainMap map = null;
-        var player = StartWorld(1, () => map = Example.Scenes.TrainMap(new Vector3(0, 1, 4)));
+        var player = StartWorld(2, () => map = Example.Scenes.TrainMap(new Vector3(0, 1, 4)));
 
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => map.mapIsActive, 120, "the map opened");
@@ -51,7 +51,7 @@ public class TravelTests : GameTest
     public void ConfirmingTheLevelThePlayerIsInOnlyClosesTheMap()
     {
         scrTrainMap map = null;
-        var player = StartWorld(1, () => map = Example.Scenes.TrainMap(new Vector3(0, 1, 4)));
+        var player = StartWorld(2, () => map = Example.Scenes.TrainMap(new Vector3(0, 1, 4)));
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => map.mapIsActive, 120, "the map opened");
         InputSystemHost.Release("<Keyboard>/w");
@@ -72,7 +72,7 @@ public class TravelTests : GameTest
         int price = levelData.levelPrices[3];
         WriteSave(data => data.generalGameData.coinAmount = price);
         scrKioskManager kiosk = null;
-        StartWorld(1, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
+        StartWorld(2, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
         EngineHost.Frames(2);
         Assert.True(kiosk.NPCbuy.activeSelf);
         Assert.False(kiosk.NPCnomoney.activeSelf);
@@ -99,7 +99,7 @@ public class TravelTests : GameTest
     {
         WriteSave(data => data.generalGameData.coinAmount = levelData.levelPrices[3] - 1);
         scrKioskManager kiosk = null;
-        StartWorld(1, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
+        StartWorld(2, () => kiosk = Example.Scenes.Kiosk(new Vector3(0, 0, 4), 2));
         EngineHost.Frames(2);
         Assert.True(kiosk.NPCnomoney.activeSelf);
         Assert.False(kiosk.NPCbuy.activeSelf);
@@ -121,7 +121,7 @@ public class TravelTests : GameTest
     public void TheEndingTakesTheTrainBackOnceTheCreditsHaveRun()
     {
         scrEndingScreen ending = null;
-        StartWorld(1, () => ending = Example.Scenes.EndingScreen(new Vector3(0, 0, 4), 7));
+        StartWorld(2, () => ending = Example.Scenes.EndingScreen(new Vector3(0, 0, 4), 7));
 
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => ending.cameraArea.isOn, 120, "the ending's camera");
@@ -147,7 +147,7 @@ public class TravelTests : GameTest
         WriteSave(data => data.generalGameData.unlockedLevels[3] = true);
         scrCheckForLevelUnlock open = null, closed = null;
         scrWaveCheck content = null, leftovers = null, later = null;
-        StartWorld(1, () =>
+        StartWorld(2, () =>
         {
             open = Example.Scenes.LevelBarrier(new Vector3(10, 0, 0), 3);
             closed = Example.Scenes.LevelBarrier(new Vector3(-10, 0, 0), 4);
