@@ -215,15 +215,7 @@ namespace Example
             puzzle.sndComplete = MiniClips("sndPuzzleComplete");
 
             var tulips = new[] { "txrTulipsRed", "txrTulipsBlue", "txrTulipsYellow", "txrTulipsWhite" };
-            var bank = new SpriteBank
-            {
-                name = "TulipBank",
-                Texture = new Texture2DArray { name = "txrTulips", width = 64, height = 64 },
-                Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = "mtrTulips" },
-                AnimationNames = tulips.ToList(),
-                AnimationBeginIndices = tulips.Select((n, i) => i * 2).ToList(),
-                AnimationEndIndices = tulips.Select((n, i) => i * 2 + 2).ToList(),
-            };
+            var bank = Bank("TulipBank", tulips.Select((n, i) => (n, i * 2, i * 2 + 2)).ToArray());
             Material Colour(string name) => new Material(scrAnimateTextureStrip.BaseMaterial.shader) { name = name };
             puzzle.pots = Child(go, "Pots").transform;
             for (int i = 0; i < potCells.Length; i++)
@@ -416,15 +408,7 @@ namespace Example
             master.noCatchTextures = new List<Texture> { MiniStrip("txrBoot"), MiniStrip("txrCan") };
             master.txrEmpty = MiniStrip("txrEmpty", 1);
             var strips = master.fishTextures.Concat(master.noCatchTextures).Select(t => t.name).ToList();
-            var bank = new SpriteBank
-            {
-                name = "FishBank",
-                Texture = new Texture2DArray { name = "txrFishes", width = 64, height = 64 },
-                Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = "mtrFishes" },
-                AnimationNames = strips,
-                AnimationBeginIndices = strips.Select((n, i) => i * 2).ToList(),
-                AnimationEndIndices = strips.Select((n, i) => i * 2 + 2).ToList(),
-            };
+            var bank = Bank("FishBank", strips.Select((n, i) => (n, i * 2, i * 2 + 2)).ToArray());
 
             master.startTrigger = QuestTrigger(go, "StartTrigger", dock + new Vector3(0, -1, 0), new Vector3(4, 4, 4));
             master.areaTrigger = QuestTrigger(go, "AreaTrigger", dock + new Vector3(0, -1, 8), new Vector3(20, 10, 24));

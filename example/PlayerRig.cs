@@ -138,15 +138,7 @@ namespace Example
                 anim.strCarry = Strip("NikoCarry");
                 anim.strExpressions = Enumerable.Range(0, 4).Select(i => "NikoExpression" + i).ToArray();
                 names.AddRange(anim.strExpressions);
-                var bank = new SpriteBank
-                {
-                    name = "NikoSpriteBank",
-                    Texture = new Texture2DArray { name = "NikoSprites", width = 512, height = 512 },
-                    Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = "NikoBillboard" },
-                    AnimationNames = names,
-                    AnimationBeginIndices = names.Select((n, i) => i * 6).ToList(),
-                    AnimationEndIndices = names.Select((n, i) => i * 6 + 6).ToList(),
-                };
+                var bank = Bank("NikoSpriteBank", names.Select((n, i) => (n, i * 6, i * 6 + 6)).ToArray());
                 Animated(sprite, bank);
                 anim.characterController = cc;
                 anim.lookDirectionObject = direction;

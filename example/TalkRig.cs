@@ -223,15 +223,7 @@ namespace Example
             var renderer = sprite.AddComponent<MeshRenderer>();
             var animator = sprite.AddComponent<scrAnimateTextureArray>();
             animator.MeshRenderer = renderer;
-            animator.Bank = new SpriteBank
-            {
-                name = npc.name + "SpriteBank",
-                Texture = new Texture2DArray { name = npc.name + "Sprites", width = 512, height = 512 },
-                Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = npc.name + "Billboard" },
-                AnimationNames = expressions.ToList(),
-                AnimationBeginIndices = expressions.Select((e, i) => i * 4).ToList(),
-                AnimationEndIndices = expressions.Select((e, i) => i * 4 + 4).ToList(),
-            };
+            animator.Bank = Bank(npc.name + "SpriteBank", expressions.Select((e, i) => (e, i * 4, i * 4 + 4)).ToArray());
             animator.AnimationStripName = expressions[0];
             npc.usesExpressions = true;
             npc.strExpressions = expressions;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using KinematicCharacterController.Core;
 using TMPro;
 using UnityEngine;
@@ -77,15 +78,7 @@ namespace Example
             manager.txrNikoLookAtPhone = new Texture { name = "NikoLookAtPhone" };
             manager.txrNikoListenToPhone = new Texture { name = "NikoListenToPhone" };
             var strips = new List<string> { "NikoSit", "NikoLookThroughWindow", "NikoLookAtPhone", "NikoListenToPhone" };
-            var bank = new SpriteBank
-            {
-                name = "NikoTrainBank",
-                Texture = new Texture2DArray { name = "NikoTrainSprites", width = 512, height = 512 },
-                Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = "NikoTrain" },
-                AnimationNames = strips,
-                AnimationBeginIndices = new List<int> { 0, 4, 8, 12 },
-                AnimationEndIndices = new List<int> { 4, 8, 12, 16 },
-            };
+            var bank = Bank("NikoTrainBank", strips.Select((n, i) => (n, i * 4, i * 4 + 4)).ToArray());
             bank.Material.SetTexture("_Texture", bank.Texture);
             var niko = Child(train, "NikoSitting");
             var renderer = niko.AddComponent<MeshRenderer>();
@@ -286,15 +279,7 @@ namespace Example
             buyer.NPCSquisher.customAnimation = AnimationCurve.EaseInOut(0, 0, 1, 1);
             var sprite = Child(body, "Sprite");
             var strips = new List<string> { "MitchIdle", "MitchDance1", "MitchDance2", "MitchDance3", "MitchEndPose" };
-            var bank = new SpriteBank
-            {
-                name = "MitchBank",
-                Texture = new Texture2DArray { name = "MitchSprites", width = 512, height = 512 },
-                Material = new Material(Shader.Find(scrAnimateTextureArray.BillboardShaderName)) { name = "Mitch" },
-                AnimationNames = strips,
-                AnimationBeginIndices = new List<int> { 0, 2, 4, 6, 8 },
-                AnimationEndIndices = new List<int> { 2, 4, 6, 8, 10 },
-            };
+            var bank = Bank("MitchBank", strips.Select((n, i) => (n, i * 2, i * 2 + 2)).ToArray());
             bank.Material.SetTexture("_Texture", bank.Texture);
             sprite.AddComponent<MeshRenderer>().sharedMaterial = bank.Material;
             buyer.NPCAnimator = sprite.AddComponent<scrAnimateTextureStrip>();
