@@ -21,13 +21,19 @@ namespace Example
         {
             EngineHost.RegisterScene("Boot", Boot);
             EngineHost.RegisterScene("Startup", Startup);
-            for (int i = 0; i < levelData.sceneNames.Count; i++)
+            for (int i = 0; i < 25; i++)
             {
                 int level = i;
                 EngineHost.RegisterScene(levelData.sceneNames[i], () => Level(level));
             }
-            // Scene 25 is the train ride between levels.
+            // Scene 25 is the train ride to the map's goal; the scenes past it ride to the level that
+            // a kiosk sold.
             EngineHost.RegisterScene(levelData.sceneNames[25], () => InsideTrain());
+            for (int i = 26; i < levelData.sceneNames.Count; i++)
+            {
+                int level = levelData.trainSceneIndexes.IndexOf(i);
+                EngineHost.RegisterScene(levelData.sceneNames[i], () => InsideTrain(nextLevel: level));
+            }
         }
 
         /// <summary>The splash screen's logos and the hopping boot icon.</summary>

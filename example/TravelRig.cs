@@ -55,20 +55,24 @@ namespace Example
         }
 
         /// <summary>
-        /// The train ride between levels (scene 25): the HUD, Niko sitting at the window, the phone
-        /// call's conversation trigger and the music that fades as the train leaves. The manager
-        /// takes the map's goal (SystemMaster.mapSceneGoal) as the next level; the ride lasts about
-        /// animationDuration seconds before the train leaves.
+        /// The train ride between levels: the HUD, Niko sitting at the window, the phone call's
+        /// conversation trigger and the music that fades as the train leaves. Without a nextLevel
+        /// (scene 25) the manager takes the map's goal (SystemMaster.mapSceneGoal); with one (a
+        /// kiosk's ride) the phone call comes first. The ride lasts about animationDuration seconds
+        /// before the train leaves.
         /// </summary>
-        public static scrInsideTrainManager InsideTrain(float animationDuration = 1f)
+        public static scrInsideTrainManager InsideTrain(float animationDuration = 1f, int? nextLevel = null)
         {
             var hud = Hud();
             var cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
             cameraObject.AddComponent<Camera>();
+            // The phone call's trigger turns it.
+            cameraObject.AddComponent<PlayerCamera>();
 
             var train = new GameObject("InsideTrainManager");
             var manager = train.AddComponent<scrInsideTrainManager>();
-            manager.loadMapGoal = true;
+            manager.loadMapGoal = nextLevel == null;
+            manager.nextLevel = nextLevel ?? manager.nextLevel;
             manager.animationDuration = animationDuration;
             manager.textKey = "trainPhoneCall";
             manager.textbox = hud.GetComponentInChildren<scrTextbox>();

@@ -86,12 +86,32 @@ public class TravelTests : GameTest
         Assert.True(kiosk.fixedElevator.activeSelf);
         Assert.False(kiosk.brokenElevator.activeSelf);
 
-        RunUntil(() => SceneManager.GetActiveScene().name == "Level25", 600, "the train ride");
+        // The ride to level 3, with its phone call on the way.
+        RunUntil(() => SceneManager.GetActiveScene().name == "InsideTrain3", 600, "the train ride");
         var saved = SavedFile().generalGameData;
         Assert.True(saved.unlockedLevels[3]);
         Assert.Equal(0, saved.coinAmount);
-        Assert.Equal(25, saved.currentLevel);
-        AssertNoErrors();
+        Assert.Equal(levelData.trainSceneIndexes[3], saved.currentLevel);
+        string rideSave = File.ReadAllText(SavePath);
+        RideToLevel3();
+
+        // A start from the save made during the ride goes on the same way.
+        NewRun();
+        File.WriteAllText(SavePath, rideSave);
+        Example.Scenes.RegisterAll();
+        SceneManager.LoadScene("Boot");
+        RideToLevel3();
+
+        void RideToLevel3()
+        {
+            RunUntil(() => scrTextbox.instance != null && scrTextbox.instance.isOn, 900, "the phone call");
+            TalkTo("trainPhoneCall", alreadyTalking: true);
+            RunUntil(() => SceneManager.GetActiveScene().name == "Level3", 900, "the arrival in level 3");
+            Assert.Equal(3, Progress.currentLevel);
+            WaitForSave();
+            Assert.Equal(3, SavedFile().generalGameData.currentLevel);
+            AssertNoErrors();
+        }
     }
 
     [Fact]
