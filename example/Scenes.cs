@@ -66,6 +66,7 @@ namespace Example
             var go = new GameObject("SystemMaster") { tag = "SystemMaster" };
             go.AddComponent<SystemMaster>();
             go.AddComponent<scrGameSaveManager>();
+            go.AddComponent<scrSpeedRunData>();
             go.AddComponent<scrAudioMixerMaster>().mixer = new AudioMixer();
             go.AddComponent<scrRumbleManager>();
             ButtonIcons(go.AddComponent<scrDeviceManager>());

@@ -66,6 +66,11 @@ namespace Example
             cassettes.textMesh = UI(cassettes.gameObject, "Text").AddComponent<TextMeshProUGUI>();
             cassettes.title = UI(cassettes.gameObject, "Title").AddComponent<TextMeshProUGUI>();
             cassettes.artist = UI(cassettes.gameObject, "Artist").AddComponent<TextMeshProUGUI>();
+            // An icon for each cassette song of a world, in the order its jukebox plays them.
+            for (int i = 0; i < levelData.cassettesPerLevel.Max(); i++)
+            {
+                cassettes.icons.Add(UI(cassettes.gameObject, "Icon" + i));
+            }
 
             var fish = Hider("FishDisplayer").gameObject.AddComponent<scrFishDisplayer>();
             fish.hider = fish.GetComponent<scrUIhider>();
@@ -355,6 +360,25 @@ namespace Example
             bug.particleEffect = EngineHost.Prefab("BugParticles", p => p.AddComponent<ParticleSystem>());
             bug.noise = go.AddComponent<AudioSource>();
             return bug;
+        }
+
+        /// <summary>A butterfly among the level's butterflies, which their manager flies; coming close catches it.</summary>
+        public static scrBugButterfly Butterfly(Vector3 position)
+        {
+            if (GameObject.Find("ButterflyManager") == null) new GameObject("ButterflyManager", typeof(scrButterflyManager));
+            var butterflies = GameObject.Find("Butterflies") ?? new GameObject("Butterflies");
+            var go = Child(butterflies, "Butterfly");
+            go.transform.position = position;
+            var butterfly = go.AddComponent<scrBugButterfly>();
+            butterfly.flightSpeed = 0.2f;
+            butterfly.flightRage = 0.05f;
+            butterfly.functionality = Child(go, "Functionality");
+            butterfly.functionality.AddComponent<MeshRenderer>();
+            butterfly.trigger = TalkTrigger(go, new Vector3(1.5f, 2, 1.5f));
+            butterfly.audioClipsObtain = TalkClips("sndBugCatch");
+            butterfly.audioOneShot = TalkOneShot();
+            butterfly.particleEffect = EngineHost.Prefab("BugParticles", p => p.AddComponent<ParticleSystem>());
+            return butterfly;
         }
 
         /// <summary>A note that queues its notification (text key) on the HUD once waitFor seconds have passed.</summary>

@@ -67,6 +67,11 @@ namespace Example
             tools.NearFocus = toggle("NearFocus", false);
             tools.btnResetCam = UI(menu, "ResetCam").AddComponent<UnityEngine.UI.Button>();
             tools.btnResetCam.onClick.AddListener(tools.ResetCam);
+            // The counter buttons, each adding one.
+            UI(menu, "AddCoin").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => tools.AddCoin(1));
+            UI(menu, "AddCassette").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => tools.AddCassette(1));
+            UI(menu, "AddBug").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => tools.AddBug(1));
+            UI(menu, "AddKey").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => tools.AddKey(1));
             tools.txtCoin = UI(menu, "Coins").AddComponent<TextMeshProUGUI>();
             tools.txtBug = UI(menu, "Bugs").AddComponent<TextMeshProUGUI>();
             tools.txtCassette = UI(menu, "Cassettes").AddComponent<TextMeshProUGUI>();

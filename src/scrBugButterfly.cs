@@ -91,7 +91,10 @@ public class scrBugButterfly : MonoBehaviour
 			UIbugs = GameObject.FindGameObjectWithTag("UIbugs").GetComponent<scrUIhider>();
 		}
 
-		scrButterflyManager.Instance.Register(this);
+		if (scrButterflyManager.Instance != null)
+		{
+			scrButterflyManager.Instance.Register(this);
+		}
 	}
 
 	public void ManagedUpdate()
@@ -279,6 +282,9 @@ public class scrBugButterfly : MonoBehaviour
 	private void OnDisable()
 	{
         HandleFlight();
-		scrButterflyManager.Instance.Deregister(this);
+		if (scrButterflyManager.Instance != null)
+		{
+			scrButterflyManager.Instance.Deregister(this);
+		}
 	}
 }

@@ -111,6 +111,22 @@ public class CollectibleTests : GameTest
     }
 
     [Fact]
+    public void AButterflyIsCaughtOnApproachAndItsLevelIsLeftWithoutError()
+    {
+        StartWorld(2, () => Example.Scenes.Butterfly(new Vector3(0, 0.5f, 5)));
+
+        InputSystemHost.Press("<Keyboard>/w");
+        RunUntil(() => scrWorldSaveDataContainer.instance.bugAmount == 1, 240, "the butterfly caught");
+        InputSystemHost.Release("<Keyboard>/w");
+        Assert.False(Object.FindObjectOfType<scrBugButterfly>().functionality.activeSelf);
+
+        SceneManager.LoadScene("TestWorld");
+        RunUntil(() => scrWorldSaveDataContainer.instance != null && scrWorldSaveDataContainer.instance.worldLoaded, 60, "the world again");
+        Assert.Equal(1, SavedFile().worldsData[1].bugAmount);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void NotificationsShowNewestFirstAndATimedOneRunsOut()
     {
         StartWorld(2, () =>

@@ -174,8 +174,13 @@ public class SnailTests : GameTest
         InputSystemHost.Release("<Keyboard>/w");
         EngineHost.Frames(2);
         Assert.True(speaker.isPlaying);
-        Assert.Equal("Song 3", Object.FindObjectOfType<scrCassetteDisplayer>().title.text);
-        Assert.True(Object.FindObjectOfType<scrCassetteDisplayer>().visible);
+        var displayer = Object.FindObjectOfType<scrCassetteDisplayer>();
+        Assert.Equal("Song 3", displayer.title.text);
+        Assert.True(displayer.visible);
+        // the playing song's icon, the second collected, is enlarged and drawn on top
+        Assert.Equal(new Vector3(1.6f, 1.6f, 1.6f), displayer.icons[1].transform.localScale);
+        Assert.Equal(Vector3.one, displayer.icons[0].transform.localScale);
+        Assert.Equal(displayer.icons[1].transform, displayer.transform.GetChild(displayer.transform.childCount - 1));
         AssertNoErrors();
     }
 

@@ -64,11 +64,11 @@ public class ToolTests : GameTest
         Tap("9");
         Assert.True(tools.UIparent.activeSelf);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        tools.AddCoin(3);
-        tools.AddBug(2);
+        foreach (var name in new[] { "AddCoin", "AddCoin", "AddBug" })
+            tools.UIparent.transform.Find(name).GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
         EngineHost.Frame();
-        Assert.Equal(3, save.coinAmount);
-        Assert.Equal(("Coins: 3", "Bugs: 2"), (tools.txtCoin.text, tools.txtBug.text));
+        Assert.Equal(2, save.coinAmount);
+        Assert.Equal(("Coins: 2", "Bugs: 1"), (tools.txtCoin.text, tools.txtBug.text));
         Tap("9");
         Assert.False(tools.UIparent.activeSelf);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);

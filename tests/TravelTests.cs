@@ -150,6 +150,7 @@ public class TravelTests : GameTest
 
         // The logo has shown for its time, but the credits still roll: the train waits for them.
         EngineHost.RunFor(ending.durationLogoShow + 0.5f);
+        Assert.True(scrSpeedRunData.SpeedRunData.onEndingScreen);
         Assert.False(ending.credits.ended);
         Assert.Equal(1f, ending.endingGroup.alpha);
         Assert.False(scrTrainManager.instance.isLoadingNewScene);
