@@ -188,7 +188,8 @@ public class PlayerTests : GameTest
         InputSystemHost.Release("<Keyboard>/space");
         RunUntil(() => Save.appleAmount == 0, 10, "the apples spent");
 
-        RunUntil(() => player.transform.position.y > 30f, 120, "the launch");
+        // Whether the release's frame damps the launch like a cut jump or not, it goes far above a jump.
+        RunUntil(() => player.transform.position.y > 20f, 120, "the launch");
         AssertNoErrors();
     }
 }

@@ -178,9 +178,10 @@ public class RenderingTests : GameTest
     [Fact]
     public void TheFrameLimiterHoldsTheFrameRateToTheMaxFramerateOption()
     {
-        Option<IntOption>("MaxFramerate").Value = 60;
         EngineHost.Build(() => Example.Scenes.FrameLimiter());
         EngineHost.Frame();
+        // After the slow first frame, a change of rate sets the limiter's deadline to now.
+        Option<IntOption>("MaxFramerate").Value = 60;
 
         var clock = Stopwatch.StartNew();
         EngineHost.Frames(30);
