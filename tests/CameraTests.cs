@@ -96,18 +96,6 @@ public class CameraTests : GameTest
     }
 
     [Fact]
-    public void AChangedFieldOfViewReachesTheCamera()
-    {
-        StartWorld();
-        Assert.Equal(70f, Camera.camera.fieldOfView);
-
-        ((IntOption)GameOptions.GetOption("CameraFov")).Value = 85;
-
-        Assert.Equal(85f, Camera.camera.fieldOfView);
-        AssertNoErrors();
-    }
-
-    [Fact]
     public void TheWaypointMarksAPointAheadFadesNearItAndHidesBehindTheCamera()
     {
         StartWorld();

@@ -4,8 +4,8 @@ namespace Zenvoto
 {
     /// <summary>
     /// Serializable copy of Chromatic Aberration settings. The stack blends it between volumes and
-    /// turns the effect on only when the blended Intensity is above 0. As with VignetteSettings,
-    /// keep the initializer and Reset in step.
+    /// turns the effect on only when the blended Intensity is above 0. Its default is set in Reset,
+    /// which the constructor calls.
     /// </summary>
     [System.Serializable]
     public class ChromaticAberrationSettings

@@ -18,7 +18,6 @@ namespace Zenvoto
         /// </summary>
         public Camera Camera
         {
-            get => m_Camera;
             set
             {
                 m_Camera = value;

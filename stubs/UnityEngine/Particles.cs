@@ -1,35 +1,22 @@
 // Stand-in for Unity's particle system (ParticleSystem and its main and emission modules): no particle is
-// simulated or drawn. The system keeps whether it plays, how many particles it has been told to emit, and
-// the module values set through the modules, which write through to it as the engine's module structs do.
+// simulated or drawn. The system keeps the module values set through the modules, which write through to
+// it as the engine's module structs do.
 namespace UnityEngine
 {
     public class ParticleSystem : Component, IEngineComponent
     {
-        bool playing;
-        int emitted;
         MinMaxGradient startColor = Color.white;
         MinMaxCurve rateOverTime = 10f;
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
-        /// <summary>Starts this system and the systems below it.</summary>
-        public void Play()
-        {
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = true;
-        }
-
-        /// <summary>Stops this system and the systems below it from emitting.</summary>
-        public void Stop()
-        {
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>(true)) ps.playing = false;
-        }
-
-        /// <summary>Emits that many particles at once, whether the system plays or not.</summary>
-        public void Emit(int count) => emitted += Mathf.Max(count, 0);
+        public void Play() { }
+        public void Stop() { }
+        public void Emit(int count) { }
 
         void IEngineComponent.OnActivated() { }
-        void IEngineComponent.OnDestroyed() => playing = false;
+        void IEngineComponent.OnDestroyed() { }
         void IEngineComponent.CopiedFrom(Component source)
         {
             var s = (ParticleSystem)source;

@@ -104,7 +104,6 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
     {
         internal int index;
         internal LoadSceneMode mode;
-        public Scene Scene => new Scene(index);
         public AsyncOperation ActivateAsync() => SceneRegistry.Queue(index, mode);
     }
 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// One of the behaviours that scrCullingManager lists among its cullable types.
+public class scrWaterBob : MonoBehaviour
+{
+}
