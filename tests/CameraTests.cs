@@ -56,6 +56,13 @@ public class CameraTests : GameTest
         Assert.Equal(3.4f, Distance, 1);
         Assert.True(Camera.transform.position.y > 0f);
         AssertLooksAtThePlayer();
+
+        // A flick that would take it 250 degrees up in one frame stops at the top limit.
+        InputSystemHost.Set("<Gamepad>/rightStick", Vector2.zero);
+        InputSystemHost.Set("<Mouse>/delta", new Vector2(0f, -125f));
+        EngineHost.RunFor(1f);
+
+        Assert.Equal(Camera.MaxVerticalAngle, Pitch, 0);
         AssertNoErrors();
     }
 

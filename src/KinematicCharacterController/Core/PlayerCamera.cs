@@ -189,6 +189,9 @@ namespace KinematicCharacterController.Core
                 TargetDistance = zoomInput;
             }
 
+            // Callers may have handed it a raw eulerAngles.x; wrapped before the look input is
+            // added, so a look past a limit stops at that limit.
+            _targetVerticalAngle = Mathf.DeltaAngle(0f, _targetVerticalAngle);
             if (!blockInput && (rotationInput.x != 0f || rotationInput.y != 0f))
             {
                 // Looking around takes over from an angle request, except in a passive zone,
@@ -217,7 +220,7 @@ namespace KinematicCharacterController.Core
             }
             _planarDirection = PlanarDirection(_planarDirection, Vector3.forward);
 
-            _targetVerticalAngle = Mathf.Clamp(Mathf.DeltaAngle(0f, _targetVerticalAngle), MinVerticalAngle, MaxVerticalAngle);
+            _targetVerticalAngle = Mathf.Clamp(_targetVerticalAngle, MinVerticalAngle, MaxVerticalAngle);
             _currentVerticalAngle = Mathf.Lerp(_currentVerticalAngle, _targetVerticalAngle, Sharpness(VerticalSharpness, deltaTime));
 
             _currentFollowPosition = Vector3.Lerp(_currentFollowPosition, FollowTransform.position, Sharpness(FollowSharpness, deltaTime));
