@@ -67,6 +67,24 @@ public class CameraTests : GameTest
     }
 
     [Fact]
+    public void CenterCameraTurnsTheCameraBehindThePlayer()
+    {
+        Standing();
+        InputSystemHost.Press("<Keyboard>/d");
+        EngineHost.Frames(10);
+        InputSystemHost.Release("<Keyboard>/d");
+        EngineHost.Frames(10);
+        Assert.Equal(0f, Camera.transform.eulerAngles.y, 0);
+
+        InputSystemHost.Press("<Keyboard>/q");
+        EngineHost.RunFor(1f);
+
+        Assert.Equal(90f, Camera.transform.eulerAngles.y, 0);
+        AssertLooksAtThePlayer();
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void ACameraAreaHoldsItsAngleAndDistanceWhileThePlayerIsInside()
     {
         var player = Standing(() => Example.Scenes.PassiveCameraArea(new Vector3(0f, 1f, 8f), new Vector3(6f, 4f, 6f), new Vector3(30f, 90f, 0f), 5f));

@@ -99,6 +99,7 @@ namespace KinematicCharacterController.Core
         private const float SkipStep = 0.01f;
         private const int MaxRaycastSteps = 16;
         private const float RequestReached = 0.1f;
+        private const float CenterCameraDamping = 10f;
 
         private Vector3 _planarDirection = Vector3.forward;
         private float _currentVerticalAngle;
@@ -202,6 +203,12 @@ namespace KinematicCharacterController.Core
                 }
                 _planarDirection = Quaternion.AngleAxis(rotationInput.x * RotationSpeed, Vector3.up) * _planarDirection;
                 _targetVerticalAngle -= rotationInput.y * RotationSpeed;
+            }
+
+            // Center Camera turns the camera behind the player, the way the player faces.
+            if (state == States.FreeRoam && !blockInput && GameInput.GetButtonDown("CenterCamera", GameInputFilter.GAME))
+            {
+                RequestAngle(new Vector3(_targetVerticalAngle, MyCharacterController.instance.directionObject.transform.eulerAngles.y, 0f), CenterCameraDamping);
             }
 
             if (_angleRequested)
