@@ -99,9 +99,12 @@ public class GadgetTests : GameTest
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => glider.isOn, 120, "the take-off");
         InputSystemHost.Release("<Keyboard>/w");
+        InputSystemHost.Press("<Keyboard>/d");
         EngineHost.RunFor(0.5f);
+        InputSystemHost.Release("<Keyboard>/d");
 
         Assert.True(glider.transform.position.z < home.z - 1f, "the glider flew off, at " + glider.transform.position);
+        Assert.True(glider.transform.eulerAngles.y > 200f, "D turned the glider right, to " + glider.transform.eulerAngles.y);
         Assert.True(Vector3.Distance(glider.transform.position, player.transform.position) < 0.2f, "the player hangs on");
         Assert.True(player.blockMovementInput);
         Assert.True(glider.NikoImage.activeSelf);

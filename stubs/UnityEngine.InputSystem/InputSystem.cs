@@ -237,17 +237,9 @@ namespace UnityEngine.InputSystem
             InputSystem.pending.Add((control, value));
         }
 
-        /// <summary>Sets a virtual axis or button of the legacy UnityEngine.Input ("Horizontal", "Jump",
-        /// "TriggerLeft"...): GetAxis reads the value, GetButton reads whether it is not zero.</summary>
-        public static void SetLegacyAxis(string axisName, float value) => Input.legacyAxes[axisName] = value;
-
         /// <summary>Back to a fresh keyboard and mouse with nothing held, no gamepad, no control scheme,
-        /// no pending changes, no running rebind and no legacy axes; enabled maps are disabled.</summary>
-        public static void Reset()
-        {
-            InputSystem.ResetState();
-            Input.legacyAxes.Clear();
-        }
+        /// no pending changes and no running rebind; enabled maps are disabled.</summary>
+        public static void Reset() => InputSystem.ResetState();
 
         static InputControl Find(string controlPath)
         {

@@ -1,10 +1,13 @@
 // Stand-in for the Unity engine's legacy input class (UnityEngine.Input) and KeyCode. Keys, mouse
 // buttons and joysticks are read from the Input System stand-in's devices (set by the host through
-// InputSystemHost); the named virtual axes and buttons of the old input manager ("Horizontal", "Jump",
-// "TriggerLeft"...) hold what the host sets with InputSystemHost.SetLegacyAxis.
+// InputSystemHost); so are the named virtual axes and buttons of the old input manager ("Horizontal",
+// "Jump", "TriggerLeft"...), through the controls that Resources/Input/InputManager.json gives each name:
+// { "Horizontal": { "negative": ["<Keyboard>/a", "<Gamepad>/leftStick/left"], "positive": ["<Keyboard>/d"] }, ... }
+// An axis reads its most pressed positive control less its most pressed negative one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 
@@ -17,9 +20,17 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static readonly Dictionary<string, float> legacyAxes = new Dictionary<string, float>(StringComparer.Ordinal);
+        static Dictionary<string, Dictionary<string, string[]>> axes;
 
-        public static float GetAxis(string axisName) => legacyAxes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxis(string axisName)
+        {
+            axes ??= JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string[]>>>(Resources.Load<TextAsset>("Input/InputManager").text);
+            if (!axes.TryGetValue(axisName, out var axis)) throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+            return Pressed(axis, "positive") - Pressed(axis, "negative");
+        }
+
+        static float Pressed(Dictionary<string, string[]> axis, string side) =>
+            axis.TryGetValue(side, out var paths) ? paths.SelectMany(InputSystem.InputSystem.Resolve).Select(c => c.ReadScalar()).DefaultIfEmpty(0f).Max() : 0f;
 
         public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
 
