@@ -99,6 +99,7 @@ namespace KinematicCharacterController.Core
         private const float SkipStep = 0.01f;
         private const int MaxRaycastSteps = 16;
         private const float RequestReached = 0.1f;
+        private const float CenterCameraDamping = 10f;
 
         private Vector3 _planarDirection = Vector3.forward;
         private float _currentVerticalAngle;
@@ -189,6 +190,9 @@ namespace KinematicCharacterController.Core
                 TargetDistance = zoomInput;
             }
 
+            // Callers may have handed it a raw eulerAngles.x; wrapped before the look input is
+            // added, so a look past a limit stops at that limit.
+            _targetVerticalAngle = Mathf.DeltaAngle(0f, _targetVerticalAngle);
             if (!blockInput && (rotationInput.x != 0f || rotationInput.y != 0f))
             {
                 // Looking around takes over from an angle request, except in a passive zone,
@@ -199,6 +203,12 @@ namespace KinematicCharacterController.Core
                 }
                 _planarDirection = Quaternion.AngleAxis(rotationInput.x * RotationSpeed, Vector3.up) * _planarDirection;
                 _targetVerticalAngle -= rotationInput.y * RotationSpeed;
+            }
+
+            // Center Camera turns the camera behind the player, the way the player faces.
+            if (state == States.FreeRoam && !blockInput && GameInput.GetButtonDown("CenterCamera", GameInputFilter.GAME))
+            {
+                RequestAngle(new Vector3(_targetVerticalAngle, MyCharacterController.instance.directionObject.transform.eulerAngles.y, 0f), CenterCameraDamping);
             }
 
             if (_angleRequested)
@@ -217,7 +227,7 @@ namespace KinematicCharacterController.Core
             }
             _planarDirection = PlanarDirection(_planarDirection, Vector3.forward);
 
-            _targetVerticalAngle = Mathf.Clamp(Mathf.DeltaAngle(0f, _targetVerticalAngle), MinVerticalAngle, MaxVerticalAngle);
+            _targetVerticalAngle = Mathf.Clamp(_targetVerticalAngle, MinVerticalAngle, MaxVerticalAngle);
             _currentVerticalAngle = Mathf.Lerp(_currentVerticalAngle, _targetVerticalAngle, Sharpness(VerticalSharpness, deltaTime));
 
             _currentFollowPosition = Vector3.Lerp(_currentFollowPosition, FollowTransform.position, Sharpness(FollowSharpness, deltaTime));
