@@ -176,7 +176,8 @@ namespace Example
         static OptionsTabMenu MenuTab(GameObject parent, string name, ResetGroup? group, Action<GameObject> rows)
         {
             var go = UI(parent, name);
-            go.AddComponent<CanvasGroup>();
+            // The options menu above is disabled while a tab is open.
+            go.AddComponent<CanvasGroup>().ignoreParentGroups = true;
             var mask = UI(go, "Mask");
             ((RectTransform)mask.transform).sizeDelta = new Vector2(900, MenuRowHeight * 5);
             var layout = UI(mask, "Layout");

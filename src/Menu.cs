@@ -29,7 +29,22 @@ public class Menu : MonoBehaviour
     public UnityEvent OnMenuClosed = new UnityEvent();
 
     public bool IsOpen { get; set; }
-    public bool IsDisabled { get; set; }
+
+    /// <summary>
+    /// The CanvasGroup of a disabled menu takes no clicks or presses, so a menu under another stays
+    /// in view but cannot be used.
+    /// </summary>
+    public bool IsDisabled
+    {
+        get => _isDisabled;
+        set
+        {
+            _isDisabled = value;
+            CanvasGroup.interactable = !value;
+        }
+    }
+
+    private bool _isDisabled;
 
     private RectTransform _rectTransform;
     public RectTransform rectTransform

@@ -176,6 +176,9 @@ public class MenuTests : GameTest
         Assert.True(main.IsDisabled);
         Assert.Equal(2, MenuHelpers.GetActiveMenuCount());
         Assert.Same(options.GameplayButton.gameObject, Selected);
+        main.ExitButton.OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineHost.Frames(30);
+        Assert.False(EngineHost.QuitRequested);
 
         SelectByMoving(options.BackButton, MoveDirection.Down);
         Submit();

@@ -1,7 +1,8 @@
 // Stand-in for Unity's canvas types (UnityEngine): Canvas (target display and camera kept),
 // CanvasGroup (alpha kept within 0..1; a group that is not interactable disables the selectables
-// under it), CanvasRenderer (keeps whether it is culled) and RectTransformUtility (screen point to a
-// point in a rectangle, by intersecting the rectangle's plane). Nothing is drawn.
+// under it, up to a group that ignores its parent groups), CanvasRenderer (keeps whether it is
+// culled) and RectTransformUtility (screen point to a point in a rectangle, by intersecting the
+// rectangle's plane). Nothing is drawn.
 namespace UnityEngine
 {
     public sealed class Canvas : Behaviour
@@ -17,8 +18,11 @@ namespace UnityEngine
     {
         [SerializeField] float alphaValue = 1f;
         [SerializeField] bool interactableValue = true;
+        [SerializeField] bool ignoreParentGroupsValue;
         public float alpha { get => alphaValue; set => alphaValue = Mathf.Clamp01(value); }
         public bool interactable { get => interactableValue; set => interactableValue = value; }
+        /// <summary>Host-facing: the groups above this one do not count for what is under it.</summary>
+        public bool ignoreParentGroups { get => ignoreParentGroupsValue; set => ignoreParentGroupsValue = value; }
     }
 
     public sealed class CanvasRenderer : Component

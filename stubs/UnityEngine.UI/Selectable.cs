@@ -54,12 +54,17 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>False when an enabled CanvasGroup on this object or above it is not interactable.</summary>
+        /// <summary>False when an enabled CanvasGroup on this object or above it, up to one that ignores
+        /// its parent groups, is not interactable.</summary>
         internal bool InteractionAllowed()
         {
             for (var t = transform; t != null; t = t.parent)
                 foreach (var g in t.GetComponents<CanvasGroup>())
-                    if (g.enabled && !g.interactable) return false;
+                {
+                    if (!g.enabled) continue;
+                    if (!g.interactable) return false;
+                    if (g.ignoreParentGroups) return true;
+                }
             return true;
         }
 
