@@ -63,8 +63,13 @@ namespace Example
             go.AddComponent<scrAudioMixerMaster>().mixer = new AudioMixer();
             go.AddComponent<scrRumbleManager>();
             ButtonIcons(go.AddComponent<scrDeviceManager>());
-            go.AddComponent<EventSystem>();
-            go.AddComponent<GameInput>().Actions = InputActionAsset.FromJson(Resources.Load<TextAsset>("Input/GameControls").text);
+            var actions = InputActionAsset.FromJson(Resources.Load<TextAsset>("Input/GameControls").text);
+            var ui = actions.FindActionMap("UI");
+            // The event system plays the UI input module, which is handed the UI map's actions.
+            var events = go.AddComponent<EventSystem>();
+            events.move = ui.FindAction("Navigate");
+            events.submit = ui.FindAction("Submit");
+            go.AddComponent<GameInput>().Actions = actions;
 
             var localization = Child(go, "Localization");
             localization.tag = "localizationManager";

@@ -9,9 +9,8 @@ using Xunit;
 
 /// <summary>
 /// The menus as a player meets them in a level: Pause opens the main menu, its buttons lead to the
-/// options and out of the game, popups ask, and Pause or Back closes what is open. There is no
-/// input module, so the tests hand move and submit events to the selected object as the event
-/// system would.
+/// options and out of the game, popups ask, and Pause or Back closes what is open. The arrow keys,
+/// the stick and the d-pad move the selection, and Enter or the pad's south button submit it.
 /// </summary>
 public class MenuTests : GameTest
 {
@@ -37,26 +36,18 @@ public class MenuTests : GameTest
 
     internal static GameObject Selected => EventSystem.current.currentSelectedGameObject;
 
-    /// <summary>Submit (Enter, or the pad's south button) on the selected object.</summary>
+    /// <summary>Enter on the selected object.</summary>
     internal static void Submit()
     {
         Assert.NotNull(Selected);
-        ExecuteEvents.Execute(Selected, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+        Tap("<Keyboard>/enter");
     }
 
-    /// <summary>A move (arrow key or stick) on the selected object.</summary>
+    /// <summary>An arrow key, which moves the selection one step.</summary>
     internal static void Move(MoveDirection direction)
     {
         Assert.NotNull(Selected);
-        var vector = direction switch
-        {
-            MoveDirection.Left => new Vector2(-1, 0),
-            MoveDirection.Right => new Vector2(1, 0),
-            MoveDirection.Up => new Vector2(0, 1),
-            _ => new Vector2(0, -1)
-        };
-        var data = new AxisEventData(EventSystem.current) { moveDir = direction, moveVector = vector };
-        ExecuteEvents.Execute<IMoveHandler>(Selected, data, (h, d) => h.OnMove((AxisEventData)d));
+        Tap("<Keyboard>/" + direction.ToString().ToLowerInvariant() + "Arrow");
     }
 
     /// <summary>Opens the main menu with Pause and waits for its open animation.</summary>
@@ -117,20 +108,22 @@ public class MenuTests : GameTest
         EngineHost.Frames(15);
     }
 
-    /// <summary>Back on the options menu, then OK or Cancel on "Apply current settings?"; returns once
-    /// what the answer does has come about.</summary>
+    /// <summary>Back on the options menu, then OK or Cancel on "Apply current settings?" with a pad;
+    /// returns once what the answer does has come about.</summary>
     internal static void BackAndAnswer(OptionsMenu options, bool ok, System.Func<bool> done, string what)
     {
         SelectByMoving(options.BackButton, MoveDirection.Down);
         Submit();
         Assert.True(options.Popup.IsOpen);
         Assert.Equal("Apply current settings?", options.Popup.Text.text);
+        InputSystemHost.AddGamepad();
         if (!ok)
         {
-            Move(MoveDirection.Right);
+            Tap("<Gamepad>/dpad/right");
         }
         Assert.Same((ok ? options.Popup.OKButton : options.Popup.CancelButton).gameObject, Selected);
-        Press(done, what);
+        Tap("<Gamepad>/buttonSouth");
+        RunUntil(done, 60, what);
     }
 
     [Fact]
@@ -293,10 +286,18 @@ public class MenuTests : GameTest
         File.Delete(Path.Combine(DataPath, "PlayerPrefs.json"));
         var main = OpenMainMenu();
 
-        Move(MoveDirection.Down);
-        Move(MoveDirection.Down);
+        // A held stick moves at once, and again only after the repeat delay of half a second.
+        InputSystemHost.AddGamepad();
+        InputSystemHost.Set("<Gamepad>/leftStick", new Vector2(0, -1));
+        EngineHost.Frame();
+        Assert.Same(main.OptionsButton.gameObject, Selected);
+        EngineHost.Frames(25);
+        Assert.Same(main.OptionsButton.gameObject, Selected);
+        EngineHost.Frames(10);
         Assert.Same(main.ExitButton.gameObject, Selected);
-        Press(() => EngineHost.QuitRequested, "the quit");
+        InputSystemHost.Set("<Gamepad>/leftStick", Vector2.zero);
+        Tap("<Gamepad>/buttonSouth");
+        RunUntil(() => EngineHost.QuitRequested, 60, "the quit");
 
         Assert.Equal(1920, PlayerPrefs.GetInt("Screenmanager Resolution Width"));
         Assert.Equal(1080, PlayerPrefs.GetInt("Screenmanager Resolution Height"));
