@@ -309,12 +309,12 @@ namespace Example
             ball.AddComponent<Rigidbody>();
             MiniAudio(ball, "sndHamsterballRoll");
             master.hamsterball = ball;
-            master.bottom = Child(ball, "Bottom").AddComponent<scrHamsterJumpCheck>();
+            master.visuals = Child(ball, "Visuals");
+            master.bottom = Child(master.visuals, "Bottom").AddComponent<scrHamsterJumpCheck>();
             master.bottom.transform.localPosition = new Vector3(0, -0.5f, 0);
             var bottomBox = master.bottom.gameObject.AddComponent<BoxCollider>();
             bottomBox.isTrigger = true;
             bottomBox.size = new Vector3(0.25f, 0.1f, 0.25f);
-            master.visuals = Child(ball, "Visuals");
             master.ballVisual = Child(master.visuals, "Ball");
             master.ballVisual.AddComponent<MeshRenderer>();
             master.nikoInBall = Child(go, "RiderInBall");
@@ -361,6 +361,7 @@ namespace Example
             master.NPCTrigger = NPC("HamsterQuest", npc, "hamsterQuest");
             master.NPC = master.NPCTrigger.gameObject;
             master.NPCReward = NPC("HamsterReward", npc, "hamsterReward").gameObject;
+            master.NPCReward.SetActive(false);
             master.NPCReward.AddComponent<scrHopOnBump>();
             master.NPCRewardIcon = Child(master.NPCReward, "RewardIcon");
 

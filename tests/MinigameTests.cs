@@ -103,6 +103,7 @@ public class MinigameTests : GameTest
     {
         scrHamsterballMaster course = null;
         var player = StartWorld(2, () => course = Example.Scenes.HamsterballCourse(new Vector3(0, 2, 6), 6, new Vector3(8, 0, 0), new Vector3(-3, 0, 0), new Vector3(0, 1, 14), new Vector3(0, 1, 20)));
+        Assert.False(course.NPCReward.activeSelf);
 
         InputSystemHost.Press("<Keyboard>/w");
         EngineHost.Frames(10);
@@ -110,12 +111,16 @@ public class MinigameTests : GameTest
         RunUntil(() => course.hamsterball.activeSelf, 120, "the dive into the ball");
         InputSystemHost.Release("<Keyboard>/leftShift");
         Assert.True(player.blockMovementInput);
+        var ball = course.hamsterball.transform;
+        RunUntil(() => course.seedCount == 1 && Mathf.Abs(ball.up.y + 0.7f) < 0.15f, 200, "the ball past a seed, turned 135 degrees");
+        float groundY = ball.position.y;
+        Tap("<Keyboard>/space");
+        RunUntil(() => ball.position.y > groundY + 0.005f, 10, "the jump in the ball");
         RunUntil(() => course.seedCount == 0, 400, "every seed rolled over");
         InputSystemHost.Release("<Keyboard>/w");
         EngineHost.Frames(2);
-        InputSystemHost.Press("<Keyboard>/e");
-        EngineHost.Frames(2);
-        InputSystemHost.Release("<Keyboard>/e");
+        Tap("<Keyboard>/e");
+        RunUntil(() => Mathf.Abs(player.transform.position.x + 3f) < 0.05f, 30, "the player at the exit");
 
         Assert.False(course.hamsterball.activeSelf);
         Assert.True(course.hamsterballStart.activeSelf);
@@ -123,7 +128,6 @@ public class MinigameTests : GameTest
         Assert.False(course.NPC.activeSelf);
         Assert.Equal(2, course.seedUIParent.GetComponentsInChildren<UnityEngine.UI.Image>().Length);
         Assert.False(player.blockMovementInput);
-        Assert.Equal(-3f, player.transform.position.x, 1);
         Assert.Equal(new[] { "sunflowerSeed0", "sunflowerSeed1" }, SavedWorld().miscFlags);
         AssertNoErrors();
     }

@@ -19,7 +19,7 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody => transform.GetComponentInParent<Rigidbody>();
         /// <summary>The collider's shape in its own space, before the transform.</summary>
         internal virtual Bounds LocalBounds => new Bounds(Vector3.zero, Vector3.one);
-        public Bounds bounds
+        public virtual Bounds bounds
         {
             get
             {
@@ -55,7 +55,11 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        internal override Bounds LocalBounds => new Bounds(center, Vector3.one * radius * 2f);
+        /// <summary>A sphere's bounds are its centre ± radius × its largest absolute scale, whatever its rotation.</summary>
+        public override Bounds bounds
+        {
+            get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.one * radius * 2f * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z))); }
+        }
         internal override void CopyShape(Collider s) { var b = (SphereCollider)s; center = b.center; radius = b.radius; }
     }
 
