@@ -254,7 +254,8 @@ namespace Example
         /// <summary>
         /// The carry-without-jumping quest: Serschel (carryQuest) at giver has lost Louist, who
         /// waits at louist to be carried to the destination; more than maxJumps jumps on the way
-        /// throw him off. A counter above the player shows the jumps left.
+        /// throw him off. A counter above the player shows the jumps left. Serschel, happy then
+        /// (carryReward, then carryPost), gives the coin saved under the quest's flag.
         /// </summary>
         public static scrCarryWithoutJumpQuest CarryWithoutJump(Vector3 giver, Vector3 louist, Vector3 destination, int maxJumps)
         {
@@ -264,7 +265,7 @@ namespace Example
             quest.SerschelSearch = Child(root, "SerschelSearch");
             quest.startTextboxTrigger = QuestNPC(quest.SerschelSearch, "Serschel", giver, "carryQuest");
             quest.SerschelHappy = Child(root, "SerschelHappy");
-            QuestNPC(quest.SerschelHappy, "SerschelHappy", giver, "carryReward");
+            CoinsAfterConversation(QuestNPC(quest.SerschelHappy, "SerschelHappy", giver, "carryReward"), quest.myFlag, "carryReward", "carryPost");
             quest.LouistLost = Child(root, "LouistLost");
             quest.carrable = Carrable("Louist", louist, quest.startTextboxTrigger);
             quest.carrable.transform.SetParent(quest.LouistLost.transform, true);

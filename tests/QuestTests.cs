@@ -218,6 +218,15 @@ public class QuestTests : GameTest
         RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("main"), 300, "the coin");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
         Assert.Equal(new[] { "main" }, SavedFile().worldsData[6].coinFlags);
+
+        // back in the level, the saved coin restores the quest as done
+        var done = dragon;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("TestWorld");
+        RunUntil(() => dragon != done && dragon.questCompleted, 60, "the quest restored");
+        EngineHost.Frame();
+        Assert.True(dragon.Reward.activeSelf);
+        Assert.True(dragon.wind.activeSelf);
+        Assert.Equal("pellyPost", dragon.pellyRewardTrigger.conversation);
         AssertNoLoggedExceptions();
         AssertNoErrors();
     }
@@ -253,6 +262,13 @@ public class QuestTests : GameTest
         Assert.True(quest.SerschelHappy.activeSelf);
         Assert.False(quest.SerschelSearch.activeSelf);
         Assert.False(louist.isBeingCarried);
+
+        // back at Serschel, happy now, for the coin
+        HoldUntil("<Keyboard>/s", () => scrActionButtonPromt.instance.textMesh.text == "Talk", 300, "Serschel's talk prompt");
+        Assert.Equal("carryReward", Talk());
+        RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("carrynojump"), 300, "the coin");
+        RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
+        Assert.Equal(new[] { "carrynojump" }, SavedFile().worldsData[7].coinFlags);
         AssertNoLoggedExceptions();
         AssertNoErrors();
     }

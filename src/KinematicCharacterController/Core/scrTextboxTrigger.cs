@@ -74,13 +74,17 @@ public class scrTextboxTrigger : MonoBehaviour
 
     public enum IconType {talk, quest, reward} 
 
+    // In Awake, so that another object's Start can call ChangeIcon before this one's Start has run.
+    private void Awake() {
+        scrIcon = objIcon.GetComponent<scrNPCIcon>();
+    }
+
     private void Start() {
         objTextbox = scrTextbox.instance;
         scrCharacter = MyCharacterController.instance;
         scrCamera = PlayerCamera.instance;
         actionButton = scrActionButtonPromt.instance;
         rndIcon = objIcon.GetComponent<SpriteRenderer>();
-        scrIcon = objIcon.GetComponent<scrNPCIcon>();
         // usesCamera is always true, so the follow point is always inserted.
         usesCamera = true;
         worldData = scrWorldSaveDataContainer.instance;
