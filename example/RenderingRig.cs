@@ -89,6 +89,26 @@ namespace Example
             return bank;
         }
 
+        /// <summary>
+        /// A 40 by 40 terrain with its corner at position, a 4 by 4 detail grid whose one grass
+        /// prototype grows in the given cells, and the optimizer that bakes and draws its grass.
+        /// </summary>
+        public static scrTerrainDetailOptimizer GrassTerrain(Vector3 position, params (int x, int y)[] cells)
+        {
+            var go = new GameObject("Terrain");
+            go.transform.position = position;
+            var data = new TerrainData { size = new Vector3(40f, 10f, 40f), detailWidth = 4, detailHeight = 4,
+                detailPrototypes = new[] { new DetailPrototype { prototypeTexture = new Texture2D(64, 64, TextureFormat.RGBA32, false) { name = "Grass" } } } };
+            var layer = new int[4, 4];
+            foreach (var (x, y) in cells) layer[y, x] = 1;
+            data.SetDetailLayer(0, 0, 0, layer);
+            go.AddComponent<Terrain>().terrainData = data;
+            var grass = go.AddComponent<scrTerrainDetailOptimizer>();
+            grass.material = new Material(Shader.Find("GrassInstanced")) { name = "Grass" };
+            grass._detailMesh = new Mesh { name = "GrassQuad" };
+            return grass;
+        }
+
         /// <summary>The frame limiter, which holds the frame rate to the MaxFramerate option.</summary>
         public static scrFrameLimiter FrameLimiter() => new GameObject("FrameLimiter").AddComponent<scrFrameLimiter>();
     }

@@ -13,7 +13,7 @@ public class DitherRegistrar : MonoBehaviour {
     bool isHidden;
 
     private void OnEnable() {
-
+        material = GetComponent<MeshRenderer>().material;
     }
 
     private void OnDisable() {

@@ -331,9 +331,9 @@ public class ZenvotoPostProcessingStack : MonoBehaviour {
             }
         }
 
-        // Once a global volume exists, colour grading is always on. The other effects depend only
+        // Colour grading is on once a volume with weight adds a LUT. The other effects depend only
         // on their blended intensity.
-        m_IsColorGradingEnabledCurrent = true;
+        m_IsColorGradingEnabledCurrent = m_Luts.Count > 0;
         m_IsVignetteEnabledCurrent = m_Vignette.Intensity > 0f;
         m_IsChromaticAberrationEnabledCurrent = m_ChromaticAberration.Intensity > 0f;
         m_IsBloomEnabled = m_Bloom.Intensity > 0f;
@@ -357,14 +357,18 @@ public class ZenvotoPostProcessingStack : MonoBehaviour {
         m_IsRenderingInSceneView = m_Camera.cameraType == CameraType.SceneView;
 
         // Fog goes into the opaque-only buffer so it is applied before image effects on opaque
-        // geometry, reading and writing the camera target.
+        // geometry: it reads a copy of the camera target and writes the camera target.
         if (RenderSettings.fog) {
             m_Fog.ClearKeywords();
-            m_Fog.EnableKeyword("FOG_LINEAR");
+            m_Fog.EnableKeyword(RenderSettings.fogMode == FogMode.Exponential ? "FOG_EXP" : RenderSettings.fogMode == FogMode.ExponentialSquared ? "FOG_EXP2" : "FOG_LINEAR");
             Color fogColor = RuntimeUtilities.isLinearColorSpace ? RenderSettings.fogColor.linear : RenderSettings.fogColor;
             m_Fog.properties.SetVector(FogColor, fogColor);
             m_Fog.properties.SetVector(FogParams, new Vector3(RenderSettings.fogDensity, RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
-            RuntimeUtilities.BlitFullscreenTriangle(m_LegacyCmdBufferOpaque, source, destination, m_Fog, 1);
+            int fogSource = m_TargetPool.Get();
+            m_Context.GetScreenSpaceTemporaryRT(m_LegacyCmdBufferOpaque, fogSource, 0, m_Context.SourceFormat, RenderTextureReadWrite.Default, FilterMode.Bilinear, 0, 0);
+            m_LegacyCmdBufferOpaque.Blit(source, fogSource);
+            RuntimeUtilities.BlitFullscreenTriangle(m_LegacyCmdBufferOpaque, fogSource, destination, m_Fog, 1);
+            m_LegacyCmdBufferOpaque.ReleaseTemporaryRT(fogSource);
         }
 
         // Both ends are reset to the camera target for the main chain, separately from the fog

@@ -83,6 +83,7 @@ public class scrAnimateTextureStrip : MonoBehaviour {
         // Must come after the values are copied into the block, because the original material is
         // no longer reachable afterwards.
         renderer.sharedMaterial = BaseMaterial;
+        SetMaterial();
     }
 
     private void UpdatePropertyBlock() {

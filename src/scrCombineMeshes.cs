@@ -15,7 +15,7 @@ public class scrCombineMeshes : MonoBehaviour
 		int i = 0;
 		while (i < meshFilters.Length) {
 			combine[i].mesh = meshFilters[i].sharedMesh;
-			combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+			combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
 			meshFilters[i].gameObject.SetActive(false);
 			i++;
 		}

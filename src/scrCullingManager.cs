@@ -108,9 +108,11 @@ public class scrCullingManager : MonoBehaviour
 
 	void TryUpdateRigidBodyTransforms()
 	{
-		// Resets the shared counter only while automatic transform syncing is off.
+		// Syncs the physics transforms and resets the shared counter only while automatic
+		// transform syncing is off.
 		if (!Physics.autoSyncTransforms && NumberOfRigidBodyTransformsNeedToBeSynced > 0)
 		{
+			Physics.SyncTransforms();
 			NumberOfRigidBodyTransformsNeedToBeSynced = 0;
 		}
 	}

@@ -17,8 +17,8 @@ public class scrDiscardAnimator : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        force = new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(0, 8), UnityEngine.Random.Range(-1, 1)).normalized * magForce;
-        torque = new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1)).normalized * magTorque;
+        force = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(0, 8), UnityEngine.Random.Range(-1f, 1f)).normalized * magForce;
+        torque = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f)).normalized * magTorque;
         // Removes the piece after duration seconds, wherever it has got to.
         Invoke("DestroySelf", duration);
 

@@ -14,6 +14,7 @@ public class OcclusionCuller : MonoBehaviour
 public class scrTerrainDetailOptimizer : MonoBehaviour
 {
     public Material material;
+    [SerializeField]
     private Material instancedMaterial;
 
     private Terrain _terrain;
@@ -26,11 +27,13 @@ public class scrTerrainDetailOptimizer : MonoBehaviour
     private ComputeBuffer      meshPropertiesBuffer;
     private ComputeBuffer      argsBuffer;
 
+    [SerializeField]
     private Bounds bounds;
 
     [SerializeField]
     private bool _baked;
-    private bool _dirty;
+    // True on load too, so baked arrays that were serialized are uploaded again.
+    private bool _dirty = true;
     
     [SerializeField]
     private Matrix4x4[]  _positions;
@@ -45,8 +48,11 @@ public class scrTerrainDetailOptimizer : MonoBehaviour
         if(_terrain.detailObjectDensity == 0)
             return;
         
+        _instances.Clear();
+        _instanceColors.Clear();
         BakeLayer(0);
-        BakeLayer(1);
+        if (_terrain.terrainData.detailPrototypes.Length > 1)
+            BakeLayer(1);
 
         _positions = new Matrix4x4[_instances.Count];
         _colors = new Color[_instances.Count];
@@ -146,10 +152,9 @@ public class scrTerrainDetailOptimizer : MonoBehaviour
             }
         }
 
-        // Culling uses the terrain's size centred at the world origin, not where the grass
-        // actually sits.
+        // Culling uses the terrain's bounds, moved from its corner to where the terrain sits.
         bounds = terrainData.bounds;
-        bounds.center = Vector3.zero;
+        bounds.center += _terrain.GetPosition();
     }
 
     public void Reset()
@@ -227,6 +232,13 @@ public class scrTerrainDetailOptimizer : MonoBehaviour
 		args[2] = _detailMesh.GetIndexStart(0);
 		args[3] = _detailMesh.GetBaseVertex(0);
 		
+        // The buffers of an earlier upload are released before new ones are made.
+        if (meshPropertiesBuffer != null)
+            meshPropertiesBuffer.Dispose();
+
+        if (argsBuffer != null)
+            argsBuffer.Dispose();
+
         // Five uints: index count, instance count, index start, base vertex and start instance
         // (0).
         argsBuffer = new ComputeBuffer(1, args.Length * sizeof(uint), ComputeBufferType.IndirectArguments);
@@ -247,6 +259,7 @@ public class scrTerrainDetailOptimizer : MonoBehaviour
         meshPropertiesBuffer.SetData(props);
 
         instancedMaterial.SetBuffer ("_Properties", meshPropertiesBuffer);
+        _dirty = false;
     }
 
     private struct MeshProperties {

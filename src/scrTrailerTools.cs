@@ -103,11 +103,11 @@ public class scrTrailerTools : MonoBehaviour
             trailerModeOn = true;
         }
 
-        // Disabling only stops Update; Start still runs to the end, so the setup below still
-        // happens.
+        // Without trailer mode the tools stay off and touch neither the save nor the mode.
         if (trailerModeOn == false)
         {
             enabled = false;
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
@@ -121,8 +121,7 @@ public class scrTrailerTools : MonoBehaviour
 
 
         cam = GetComponent<Camera>();
-        // Set again after the enabled check, so trailer mode reads as on even when enableme is
-        // false.
+        // Set again after the enabled check; trailer mode is already on here.
         trailerModeOn = true;
 
         ppvolume = GetComponent<PostProcessVolume>();
@@ -374,10 +373,10 @@ public class scrTrailerTools : MonoBehaviour
         cam.fieldOfView = fovMin + (fovMax - fovMin) * fovCurve.Evaluate(fovTimer);
 
         //reset fov if toggled off
-        if (FOVOn.isOn == false)
+        if (FOVOn.isOn == false && playerCam != null)
         {
-            // When the zoom is off the trailer camera matches the player camera's FOV. This needs
-            // playerCam to be set, unlike the guarded line above.
+            // When the zoom is off the trailer camera matches the player camera's FOV, once
+            // HandleFind has found it.
             cam.fieldOfView = playerCam.camera.fieldOfView;
         }
 

@@ -49,8 +49,8 @@ public class scrWindWobble : MonoBehaviour {
         float scale;
         if (useScale) {
             scale = aniCurve.Evaluate(time);
-            // Adds the stored home angles to a scale vector.
-            this.windWobbleTransform.localScale = angleHome + new Vector3(Mathf.Abs(scale * angleSize) + 0.01f, 1f, 1f);
+            // Stretches x by the curve; y and z keep a scale of 1.
+            this.windWobbleTransform.localScale = new Vector3(Mathf.Abs(scale * angleSize) + 0.01f, 1f, 1f);
         }
 
         float xRot;

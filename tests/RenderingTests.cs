@@ -22,8 +22,8 @@ public class RenderingTests : GameTest
     /// <summary>One full-screen draw recorded into the camera's post-processing buffer.</summary>
     record Draw(string Shader, int Pass, string[] Keywords, MaterialPropertyBlock Properties);
 
-    static IEnumerable<(string command, object[] args)> Commands(Camera camera)
-        => camera.GetCommandBuffers(CameraEvent.BeforeImageEffects).SelectMany(b => b.Commands);
+    static IEnumerable<(string command, object[] args)> Commands(Camera camera, CameraEvent at = CameraEvent.BeforeImageEffects)
+        => camera.GetCommandBuffers(at).SelectMany(b => b.Commands);
 
     static List<Draw> Draws(Camera camera) => Commands(camera).Where(c => c.command == "BlitFullscreenTriangle")
         .Select(c => new Draw(((Material)c.args[2]).shader.name, (int)c.args[3], (string[])c.args[5], (MaterialPropertyBlock)c.args[4])).ToList();
@@ -92,6 +92,34 @@ public class RenderingTests : GameTest
         near.gameObject.SetActive(false);
         EngineHost.Frame();
         Assert.DoesNotContain("VIGNETTE", UberDraw(camera).Keywords);
+
+        // with the global volume at weight 0 too, no volume adds a LUT and nothing is graded
+        Object.FindObjectsOfType<ZenvotoPostProcessingVolume>().Single(v => v.IsGlobal).Weight = 0f;
+        EngineHost.Frame();
+        Assert.DoesNotContain("COLOR_GRADING_HDR_3D", UberDraw(camera).Keywords);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void FogDrawsFromACopyOfTheCameraTargetInTheScenesFogMode()
+    {
+        var camera = WorldWithPostProcessing();
+        RenderSettings.fog = true;
+        RenderSettings.fogMode = FogMode.Linear;
+        EngineHost.Frame();
+
+        var opaque = Commands(camera, CameraEvent.BeforeImageEffectsOpaque).ToList();
+        Assert.Equal(new[] { "GetTemporaryRT", "Blit", "BlitFullscreenTriangle", "ReleaseTemporaryRT" }, opaque.Select(c => c.command));
+        var fog = opaque[2].args;
+        // the copy is read, the camera target written
+        Assert.Equal(opaque[1].args[1], fog[0]);
+        Assert.Equal(opaque[1].args[0], fog[1]);
+        Assert.NotEqual(fog[0], fog[1]);
+        Assert.Equal(new[] { "FOG_LINEAR" }, (string[])fog[5]);
+
+        RenderSettings.fogMode = FogMode.ExponentialSquared;
+        EngineHost.Frame();
+        Assert.Equal(new[] { "FOG_EXP2" }, (string[])Commands(camera, CameraEvent.BeforeImageEffectsOpaque).Single(c => c.command == "BlitFullscreenTriangle").args[5]);
         AssertNoErrors();
     }
 
@@ -226,6 +254,96 @@ public class RenderingTests : GameTest
         Assert.Equal((Vector4)player.transform.position, Global("PlayerWorldSpacePos"));
         Assert.Equal((Vector4)Camera.main.transform.forward, Global("CameraForward"));
         Assert.Equal(Mathf.Pow(0.5f, 2.2f), Global("AmbientColor").x, 5);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void BakedGrassIsUploadedOnceDrawnWhereTheTerrainLiesAndDrawnAgainFromASerializedCopy()
+    {
+        scrTerrainDetailOptimizer grass = null;
+        EngineHost.Build(() => grass = Example.Scenes.GrassTerrain(new Vector3(100f, 0f, 200f), (0, 0), (3, 3), (1, 2)));
+        // the editor's bake, of a terrain with one grass prototype, run twice
+        grass.BakeTerrainDetail();
+        grass.BakeTerrainDetail();
+        EngineHost.Frame();
+        var first = GrassDraws().Single();
+        EngineHost.Frames(3);
+        var draw = GrassDraws().Single();
+        Assert.Same(first[4], draw[4]);
+        Assert.Equal(3u, DrawArgs(draw)[1]);
+        // cell (3, 3) lies at (130, 0.5, 230)
+        Assert.True(((Bounds)draw[3]).Contains(new Vector3(130f, 0.5f, 230f)));
+
+        // a copy holds what a scene load gives it: the serialized fields alone
+        var copy = Object.Instantiate(grass);
+        EngineHost.Frame();
+        var copied = GrassDraws()[1];
+        Assert.NotNull(copied[2]);
+        Assert.Equal(3u, DrawArgs(copied)[1]);
+        Assert.True(((Bounds)copied[3]).Contains(new Vector3(130f, 0.5f, 230f)));
+        AssertNoErrors();
+    }
+
+    /// <summary>This frame's instanced draws: mesh, submesh, material, bounds and argument buffer.</summary>
+    static List<object[]> GrassDraws() => ((IEnumerable<(string call, object[] args)>)typeof(Graphics)
+        .GetField("frameCalls", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
+        .Where(c => c.call == "DrawMeshInstancedIndirect").Select(c => c.args).ToList();
+
+    static uint[] DrawArgs(object[] draw) => (uint[])typeof(ComputeBuffer)
+        .GetField("data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(draw[4]);
+
+    [Fact]
+    public void StripsDitheredObjectsDiscardedPiecesWobblersAndCombinedMeshesStartRight()
+    {
+        GameObject strip = null, dithered = null, wobbler = null, combined = null;
+        var pieces = new List<scrDiscardAnimator>();
+        EngineHost.Build(() =>
+        {
+            strip = new GameObject("Strip", typeof(MeshRenderer));
+            strip.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprite")) { name = "Strip" };
+            strip.GetComponent<MeshRenderer>().sharedMaterial.SetTexture("_Texture", new Texture2D(256, 64, TextureFormat.RGBA32, false));
+            strip.AddComponent<scrAnimateTextureStrip>();
+
+            dithered = new GameObject("Dithered", typeof(MeshRenderer));
+            dithered.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Dither")) { name = "Dither" };
+            dithered.AddComponent<DitherRegistrar>();
+
+            for (int i = 0; i < 20; i++) pieces.Add(new GameObject("Piece").AddComponent<scrDiscardAnimator>());
+
+            wobbler = new GameObject("Flower");
+            wobbler.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+            var wobble = wobbler.AddComponent<scrWindWobble>();
+            wobble.useScale = wobble.ForceEnableOnWindows = true;
+
+            // the root away from the origin, turned and scaled, and a part one unit along its x
+            combined = new GameObject("Fence", typeof(MeshFilter), typeof(MeshRenderer));
+            combined.transform.position = new Vector3(10f, 0f, 0f);
+            combined.transform.eulerAngles = new Vector3(0f, 90f, 0f);
+            combined.transform.localScale = Vector3.one * 2f;
+            var part = Example.Scenes.Child(combined, "Post");
+            part.transform.localPosition = Vector3.right;
+            part.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero } };
+            combined.AddComponent<scrCombineMeshes>();
+        });
+        EngineHost.Frame();
+
+        // the strip shows its first quarter before its first step
+        var block = new MaterialPropertyBlock();
+        strip.GetComponent<MeshRenderer>().GetPropertyBlock(block);
+        Assert.Equal(new Vector4(0.25f, 1f, 0f, 0f), block.GetVector("_Texture_ST"));
+
+        dithered.GetComponent<DitherRegistrar>().FadeOut();
+        EngineHost.Frames(40);
+        Assert.Equal(0.25f, dithered.GetComponent<MeshRenderer>().material.GetFloat("_FadeFactor"));
+
+        // pieces fly every way, not only toward negative x and z
+        Assert.Contains(pieces, p => p.transform.position.x > 0f);
+        Assert.Contains(pieces, p => p.transform.position.z > 0f);
+
+        Assert.Equal(1f, wobbler.transform.localScale.y);
+        Assert.Equal(1f, wobbler.transform.localScale.z);
+
+        Assert.True(Vector3.Distance(Vector3.right, combined.GetComponent<MeshFilter>().mesh.vertices.Single()) < 1e-4f);
         AssertNoErrors();
     }
 

@@ -76,6 +76,23 @@ public class ToolTests : GameTest
     }
 
     [Fact]
+    public void TrailerToolsLeftOffTouchNeitherSaveNorModeAndWithTheZoomOffFollowThePlayersFOV()
+    {
+        scrTrailerTools tools = null;
+        StartWorld(2, () => { tools = Example.Scenes.TrailerTools(); tools.enableme = false; });
+        var save = scrGameSaveManager.instance.gameData.generalGameData;
+        Assert.False(scrTrailerTools.trailerModeOn || tools.enabled || save.wave1 || save.wave2);
+        AssertNoErrors();
+
+        // On, with the zoom toggle off from the first frame, before the player's camera is found.
+        NewRun();
+        StartWorld(2, () => { tools = Example.Scenes.TrailerTools(); tools.FOVOn.isOn = false; });
+        Assert.Equal(60f, PlayerCamera.instance.camera.fieldOfView);
+        Assert.Equal(60f, tools.GetComponent<Camera>().fieldOfView);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void TheTrailerCameraTurnsOnFliesZoomsAndFocusesOnItsKeys()
     {
         scrTrailerTools tools = null;

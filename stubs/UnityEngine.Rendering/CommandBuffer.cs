@@ -46,6 +46,7 @@ namespace UnityEngine.Rendering
             RenderTextureReadWrite readWrite, int antiAliasing, bool enableRandomWrite, RenderTextureMemoryless memorylessMode, bool useDynamicScale)
             => Record("GetTemporaryRT", nameID, width, height, depthBuffer, filter, format, readWrite, antiAliasing, enableRandomWrite, memorylessMode, useDynamicScale);
         public void ReleaseTemporaryRT(int nameID) => Record("ReleaseTemporaryRT", nameID);
+        public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest) => Record("Blit", source, dest);
         public void SetGlobalTexture(string name, RenderTargetIdentifier value) => Record("SetGlobalTexture", Shader.PropertyToID(name), value);
         public void SetComputeVectorParam(ComputeShader computeShader, string name, Vector4 val) => Record("SetComputeVectorParam", computeShader, name, val);
         public void SetComputeTextureParam(ComputeShader computeShader, int kernelIndex, string name, RenderTargetIdentifier rt)

@@ -146,6 +146,8 @@ namespace UnityEngine
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool autoSyncTransforms { get; set; }
+        /// <summary>Colliders and bodies read their transforms live here, so there is nothing to sync.</summary>
+        public static void SyncTransforms() { }
         public static bool queriesHitTriggers { get; set; } = true;
         static readonly HashSet<(Collider, Collider)> triggerPairs = new HashSet<(Collider, Collider)>();
         static readonly HashSet<(Collider, Collider)> contactPairs = new HashSet<(Collider, Collider)>();

@@ -17,6 +17,7 @@ namespace UnityEngine
     public enum FilterMode { Bilinear = 1 }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum ComputeBufferType { Default = 0, IndirectArguments = 256 }
+    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
     public class Shader : Object
     {
@@ -231,6 +232,7 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static bool fog { get; set; }
+        public static FogMode fogMode { get; set; }
         public static Color fogColor { get; set; }
         public static float fogDensity { get; set; }
         public static float fogStartDistance { get; set; }
@@ -241,6 +243,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             fog = false;
+            fogMode = FogMode.ExponentialSquared;
             fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             fogDensity = 0.01f;
             fogStartDistance = 0f;
