@@ -31,9 +31,8 @@ public class TestingControls : MonoBehaviour
             Application.Quit();
         }
 
-        // GetKey is true every frame while the key is held, so the sound and load can repeat until
-        // the scene changes.
-        if (Input.GetKey("9") && useProgressionControls)
+        // Once per press: holding the key does not repeat the sound or the load.
+        if (Input.GetKeyDown("9") && useProgressionControls)
         {
             if(worldData.gameSaveManager.gameData.generalGameData.coinAmount >= coinsNeeded)
             {

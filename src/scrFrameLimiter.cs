@@ -47,6 +47,9 @@ public class scrFrameLimiter : MonoBehaviour
             currentFrameTime += 1.0f / GameOptions.MaxFrameRate;
 
             var t = Time.realtimeSinceStartup;
+            // After a long frame the deadline starts again from now rather than running behind.
+            if (currentFrameTime < t)
+                currentFrameTime = t;
             // Sleeps until 10 ms before the deadline, then busy-waits for the rest. Thread.Sleep
             // is coarse, so this gives a more precise wake-up.
             var sleepTime = currentFrameTime - t - 0.01f;

@@ -9,6 +9,6 @@ public class scrLevelEditor : MonoBehaviour
     /// </summary>
     public void OnDrawGizmosSelected()
     {
-        Gizmos.DrawWireCube(EditorBounds.center, EditorBounds.extents);
+        Gizmos.DrawWireCube(EditorBounds.center, EditorBounds.size);
     }
 }

@@ -18,6 +18,7 @@ public class scrVingetteColorRotation : MonoBehaviour
 	private void Start()
 	{
 		this.volume = base.GetComponent<ZenvotoPostProcessingVolume>();
+		index %= colors.Count;
 	}
 
 	private void Update()

@@ -38,6 +38,7 @@ namespace UnityEngine
         public static bool GetKey(string name) => Key(name).isPressed;
 
         public static bool GetKeyDown(KeyCode key) => Key(key.ToString()).wasPressedThisFrame;
+        public static bool GetKeyDown(string name) => Key(name).wasPressedThisFrame;
 
         /// <summary>0 left, 1 right, 2 middle.</summary>
         public static bool GetMouseButton(int button)
