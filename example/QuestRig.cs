@@ -412,9 +412,8 @@ namespace Example
             advice.textboxTrigger = pepper;
             advice.trigger = QuestTrigger(pepper.gameObject, "Area", position, new Vector3(8, 3, 8));
             advice.coinFlags = coinFlags.ToList();
-            // one point for each coin, and the last for when every coin is found
+            // one point for each coin
             advice.cameraPoints = coinPositions.Select((p, i) => QuestObject(pepper.gameObject, "CoinPoint" + i, p + new Vector3(0, 2, -4)).transform).ToList();
-            advice.cameraPoints.Add(QuestObject(pepper.gameObject, "AllCoinsPoint", position + new Vector3(0, 2, -4)).transform);
             advice.conversationKeys = new List<string> { "pepperHint1", "pepperHint2" };
             advice.mainCameraPoint = QuestObject(pepper.gameObject, "MainPoint", position + new Vector3(0, 5, -6)).transform;
             advice.mainConversation = "pepperMain";

@@ -114,6 +114,7 @@ public class scrBugButterfly : MonoBehaviour
 				isAlive = false;
 				functionality.SetActive(false);
 				worldData.bugAmount++;
+				worldData.bugsStatus[topTransform.GetSiblingIndex()] = true;
 				worldData.SaveWorld();
 				UIbugs.visible = true;
 				Invoke("HideUI", 2f);
@@ -277,6 +278,15 @@ public class scrBugButterfly : MonoBehaviour
 			Destroy(gameObject);
 		}
 
+	}
+
+	private void OnEnable()
+	{
+		// Start registers the first time; after a disable, enabling registers again.
+		if (butterflyTransform != null && scrButterflyManager.Instance != null)
+		{
+			scrButterflyManager.Instance.Register(this);
+		}
 	}
 
 	private void OnDisable()

@@ -42,6 +42,7 @@ public class scrBugCatchable : MonoBehaviour
             isAlive = false;
             functionality.SetActive(false);
             worldData.bugAmount += 1;
+            worldData.bugsStatus[topTransform.GetSiblingIndex()] = true;
             worldData.SaveWorld();
             UIbugs.visible = true;
             Invoke("HideUI", 2);

@@ -32,8 +32,9 @@ public class scrMiscFlagCountSwitch : MonoBehaviour
     // Update is called once per frame
     void Update()
     {   
-        //get the current size of the miscflags tracker. The index should be the same as the amount in the tracker.
-        int currentFlag = scrWorldSaveDataContainer.instance.miscFlags.Count;
+        //get the current size of the miscflags tracker. The index should be the same as the amount in the tracker,
+        // up to the last switch entry.
+        int currentFlag = Mathf.Min(scrWorldSaveDataContainer.instance.miscFlags.Count, objectsToSwitch.Count - 1);
 
         foreach(GameObject n in objectsToSwitch)
         {
@@ -72,17 +73,17 @@ public class scrMiscFlagCountSwitch : MonoBehaviour
         //raise from a magical lake.
         int flagCount = scrWorldSaveDataContainer.instance.miscFlags.Count + 1;
         float myTimer = 0;
-        if(objectsToRise[flagCount] != null)
+        if(flagCount < objectsToRise.Count && objectsToRise[flagCount] != null)
         {   GameObject myThing = objectsToRise[flagCount];
 
-            // The timer runs from 0 to 1 over 2.5 seconds, moving the object from -70 to the
-            // origin.
+            // The timer runs from 0 to 1 over 2.5 seconds, moving the object from -70 to ground level
+            // in place.
             while(myTimer <=1)
             {   //up the timer.
                 myTimer+=Time.deltaTime/2.5f;
                 //move thing.
                 if(objectsToRise[flagCount] != null )
-                    objectsToRise[flagCount].transform.position = Vector3.Lerp(new Vector3(0,-70,0), new Vector3(0,0,0), myTimer);
+                    objectsToRise[flagCount].transform.position = Vector3.Lerp(new Vector3(myThing.transform.position.x,-70,myThing.transform.position.z), new Vector3(myThing.transform.position.x,0,myThing.transform.position.z), myTimer);
                 yield return null;
             }
         }
@@ -100,7 +101,7 @@ public class scrMiscFlagCountSwitch : MonoBehaviour
 
         int currentFlag = scrWorldSaveDataContainer.instance.miscFlags.Count;
 
-        for(int i = 0; i <= currentFlag+1; i++)
+        for(int i = 0; i <= currentFlag+1 && i < objectsToRise.Count; i++)
         {
             if(objectsToRise[i]!= null)
                 objectsToRise[i].transform.position = new Vector3( objectsToRise[i].transform.position.x, 0f, objectsToRise[i].transform.position.z);

@@ -133,7 +133,7 @@ public class scrPepperAdvice : MonoBehaviour
 			textboxTrigger.camPoints[1] = mainCameraPoint;
 			textboxTrigger.conversation = mainConversation;
 		}
-		else if (currentFocus < cameraPoints.Count - 1)
+		else if (currentFocus < coinFlags.Count)
 		{
 			textboxTrigger.camPoints[1] = cameraPoints[currentFocus];
 			textboxTrigger.conversation = conversationKeys[UnityEngine.Random.Range(0, conversationKeys.Count)];

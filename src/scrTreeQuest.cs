@@ -75,6 +75,8 @@ public class scrTreeQuest : MonoBehaviour {
         // Set to the last index rather than Count, so a further dive is still allowed and reads
         // conversationKeys[Count].
         currentObject = objects.Count - 1;
+        // The shown items stay out, so the delayed hiding from Start is called off.
+        CancelInvoke("DisableAllObjects");
         for (int i = 0; i < objects.Count; i++)
         {
             if (objects[i] != null)

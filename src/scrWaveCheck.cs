@@ -20,8 +20,8 @@ public class scrWaveCheck : MonoBehaviour
     scrGameSaveManager gameSaveManager;
 
     /// <summary>
-    /// Static and shared by every instance; once set, each instance runs its Update check a single
-    /// time.
+    /// Static and shared by every instance; once set, each instance checks in Update until its wave
+    /// flag is true, then switches a single time.
     /// </summary>
     public static bool doCheck = false;
 
@@ -43,11 +43,14 @@ public class scrWaveCheck : MonoBehaviour
     {
         if (doCheck && !didCheck)
         {
+            // didCheck is set only once the flag is true, so a wave set later in the scene is
+            // still picked up.
             if (wave == Waves.wave1)
             {
                 if (gameSaveManager.gameData.generalGameData.wave1)
                 {
                     SetObjectsActive(turnsOn);
+                    didCheck = true;
                 }
             }
             else if (wave == Waves.wave2)
@@ -55,11 +58,9 @@ public class scrWaveCheck : MonoBehaviour
                 if (gameSaveManager.gameData.generalGameData.wave2)
                 {
                     SetObjectsActive(turnsOn);
+                    didCheck = true;
                 }
             }
-
-            // Set even when the flag is false, so a wave set later is not picked up by this path.
-            didCheck = true;
         }
     }
 

@@ -107,21 +107,36 @@ public class CollectibleTests : GameTest
         Assert.Null(Object.FindObjectOfType<scrApple>());
         Assert.False(apples.hider.visible);
         Assert.False(bugs.GetComponent<scrUIhider>().visible);
+
+        // the caught bug is not there to be caught again on the next visit
+        LoadTestWorldAgain();
+        Assert.Null(Object.FindObjectOfType<scrBugCatchable>());
         AssertNoErrors();
     }
 
-    [Fact]
-    public void AButterflyIsCaughtOnApproachAndItsLevelIsLeftWithoutError()
+    static void LoadTestWorldAgain()
     {
-        StartWorld(2, () => Example.Scenes.Butterfly(new Vector3(0, 0.5f, 5)));
+        SceneManager.LoadScene("TestWorld");
+        RunUntil(() => scrWorldSaveDataContainer.instance != null && scrWorldSaveDataContainer.instance.worldLoaded, 60, "the world again");
+        EngineHost.Frames(2);
+    }
+
+    [Fact]
+    public void AButterflySwitchedOffAndOnIsCaughtOnApproachAndStaysCaught()
+    {
+        scrBugButterfly butterfly = null;
+        StartWorld(2, () => butterfly = Example.Scenes.Butterfly(new Vector3(0, 0.5f, 5)));
+        butterfly.gameObject.SetActive(false);
+        EngineHost.Frame();
+        butterfly.gameObject.SetActive(true);
 
         InputSystemHost.Press("<Keyboard>/w");
         RunUntil(() => scrWorldSaveDataContainer.instance.bugAmount == 1, 240, "the butterfly caught");
         InputSystemHost.Release("<Keyboard>/w");
-        Assert.False(Object.FindObjectOfType<scrBugButterfly>().functionality.activeSelf);
+        Assert.False(butterfly.functionality.activeSelf);
 
-        SceneManager.LoadScene("TestWorld");
-        RunUntil(() => scrWorldSaveDataContainer.instance != null && scrWorldSaveDataContainer.instance.worldLoaded, 60, "the world again");
+        LoadTestWorldAgain();
+        Assert.Null(Object.FindObjectOfType<scrBugButterfly>());
         Assert.Equal(1, SavedFile().worldsData[1].bugAmount);
         AssertNoErrors();
     }

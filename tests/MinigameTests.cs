@@ -129,6 +129,13 @@ public class MinigameTests : GameTest
         Assert.Equal(2, course.seedUIParent.GetComponentsInChildren<UnityEngine.UI.Image>().Length);
         Assert.False(player.blockMovementInput);
         Assert.Equal(new[] { "sunflowerSeed0", "sunflowerSeed1" }, SavedWorld().miscFlags);
+
+        // the ball never went under the shallow pond, so nothing splashed; water over it splashes at its top
+        var splashes = GameObject.FindGameObjectWithTag("instancesSplashesBig").GetComponent<scrInstantiable>().instances;
+        Assert.All(splashes, s => Assert.Equal(-5000f, s.transform.position.y));
+        course.waterSurface.position = new Vector3(0, 5, 12);
+        RunUntil(() => splashes.Any(s => s.transform.position.y > -5000f), 5, "the splash");
+        Assert.Equal(ball.position + new Vector3(0, 2, 0), splashes.Single(s => s.transform.position.y > -5000f).transform.position);
         AssertNoErrors();
     }
 

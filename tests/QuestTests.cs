@@ -115,6 +115,28 @@ public class QuestTests : GameTest
     }
 
     [Fact]
+    public void AChainOfTalksTakesItsRewardNoteAwayWhenTheRewardTalkOpens()
+    {
+        Notification note = null;
+        StartWorld(5, () =>
+        {
+            var reward = Example.Scenes.CoinsAfterConversation(Example.Scenes.NPC("Gunter", new Vector3(0, 0, 4), "catTalk1"), "gunter", "catTalk1", "catTalk2", "catTalk3");
+            reward.useNotification = true;
+            reward.note = note = Example.Scenes.Note("noteWelcome", 999, false).note;
+        });
+        var notes = scrNotificationDisplayer.instance.notificationQueue;
+
+        WalkToTalk();
+        Assert.Equal("catTalk1", Talk());
+        EngineHost.Frame();
+        Assert.Contains(note, notes);
+        Assert.Equal("catTalk2", Talk());
+        Assert.DoesNotContain(note, notes);
+        RunUntil(() => scrWorldSaveDataContainer.instance.coinFlags.Contains("gunter"), 300, "the coin");
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void GraffitiSprayedOnEachLandingFinishesTheQuestAtFiveAndIsSaved()
     {
         scrGraffitiMaster graffiti = null;
@@ -181,8 +203,27 @@ public class QuestTests : GameTest
         RunUntil(() => paint == null, 10, "the paint cleaned");
         Assert.Empty(world.graffitiPaints);
         Assert.Empty(SavedFile().worldsData[5].graffitiPaints);
+        // a later landing there cleans nothing more
+        JumpAndLand(player);
         Assert.Equal(0, graffiti.spraycansSprayedCount[0]);
         AssertNoLoggedExceptions();
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AFinishedGraffitiQuestStaysFinishedWithFewerThanFivePaintsSaved()
+    {
+        WriteSave(data =>
+        {
+            data.worldsData[5].coinFlags.Add("graffiti");
+            data.worldsData[5].graffitiPaints.Add(new graffitiPaint(new Vector3(6, 0, 6), 0, 0, 0, 2));
+        });
+        scrGraffitiMaster graffiti = null;
+        StartWorld(6, () => graffiti = Example.Scenes.Graffiti(new Vector3(0, 0, 4), new Vector3(12, 0, 0), new Vector3(0, 0, 8)));
+        EngineHost.Frame();
+        Assert.Single(Object.FindObjectsOfType<scrGraffitiPaint>().Where(p => p.enabled));
+        Assert.True(graffiti.NPCReward.activeSelf);
+        Assert.False(graffiti.NPCTooFew.activeSelf);
         AssertNoErrors();
     }
 
@@ -379,6 +420,7 @@ public class QuestTests : GameTest
         {
             pepper = Example.Scenes.Pepper(new Vector3(0, 0, 8), new[] { "hat", "gunter", "graffiti" }, new[] { new Vector3(20, 0, 0), new Vector3(-20, 0, 0), new Vector3(0, 0, 30) });
             interview = Example.Scenes.PepperInterview(new Vector3(5, 0, 8), "pepperInterview");
+            Example.Scenes.Coin(new Vector3(-3, 0, 4.5f), "gunter");
         });
         Assert.False(interview.interview.activeSelf);
         Assert.True(interview.postInterview.activeSelf);
@@ -388,6 +430,14 @@ public class QuestTests : GameTest
         Assert.True(scrPepperAdvice.hasTalked);
         Assert.Contains(Textbox.conversation, new[] { "pepperHint1", "pepperHint2" });
         Assert.Same(pepper.cameraPoints[1], pepper.textboxTrigger.camPoints[1]);
+
+        // with only the last coin left, she points at that one
+        Talk();
+        HoldUntil("<Keyboard>/a", () => scrWorldSaveDataContainer.instance.coinFlags.Contains("gunter"), 240, "the second coin");
+        RunUntil(() => MyCharacterController.instance.state == MyCharacterController.States.Normal, 300, "the coin shown");
+        EngineHost.RunFor(4.1f);
+        Assert.Same(pepper.cameraPoints[2], pepper.textboxTrigger.camPoints[1]);
+        Assert.Contains(pepper.textboxTrigger.conversation, new[] { "pepperHint1", "pepperHint2" });
         AssertNoErrors();
     }
 
@@ -433,6 +483,13 @@ public class QuestTests : GameTest
         HoldUntil("<Keyboard>/a", () => scrWorldSaveDataContainer.instance.coinFlags.Contains("tree"), 240, "the coin taken");
         RunUntil(() => player.state == MyCharacterController.States.Normal, 300, "the coin shown");
         Assert.Equal(new[] { "tree" }, SavedFile().worldsData[13].coinFlags);
+
+        // back in the level, what the tree gave stays out
+        var done = tree;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("TestWorld");
+        RunUntil(() => tree != done && tree != null, 60, "the tree again");
+        EngineHost.RunFor(4.5f);
+        Assert.True(tree.objects[0].gameObject.activeSelf);
         AssertNoErrors();
     }
 
@@ -478,6 +535,8 @@ public class QuestTests : GameTest
         Assert.True(garden.objectsToSwitch[1].activeSelf);
         Assert.False(garden.objectsToSwitch[0].activeSelf);
         Assert.Equal(2, Object.FindObjectsOfType<scrScissor>().Length);
+        EngineHost.RunFor(2.5f);
+        Assert.Equal(new Vector3(20, 0, 30), garden.objectsToRise[2].transform.position);
 
         WalkUntil(() => world.miscFlags.Count == 2, 180, "the second seed");
         EngineHost.Frames(2);
@@ -487,6 +546,18 @@ public class QuestTests : GameTest
         Assert.Same(garden.endDaisy, player.currentDaisy);
         Assert.True(scrDaisy.alwaysOpen);
         AssertNoLoggedExceptions();
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AGardenWithMoreSavedFlagsThanStagesStaysEnded()
+    {
+        WriteSave(data => data.worldsData[2].miscFlags.AddRange(new[] { "gardenSeed1", "gardenSeed2", "sunflowerSeed0" }));
+        scrMiscFlagCountSwitch garden = null;
+        var player = StartWorld(3, () => garden = Example.Scenes.Garden(Vector3.zero, new Vector3(0, 0, 5), new Vector3(0, 0, 9)));
+        Assert.True(garden.objectsToSwitch[2].activeSelf);
+        Assert.Same(garden.endDaisy, player.currentDaisy);
+        Assert.True(scrDaisy.alwaysOpen);
         AssertNoErrors();
     }
 }

@@ -190,6 +190,15 @@ public class TravelTests : GameTest
         Assert.True(saved.wave1);
         Assert.False(saved.wave2);
         Assert.Equal(new[] { false, true, true, true, false }, saved.newIconLevels.Take(5));
+
+        // the second wave, started later in the same scene, brings its content too
+        EngineHost.Build(() => Example.Scenes.WaveAnnouncer(new Vector3(0, 0, 9), scrTriggerWave.Waves.wave2));
+        InputSystemHost.Press("<Keyboard>/w");
+        RunUntil(() => MyCharacterController.instance.transform.position.z > 7.5f, 120, "the second announcer");
+        InputSystemHost.Release("<Keyboard>/w");
+        TalkTo("waveNews");
+        RunUntil(() => later.affectedObjects[0].activeSelf, 10, "the second wave's content");
+        Assert.True(SavedFile().generalGameData.wave2);
         AssertNoErrors();
     }
 

@@ -78,7 +78,8 @@ namespace KinematicCharacterController.Core
             }
             if(textbox != null)
             {
-                if (!removedNotification && useNotification && textbox.isOn)
+                // Only a note already added is removed, once its talk opens.
+                if (addedNotification && !removedNotification && useNotification && textbox.isOn)
                 {
                     notificationDisplayer.RemoveNotification(note);
                     removedNotification = true;

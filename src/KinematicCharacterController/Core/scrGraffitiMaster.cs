@@ -146,7 +146,8 @@ namespace KinematicCharacterController.Core
                 return;
             }
 
-            if (totalSprayedCount > 0 && totalSprayedCount < 5)
+            // A finished quest stays finished, even when fewer paints remain.
+            if (!NPCReward.activeSelf && totalSprayedCount > 0 && totalSprayedCount < 5)
             {
                 NPC.SetActive(false);
                 NPCTooFew.SetActive(true);

@@ -99,10 +99,12 @@ namespace KinematicCharacterController.Core
             if (mop.isBeingCarried && trigger.foundPlayer())
             {
                 // Removed from the save before the object is destroyed, so the cleaned graffiti is
-                // not restored on the next load.
+                // not restored on the next load, and from the landing event, so it is not cleaned
+                // again.
                 myMaster.spraycansSprayedCount[myPaintData.sprayIndex] -= 1;
                 worldData.graffitiPaints.Remove(myPaintData);
                 worldData.SaveWorld();
+                characterController.eventLand.RemoveListener(GetCleaned);
                 Destroy(gameObject);
             }
         }

@@ -359,15 +359,15 @@ namespace KinematicCharacterController.Core
             {
                 // Compares the ball's top (half its world height above the centre) with the water
                 // surface.
-                if (transform.position.y + transform.lossyScale.y / 2 > waterSurface.position.y) //is above water
+                if (hamsterball.transform.position.y + hamsterball.transform.lossyScale.y / 2 > waterSurface.position.y) //is above water
                 {
                     isInWater = false;
                 }
             }
-            else if (!isInWater && transform.position.y + transform.lossyScale.y / 2 < waterSurface.position.y) //was above water
+            else if (!isInWater && hamsterball.transform.position.y + hamsterball.transform.lossyScale.y / 2 < waterSurface.position.y) //was above water
             {
                 GameObject newSplash = splash.Instantiate();
-                newSplash.transform.position = transform.position + new Vector3(0f, transform.lossyScale.y / 2, 0f);
+                newSplash.transform.position = hamsterball.transform.position + new Vector3(0f, hamsterball.transform.lossyScale.y / 2, 0f);
                 newSplash.GetComponent<scrSplashAnimator>().Activate();
                 isInWater = true;
             }
