@@ -129,7 +129,7 @@ public class CharArray : FastList<char> {
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public override string ToString() {
-        return new string(array);
+        return new string(array, 0, count);
     }
 }
 

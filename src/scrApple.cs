@@ -73,10 +73,9 @@ public class scrApple : MonoBehaviour
 			}
 
 
-			// Integer Range(-1, 1) only returns -1 or 0, so the sideways push never leans toward
-			// positive X or Z.
-			float randomX = UnityEngine.Random.Range(-1, 1) * spread;
-			float randomZ = UnityEngine.Random.Range(-1, 1) * spread;
+			// Integer Range(-1, 2) returns -1, 0 or 1, so the sideways push leans either way.
+			float randomX = UnityEngine.Random.Range(-1, 2) * spread;
+			float randomZ = UnityEngine.Random.Range(-1, 2) * spread;
 			Vector3 randomHorizontalForce = new Vector3(randomX, 1, randomZ).normalized * maxShootForce;
 			rb.AddForce(randomHorizontalForce);
 			// Unless collected first, the shrink-away starts after 20 seconds.

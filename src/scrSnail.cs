@@ -747,7 +747,7 @@ public class scrSnail : MonoBehaviour
                 SetupBoughtClothes();
                 // One unbought item is picked each time the shop is entered. clothingPresses
                 // starts over so the purchase dialogue begins again.
-                clothingForSale = unboughtClothes[Random.Range(0,unboughtClothes.Count-1)];
+                clothingForSale = unboughtClothes[Random.Range(0,unboughtClothes.Count)];
                 shopImage.sprite = clothes[clothingForSale];
                 clothingPresses = 0;
             }

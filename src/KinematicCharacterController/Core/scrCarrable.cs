@@ -140,9 +140,9 @@ namespace KinematicCharacterController.Core
             {
                 GameObject disgard = Instantiate(disgardPrefab);
                 disgard.transform.position = playerAnimator.transform.position;
-                // sharedMaterial changes the material asset itself, so every renderer using it
-                // shows txrDisgard.
-                disgard.GetComponent<Renderer>().sharedMaterial.SetTexture(textureType, txrDisgard);
+                // The renderer's own material copy, so the shared asset and other quads keep their
+                // textures.
+                disgard.GetComponent<Renderer>().material.SetTexture(textureType, txrDisgard);
             }
 
             if (returnOriginal)

@@ -181,10 +181,9 @@ namespace KinematicCharacterController.Core
 
                     for (int i = 0; i < strsDance.Length; i++)
                     {
-                        // The last matching index wins. With 3 strips, (danceTimer*2)%2 lies in
-                        // [0,2): above 1 picks strip 1, otherwise strip 0, and strip 2 is not
-                        // reached.
-                        if((danceTimer * 2) % (strsDance.Length-1) > i)
+                        // The last matching index wins. With 3 strips, (danceTimer*2)%3 lies in
+                        // [0,3): above 2 picks strip 2, above 1 strip 1, otherwise strip 0.
+                        if((danceTimer * 2) % strsDance.Length > i)
                         {
                             NPCArrayAnimator.SetAnimationStrip(strsDance[i]);
                         }

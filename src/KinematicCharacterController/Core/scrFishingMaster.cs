@@ -342,7 +342,7 @@ namespace KinematicCharacterController.Core
                     else
                     {
                         // Picks the no-catch item shown on the hook and later held by the fisher.
-                        currentNonFish = UnityEngine.Random.Range(0, noCatchTextures.Count - 1);
+                        currentNonFish = UnityEngine.Random.Range(0, noCatchTextures.Count);
                         hookFish.GetComponent<scrAnimateTextureArray>().SetAnimationStripAndName(noCatchTextures[currentNonFish].name, false);
                     }
                     stateStart = false;

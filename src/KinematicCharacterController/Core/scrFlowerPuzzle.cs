@@ -267,6 +267,10 @@ namespace KinematicCharacterController.Core
                     {
                         seeds.GetChild(c).gameObject.SetActive(false);
                     }
+                    for (int e = 0; e < extraPotParent.childCount; e++)
+                    {
+                        extraPotParent.GetChild(e).gameObject.SetActive(false);
+                    }
                     shovel.gameObject.SetActive(false);
                 }
             }
