@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -53,9 +54,12 @@ public class TriggerChecker : MonoBehaviour {
     }
 
     /// <summary>
-    /// True when no non-trigger collider is inside; relies on every enter having a matching exit.
+    /// True when no non-trigger collider is inside. A collider destroyed or switched off inside
+    /// sends no exit, so it is dropped here and the solid ones left are counted again.
     /// </summary>
     public bool isEmpty() {
+        colliders.RemoveWhere(col => col == null || !col.enabled || !col.gameObject.activeInHierarchy);
+        _count = colliders.Count(col => !col.isTrigger);
         return _count == 0;
     }
 

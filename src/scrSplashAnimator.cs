@@ -118,9 +118,9 @@ public class scrSplashAnimator : MonoBehaviour {
 
 		if (!isDead) {
 
-			// Gravity is applied per second. Once velocity turns negative, the fade starts and y
-			// scale shrinks toward the 0 clamp.
-			yScaleVelocity -= gravity * Time.deltaTime;
+			// Gravity is applied per frame, as the scale step below is. Once velocity turns
+			// negative, the fade starts and y scale shrinks toward the 0 clamp.
+			yScaleVelocity -= gravity;
 
 			if (yScaleVelocity < 0) {
 				isDying = true;

@@ -105,6 +105,34 @@ public class PlayerTests : GameTest
         Assert.Equal(1.5f - player.WaterDepth, player.transform.position.y, 2);
         Assert.True(player.isTouchingWater);
         Assert.StartsWith("NikoSwim", Strip(player));
+
+        // the splash rises, falls back and fades in a few seconds, then parks itself for the pool
+        RunUntil(() => player.sfxSplash.instances.TrueForAll(s => s.transform.position.y == -5000f), 300, "the splash parked");
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ARequestedFacingTurnsTheFrontCheckerWhichLetsGoOfADestroyedCrate()
+    {
+        GameObject crate = null;
+        var player = Standing(() =>
+        {
+            crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(1f, 1.25f, 0f);
+            crate.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+        });
+        Assert.True(player.trigFrontMid.isEmpty());
+
+        // turned by another component, with no move input
+        player.requestNewDirection(Vector3.right);
+        EngineHost.Frames(3);
+        Assert.Equal(90f, player.directionObject.transform.eulerAngles.y, 0);
+        Assert.False(player.trigFrontMid.isEmpty());
+
+        // destroyed inside the checker, the crate sends no exit
+        Object.Destroy(crate);
+        EngineHost.Frames(3);
+        Assert.True(player.trigFrontMid.isEmpty());
         AssertNoErrors();
     }
 

@@ -440,7 +440,7 @@ namespace KinematicCharacterController.Core
                 {
                     if (state == States.Normal || state == States.Swimming)
                     {
-                        direction = Vector3.Normalize(new Vector3(_moveInputVector.x, 0, _moveInputVector.z));
+                        direction = Vector3.Normalize(new Vector3(newDirectionRequest.x, 0, newDirectionRequest.z));
                         directionObject.transform.LookAt(directionObject.transform.position + direction);
                     }
                 }

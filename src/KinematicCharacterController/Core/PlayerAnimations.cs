@@ -209,6 +209,8 @@ public class PlayerAnimations : MonoBehaviour
         else
         {
             expressionIndex = -1;
+            // Back home from the walkaway shake once the box is dying or closed.
+            thisTransform.localPosition = homePosition;
             // Angles within 2° of 0 or ±180 leave the scale unchanged. This dead band stops the
             // sprite flipping back and forth when the character faces straight toward or away from
             // the camera.
