@@ -121,6 +121,28 @@ public class CameraTests : GameTest
     }
 
     [Fact]
+    public void ATimedCameraAreaLetsGoAfterItsDurationEachTimeThePlayerComesIn()
+    {
+        var player = Standing(() => Example.Scenes.PassiveCameraArea(new Vector3(0f, 1f, 8f), new Vector3(6f, 4f, 6f), new Vector3(30f, 0f, 0f), 5f).duration = 1f);
+
+        for (int visit = 0; visit < 2; visit++)
+        {
+            InputSystemHost.Press("<Keyboard>/w");
+            RunUntil(() => Camera.state == PlayerCamera.States.Passive, 120, "the walk into the area");
+            InputSystemHost.Release("<Keyboard>/w");
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(PlayerCamera.States.Passive, Camera.state);
+            RunUntil(() => Camera.state == PlayerCamera.States.FreeRoam, 60, "the timed release");
+
+            InputSystemHost.Press("<Keyboard>/s");
+            RunUntil(() => player.transform.position.z < 3f, 120, "the walk out of the area");
+            InputSystemHost.Release("<Keyboard>/s");
+            EngineHost.Frames(5);
+        }
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void TheWaypointMarksAPointAheadFadesNearItAndHidesBehindTheCamera()
     {
         StartWorld();

@@ -138,6 +138,8 @@ namespace KinematicCharacterController.Core
         {
 
             isOn = true;
+            // A timed zone counts its duration again from each engage.
+            timer = 0;
 
 
 
@@ -195,7 +197,7 @@ namespace KinematicCharacterController.Core
         {
             isOn = false;
             // Setting the timer to the duration keeps the timed release from firing again until
-            // something resets it.
+            // Engage resets it.
             timer = duration;
 
             scrCamera.state = PlayerCamera.States.FreeRoam;
@@ -420,6 +422,15 @@ namespace KinematicCharacterController.Core
                 if (kickable != null && kickable.waterSurface == gameObject)
                 {
                     kickable.inWater = false;
+                }
+            }
+            else if (other.CompareTag("Apple"))
+            {
+                scrApple apple = other.GetComponent<scrApple>();
+
+                if (apple != null && apple.waterSurface == gameObject)
+                {
+                    apple.inWater = false;
                 }
             }
         }
