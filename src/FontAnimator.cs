@@ -169,9 +169,8 @@ public class FontAnimator : MonoBehaviour
                 {
                     Vector3 shift = animationFunction(textInfo, i, time);
 
-                    // The translation is shifted by one unit on every axis as well as by the
-                    // function's offset.
-                    Matrix4x4 t = Matrix4x4.TRS(Vector3.one + shift, Quaternion.identity, Vector3.one);
+                    // The translation is the function's offset.
+                    Matrix4x4 t = Matrix4x4.TRS(shift, Quaternion.identity, Vector3.one);
 
                     SetCharacterTRS(i, t, centerOfLine);
                 }

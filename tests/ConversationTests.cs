@@ -188,6 +188,8 @@ public class ConversationTests : GameTest
     [Fact]
     public void AnEnvelopeSavesItsLetterAndTheViewerShowsIt()
     {
+        // the same key already saved in another world: the viewer still shows the letter once
+        WriteSave(data => data.worldsData[0].letterFlags.Add("letter1"));
         var player = StartWorld(2, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter1"));
         var viewer = scrLetterDisplayer.instance;
 
@@ -215,6 +217,22 @@ public class ConversationTests : GameTest
         Tap("<Keyboard>/f");
         Assert.True(viewer.showLetters);
         Assert.Single(viewer.obtainedLetters);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ALetterPickedUpInTheLastWorldIsShownAtOnce()
+    {
+        // level 16's world is the last one, whose flags the viewer's list does not read
+        StartWorld(16, () => Example.Scenes.Envelope(new Vector3(0, 0, 3), "letter2"));
+        var viewer = scrLetterDisplayer.instance;
+
+        InputSystemHost.Press("<Keyboard>/w");
+        RunUntil(() => viewer.showLetters, 240, "the letter picked up");
+        InputSystemHost.Release("<Keyboard>/w");
+
+        Assert.Equal("letter2", Assert.Single(viewer.obtainedLetters).key);
+        Assert.Single(viewer.lettersParent.transform.Cast<Transform>());
         AssertNoErrors();
     }
 }

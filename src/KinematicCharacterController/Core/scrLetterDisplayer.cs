@@ -82,21 +82,21 @@ public class scrLetterDisplayer : MonoBehaviour
         Letter foundLetter = null;
         for (int i = 0; i < allLetters.Length; i++)
         {
+            // Found whether or not its key is saved yet, for the fallback below.
+            if (allLetters[i].key == letterLastPickedUp)
+            {
+                foundLetter = allLetters[i];
+            }
             if (addedKeys.Contains(allLetters[i].key) == false)
             {
                 for (int w = 0; w < scrGameSaveManager.instance.worldAmount-1; w++)
                 {
                     for (int f = 0; f < scrGameSaveManager.instance.gameData.worldsData[w].letterFlags.Count; f++)
                     {
-                        if (allLetters[i].key == scrGameSaveManager.instance.gameData.worldsData[w].letterFlags[f])
+                        if (allLetters[i].key == scrGameSaveManager.instance.gameData.worldsData[w].letterFlags[f] && addedKeys.Contains(allLetters[i].key) == false)
                         {
                             obtainedLetters.Add(allLetters[i]);
                             addedKeys.Add(allLetters[i].key);
-
-                            if (allLetters[i].key == letterLastPickedUp)
-                            {
-                                foundLetter = allLetters[i];
-                            }
                         }
                     }
                 }

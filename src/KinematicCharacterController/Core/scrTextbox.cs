@@ -256,12 +256,12 @@ namespace KinematicCharacterController.Core
                 {
                     // Fades by a fraction of the current alpha each frame, scaled to 120 fps, so
                     // it slows down near zero; isOn turns off once alpha falls below 0.001.
-                    imgBox.color += new Color(imgBox.color.r, imgBox.color.g, imgBox.color.b, (-imgBox.color.a) * (animationSpeed / 10) * Time.deltaTime*120);  //box fade out
-                    textMesh.color += new Color(textMesh.color.r, textMesh.color.g, textMesh.color.b, (-textMesh.color.a) * (animationSpeed/10) * Time.deltaTime*120); //text fade out
+                    imgBox.color += new Color(0, 0, 0, (-imgBox.color.a) * (animationSpeed / 10) * Time.deltaTime*120);  //box fade out
+                    textMesh.color += new Color(0, 0, 0, (-textMesh.color.a) * (animationSpeed/10) * Time.deltaTime*120); //text fade out
                     imgNextboxIcon.gameObject.SetActive(false);
                         if (imgBox.color.a < 0.001f)
                     {
-                        imgBox.color += new Color(imgBox.color.r, imgBox.color.g, imgBox.color.b,0);
+                        imgBox.color = new Color(imgBox.color.r, imgBox.color.g, imgBox.color.b,0);
                             isOn = false;
                         isThought = false;
                     }
@@ -273,7 +273,7 @@ namespace KinematicCharacterController.Core
                 }
                 else    //Box slide in
                 {
-                    imgBox.color += new Color(imgBox.color.r, imgBox.color.g, imgBox.color.b, (1 - imgBox.color.a) * (animationSpeed/10) * Time.deltaTime * 60); //fade in
+                    imgBox.color += new Color(0, 0, 0, (1 - imgBox.color.a) * (animationSpeed/10) * Time.deltaTime * 60); //fade in
                     // Adds a local-space offset to the world position, so the slide reaches home
                     // only while parent and canvas scale keep the two spaces aligned.
                     imgBox.transform.position += (imgBoxPositionHome - imgBox.transform.localPosition) * (animationSpeed/10) * Time.deltaTime*60;   //slide in
