@@ -8,7 +8,7 @@ public class scrHanggliderTrigger : MonoBehaviour
     /// </summary>
     int _count;
     int _countSpecialTriggers;
-    bool _isEmpty;
+    bool _isEmpty = true;
 
     // Start is called before the first frame update
     void Start()

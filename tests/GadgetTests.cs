@@ -80,6 +80,9 @@ public class GadgetTests : GameTest
         Assert.False(player.blockMovement);
         Assert.Equal(MyCharacterController.States.Diving, player.state);
         Assert.True(player.GetCurrentVelocity().x > 5f, "shot along the destination's forward axis");
+        // its one-second sound started once, at the dive in, though the player stayed inside during the wipe
+        EngineHost.RunFor(0.5f);
+        Assert.False(teleporter.GetComponent<AudioSource>().isPlaying);
         AssertNoErrors();
     }
 
@@ -109,9 +112,31 @@ public class GadgetTests : GameTest
         Assert.True(player.blockMovementInput);
         Assert.True(glider.NikoImage.activeSelf);
         Assert.False(glider.rope.activeSelf);
+        Assert.True(glider.turnOnDuringFlight[0].activeSelf);
+
+        // gravity and drag go by game time: at twice the time scale, in half the frames, the glider
+        // falls and slows down as much in half a second
+        (float fall, float slowdown) HalfASecond()
+        {
+            var p0 = glider.transform.position;
+            EngineHost.Frame();
+            var v0 = (glider.transform.position - p0) / Time.deltaTime;
+            EngineHost.RunFor(0.5f);
+            var p1 = glider.transform.position;
+            EngineHost.Frame();
+            var v1 = (glider.transform.position - p1) / Time.deltaTime;
+            return (p0.y - p1.y, new Vector2(v1.x, v1.z).magnitude / new Vector2(v0.x, v0.z).magnitude);
+        }
+        var normal = HalfASecond();
+        Time.timeScale = 2f;
+        var fast = HalfASecond();
+        Time.timeScale = 1f;
+        Assert.InRange(fast.fall / normal.fall, 0.9f, 1.1f);
+        Assert.InRange(fast.slowdown / normal.slowdown, 0.95f, 1.05f);
 
         RunUntil(() => !glider.isOn, 300, "the crash");
         EngineHost.Frames(2);
+        Assert.False(glider.turnOnDuringFlight[0].activeSelf);
         Assert.Equal(home, glider.transform.position);
         Assert.False(player.blockMovementInput);
         Assert.True(player.GetCurrentVelocity().y > 5f, "thrown up by the crash");

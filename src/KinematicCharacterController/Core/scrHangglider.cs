@@ -51,8 +51,8 @@ namespace KinematicCharacterController.Core {
             homePos = transform.position;
             homeAng = transform.localEulerAngles;
 
-            // Drag is stored as a divisor: 0.01 becomes 1.01, so each frame the force loses about
-            // 1%.
+            // Drag is stored as a divisor: 0.01 becomes 1.01, so each 60th of a second the force
+            // loses about 1%.
             drag += 1;
             angularDrag += 1;
 
@@ -96,24 +96,23 @@ namespace KinematicCharacterController.Core {
                 camera.blockInput = true;
 
 
-                force += transform.forward * Input.GetAxis("Vertical") * forceMagnitude;
-                torque += new Vector3(0f, Input.GetAxis("Horizontal") * torqueMagnitude, 0f);
+                force += transform.forward * Input.GetAxis("Vertical") * forceMagnitude * deltaTime * 60;
+                torque += new Vector3(0f, Input.GetAxis("Horizontal") * torqueMagnitude, 0f) * deltaTime * 60;
                 camera.RequestAngle(new Vector3(cameraVertical, transform.eulerAngles.y, transform.eulerAngles.z), 5f);
 
                 if (Input.GetButton("Dive"))
                 {
-                    force += new Vector3(0f, -downForce, 0f);
+                    force += new Vector3(0f, -downForce, 0f) * deltaTime * 60;
                 }
 
-                // Drag is divided per frame rather than by deltaTime, so the slowdown depends on
-                // frame rate.
-                force /= drag;
-                torque /= angularDrag;
+                // Drag, input and gravity are given per 60th of a second and scaled by deltaTime,
+                // so the flight does not depend on frame rate.
+                force /= Mathf.Pow(drag, deltaTime * 60);
+                torque /= Mathf.Pow(angularDrag, deltaTime * 60);
 
                 transform.eulerAngles += torque * deltaTime;
                 transform.position += force * deltaTime;
-                // Gravity is a fixed offset per frame, not scaled by deltaTime.
-                transform.position += new Vector3(0f, -gravity, 0f);
+                transform.position += new Vector3(0f, -gravity, 0f) * deltaTime * 60;
 
                 visuals.transform.localEulerAngles = new Vector3(force.magnitude * xWobble, 0f, -torque.y * zWobble);
 
@@ -122,7 +121,7 @@ namespace KinematicCharacterController.Core {
                 if (!triggerHangglider.isEmpty() && noTriggerTimer <= 0.1f) //Crash
                 {
                     noTriggerTimer = noTriggerTimerDuration;
-                   
+                    TurnOnObjects(false);
 
                     GameObject explode = Instantiate(explosion);
                     explode.transform.position = transform.position;

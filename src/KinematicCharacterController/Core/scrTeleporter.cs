@@ -96,7 +96,7 @@ namespace KinematicCharacterController.Core
         public void Teleport(bool newShouldShoot)
         {
             Debug.Log(destination);
-            if(sound != null)
+            if(sound != null && !isTeleporting)
             {
                 sound.Play();
             }
