@@ -13,8 +13,7 @@ public class GameData
     public GeneralGameData generalGameData = new GeneralGameData();
 
     /// <summary>
-    /// Builds a new object graph so edits to the copy do not touch this instance, as far as the
-    /// WorldData and GeneralGameData copies go.
+    /// Builds a new object graph so edits to the copy do not touch this instance.
     /// </summary>
     public GameData Copy()
     {
@@ -87,8 +86,8 @@ public class GeneralGameData
     public int snailCurrentClothes;
 
     /// <summary>
-    /// Copies every field by value; the List&lt;bool&gt; fields listed below keep the same list
-    /// instance rather than a new one.
+    /// Copies every field by value and every list into a new list, so the copy shares nothing
+    /// with this instance.
     /// </summary>
     public GeneralGameData Copy()
     {
@@ -100,9 +99,7 @@ public class GeneralGameData
         gameData.keyAmount = this.keyAmount;
         gameData.frogBumps = this.frogBumps;
         gameData.bottles = this.bottles;
-        // Assigns the same list instance, so both GeneralGameData objects see changes to
-        // handsomeFrogs.
-        gameData.handsomeFrogs = this.handsomeFrogs;
+        gameData.handsomeFrogs = this.handsomeFrogs.ToList();
 
         gameData.appleAmount = this.appleAmount;
 
@@ -135,9 +132,7 @@ public class GeneralGameData
 
         gameData.snailSteps = this.snailSteps;
         gameData.snailSport = this.snailSport;
-        // Assigns the same list instance, like handsomeFrogs, so bought clothes are shared between
-        // copies.
-        gameData.snailBoughtClothes = this.snailBoughtClothes;
+        gameData.snailBoughtClothes = this.snailBoughtClothes.ToList();
         gameData.snailCurrentClothes = this.snailCurrentClothes;
 
         return gameData;

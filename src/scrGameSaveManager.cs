@@ -83,9 +83,23 @@ public class scrGameSaveManager : MonoBehaviour
         {
             Debug.Log("Here Comes Niko :: Waiting for game to finish saving...");
             // Blocks the quit until a background write that is in progress has finished, so the
-            // file is not cut off halfway.
-            Task.WaitAll(new[] { SaveGameTask });
+            // file is not cut off halfway. A write that failed is reported and the quit goes on.
+            try
+            {
+                Task.WaitAll(new[] { SaveGameTask });
+            }
+            catch (AggregateException ex)
+            {
+                Debug.Log(ex);
+            }
             Debug.Log("Here Comes Niko :: Finished saving game, aborting...");
+        }
+        // A change the check loop has not taken yet is written now, before the game closes.
+        if (IsDirty && instance == this)
+        {
+            IsDirty = false;
+            copiedGameData = gameData.Copy();
+            SaveGameTaskFunction();
         }
     }
     
@@ -171,9 +185,12 @@ public class scrGameSaveManager : MonoBehaviour
             try
             {
                 loadedData = JsonUtility.FromJson<GameData>(dataAsJson);
-            } catch(Exception)
+            } catch(Exception ex)
             {
+                Debug.LogError(ex);
                 errorReading = true;
+                // The unreadable file is kept beside the new one, so the progress in it is not lost.
+                File.Copy(dataPath, dataPath + ".bak", true);
             }
 
             // An empty file counts as unreadable. In that case the defaults in gameData are kept

@@ -121,9 +121,9 @@ public class scrWorldSaveDataContainer : MonoBehaviour
     }
 
     /// <summary>
-    /// Bit string from the most significant bit down, padded on the right. For example 5 gives
-    /// "101" padded with 29 zeros, so entries 0 and 2 are true. Negative inputs already have 32
-    /// digits.
+    /// Bit string from the most significant bit down, padded on the left to 32 digits, as
+    /// BoolListToInt reads it. For example 5 gives 29 zeros and then "101", so entries 29 and 31
+    /// are true. Negative inputs already have 32 digits.
     /// </summary>
     public List<bool> IntToBoolList(int input)
     {
@@ -131,7 +131,7 @@ public class scrWorldSaveDataContainer : MonoBehaviour
         string binaryInput = System.Convert.ToString(input, 2);
         while (binaryInput.Length < 32)
         {
-            binaryInput = binaryInput + "0";
+            binaryInput = "0" + binaryInput;
         }
         binaryInput = binaryInput.Substring(0, 32);
 

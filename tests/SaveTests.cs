@@ -64,11 +64,19 @@ public class SaveTests : GameTest
         Assert.Equal(1, saved.generalGameData.currentLevel);
         Assert.Equal(12, saved.generalGameData.handsomeFrogs.Count);
         Assert.True(saved.generalGameData.handsomeFrogs[0]);
+
+        // The loop's snapshot shares no list with the game's data, and flags go to bits and back.
+        var snapshot = scrGameSaveManager.instance.copiedGameData.generalGameData;
+        general.handsomeFrogs[1] = true;
+        general.snailBoughtClothes.Add(true);
+        Assert.False(snapshot.handsomeFrogs[1]);
+        Assert.DoesNotContain(true, snapshot.snailBoughtClothes);
+        Assert.Equal(10, world.BoolListToInt(world.IntToBoolList(10)));
         AssertNoErrors();
     }
 
     [Fact]
-    public void AFileThatIsNotJsonKeepsTheDefaultsAndIsOverwritten()
+    public void AFileThatIsNotJsonKeepsTheDefaultsAndIsKeptBesideTheNewOne()
     {
         File.WriteAllText(SavePath, "NikoSave v1: coins=7; level=3");
         EngineHost.Build(() => Example.Scenes.SystemMaster());
@@ -80,6 +88,7 @@ public class SaveTests : GameTest
         var written = SavedFile();
         Assert.Equal(16, written.worldsData.Count);
         Assert.Equal(0, written.generalGameData.currentLevel);
+        Assert.Equal("NikoSave v1: coins=7; level=3", File.ReadAllText(SavePath + ".bak"));
         AssertNoErrors();
     }
 
@@ -143,17 +152,21 @@ public class SaveTests : GameTest
     }
 
     [Fact]
-    public void QuittingWaitsForTheRunningWrite()
+    public void QuittingWaitsForTheRunningWriteAndWritesTheLastChange()
     {
         StartWorld(2);
         scrWorldSaveDataContainer.instance.coinFlags.Add("1|coinRoof");
         scrWorldSaveDataContainer.instance.SaveWorld();
         RunUntil(() => !scrGameSaveManager.IsDirty, 200, "the write started");
+        // A coin taken before the check loop's next pass.
+        scrWorldSaveDataContainer.instance.coinFlags.Add("1|coinWell");
+        scrWorldSaveDataContainer.instance.SaveWorld();
 
         Application.Quit();
 
         Assert.True(scrGameSaveManager.instance.SaveGameTask.IsCompleted);
-        Assert.Equal(new[] { "1|coinRoof" }, SavedFile().worldsData[1].coinFlags);
+        var saved = JsonUtility.FromJson<GameData>(File.ReadAllText(SavePath));
+        Assert.Equal(new[] { "1|coinRoof", "1|coinWell" }, saved.worldsData[1].coinFlags);
         AssertNoErrors();
     }
 }
