@@ -81,6 +81,8 @@ public class CustomButton : Button
 
         MenuHelpers.OnMouseInputToggled.RemoveListener(ClearHoverStatus);
         onClick.RemoveListener(OnPlayClickSound);
+        // Deactivating stops a running press animation, so the next press starts a new one.
+        _clickCoroutine = null;
     }
 
     void OnPlayClickSound()
@@ -182,6 +184,7 @@ public class CustomButton : Button
     public override void OnPointerEnter(PointerEventData eventData)
     {
         base.OnPointerEnter(eventData);
+        IsHovering = true;
 
         // With mouse input off, hovering must not steal selection from the controller.
         if (!MenuHelpers.GetMouseInputEnabled())
@@ -267,6 +270,7 @@ public class CustomButton : Button
     public override void OnPointerExit(PointerEventData eventData)
     {
         base.OnPointerExit(eventData);
+        IsHovering = false;
         if (currentSelectionState == SelectionState.Disabled)
         {
             return;

@@ -430,7 +430,7 @@ public static class GameOptions
         }
 
         SetSavePath();
-        LoadJSON();
+        Load();
     }
 
     #region Save & Load
@@ -486,7 +486,7 @@ public static class GameOptions
         catch (Exception) { }
 
         // The cast is only valid when the parsed root is a JSON object. If it is not, the
-        // exception reaches the caller: Load returns false and the static constructor fails.
+        // exception reaches the caller: Load returns false and the options keep their values.
         SimpleJSON.JSONObject json = (SimpleJSON.JSONObject)SimpleJSON.JSON.Parse(temp);
         foreach (var entry in OptionsData.Options)
         {

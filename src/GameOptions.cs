@@ -143,8 +143,9 @@ public class Option<T> : Option
         
 
         // Set through Value so the modifier applies, then previous and default are overwritten to
-        // the stored result.
+        // the stored result, and the option starts with no unapplied change.
         Value = value;
+        _isDirty = false;
         _previousValue = value;
         _default = value;
         _formatFn = formatFn;

@@ -59,10 +59,14 @@ public class ListOptionContainer : OptionContainer
     }
 
     /// <summary>
-    /// Every direction points back to the container, so focus never stays on an arrow button.
+    /// Every direction points back to the container, so focus never stays on an arrow button. A
+    /// row may lack either arrow.
     /// </summary>
     private void SetButtonNavigation(CustomButton button)
     {
+        if (button == null)
+            return;
+
         Navigation n = new Navigation()
         {
             mode = Navigation.Mode.Explicit,
@@ -85,8 +89,12 @@ public class ListOptionContainer : OptionContainer
                 if (Mathf.Sign(eventData.moveVector.x) == 0)
                     return;
 
+                CustomButton arrow = eventData.moveDir == MoveDirection.Left ? PreviousButton : NextButton;
+                if (arrow == null)
+                    return;
+
                 ExecuteEvents.Execute(
-                    (eventData.moveDir == MoveDirection.Left ? PreviousButton : NextButton).gameObject,
+                    arrow.gameObject,
                     new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 
                 _previousPressTimer = 0.2f;
@@ -108,16 +116,16 @@ public class ListOptionContainer : OptionContainer
 
         bool isSelected = EventSystem.current.currentSelectedGameObject == gameObject;
 
-        if (PreviousButton == null || NextButton == null)
-            return;
-
         // With mouse input the buttons keep their own hover; without it both light up while the
-        // row is selected.
-        PreviousButton.IsHovering = (MenuHelpers.GetMouseInputEnabled() && PreviousButton.IsHovering) 
-                                    || (!MenuHelpers.GetMouseInputEnabled() && isSelected);
+        // row is selected. A row that lacks an arrow still counts down below.
+        if (PreviousButton != null && NextButton != null)
+        {
+            PreviousButton.IsHovering = (MenuHelpers.GetMouseInputEnabled() && PreviousButton.IsHovering) 
+                                        || (!MenuHelpers.GetMouseInputEnabled() && isSelected);
 
-        NextButton.IsHovering = (MenuHelpers.GetMouseInputEnabled() && NextButton.IsHovering)
-                                || (!MenuHelpers.GetMouseInputEnabled() && isSelected);
+            NextButton.IsHovering = (MenuHelpers.GetMouseInputEnabled() && NextButton.IsHovering)
+                                    || (!MenuHelpers.GetMouseInputEnabled() && isSelected);
+        }
 
         if (!isSelected)
             return;
@@ -172,6 +180,9 @@ public class ListOptionContainer : OptionContainer
             selectOnRight = this
         };
 
-        PreviousButton.navigation = NextButton.navigation = n;
+        if (PreviousButton != null)
+            PreviousButton.navigation = n;
+        if (NextButton != null)
+            NextButton.navigation = n;
     }
 }

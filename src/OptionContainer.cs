@@ -65,11 +65,13 @@ public class OptionContainer : Selectable, ISubmitHandler
         // Transition is None so only DoStateTransition drives visuals, not Selectable's built-in
         // tint.
         transition = Transition.None;
+        base.OnEnable();
         MenuHelpers.OnMouseInputToggled.AddListener(ClearHoverStatus);
     }
 
     protected override void OnDisable()
     {
+        base.OnDisable();
         MenuHelpers.OnMouseInputToggled.RemoveListener(ClearHoverStatus);
     }
 

@@ -211,8 +211,9 @@ public class OptionsTabMenu : Menu
     public override IEnumerator Close()
     {
         yield return base.Close();
-        // The scroll is reset after closing, so reopening starts at the top.
+        // The scroll and its page are reset after closing, so reopening starts at the top.
         LayoutObject.anchoredPosition = _originalPosition;
+        _currentPage = 0;
     }
 
     protected void Update()

@@ -249,7 +249,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void ATabScrollsAPageWhenTheSelectionLeavesItAndItsArrowScrollsBackWithTheMouse()
+    public void ATabScrollsAPageWhenTheSelectionLeavesItAndItsArrowScrollsBackWithTheMouseAndItReopensAtTheTop()
     {
         StartMenusOnly();
         var options = OpenOptions();
@@ -275,6 +275,38 @@ public class MenuTests : GameTest
         graphics.ArrowUp.OnPointerClick(new PointerEventData(EventSystem.current));
         EngineHost.Frames(10);
         Assert.Equal(0f, graphics.LayoutObject.anchoredPosition.y);
+
+        // The pointer lights a row, the page goes down, and the tab is closed and opened again.
+        var vsync = Row<ListOptionContainer>(graphics, "VSync");
+        vsync.OnPointerEnter(new PointerEventData(EventSystem.current));
+        graphics.ArrowDown.OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineHost.Frames(10);
+        Assert.Equal(0.8f, vsync.BackgroundImage.color.a, 3);
+        Tap("<Keyboard>/escape");
+        RunUntil(() => !graphics.gameObject.activeSelf, 60, "the tab closing");
+        options.GraphicsButton.OnPointerClick(new PointerEventData(EventSystem.current));
+        RunUntil(() => graphics.IsOpen && graphics.rectTransform.localScale.x >= 1, 60, "the tab again");
+        EngineHost.Frames(10);
+        Assert.Equal(0f, vsync.BackgroundImage.color.a);
+        Assert.Equal(0f, graphics.ArrowUp.Image.color.a);
+        graphics.ArrowDown.OnPointerClick(new PointerEventData(EventSystem.current));
+        EngineHost.Frames(10);
+        Assert.Equal(5 * 60f, graphics.LayoutObject.anchoredPosition.y);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void AButtonWhoseMenuWasHiddenMidPressStillRunsItsNextPress()
+    {
+        StartMenusOnly();
+        var main = OpenMainMenu();
+        Move(MoveDirection.Down);
+        Submit();
+        main.gameObject.SetActive(false);
+        main.gameObject.SetActive(true);
+        SelectByMoving(main.OptionsButton, MoveDirection.Down);
+
+        Press(() => MenuHelpers.GetActiveMenu() == main.OptionsMenu, "the options menu");
         AssertNoErrors();
     }
 

@@ -56,6 +56,24 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
+    public void AListRowWithoutItsNextArrowStillStepsBack()
+    {
+        var pause = StartMenusOnly();
+        var resolution = pause.GetComponentsInChildren<ListOptionContainer>(true).Single(r => r.OptionName == GameOptions.ResolutionOptionName);
+        Object.DestroyImmediate(resolution.NextButton.gameObject);
+        resolution.NextButton = null;
+        var options = OpenOptions();
+        OpenTab(options.GraphicsButton, options.GraphicsMenu);
+        Assert.Same(resolution.gameObject, Selected);
+
+        Step(resolution, MoveDirection.Left);
+        Move(MoveDirection.Right);
+        Assert.Equal("1600x900", resolution.OptionText.text);
+        Step(resolution, MoveDirection.Left);
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void ASettingsFileWithAKeyMissingAndOneOfTheWrongTypeLoadsTheRestAndDefaultsThose()
     {
         File.WriteAllText(SettingsPath, "{\"Resolution\":[1280,720],\"VSync\":0,\"MasterVolume\":\"loud\",\"CameraFov\":85,\"CameraSensitivity\":1.5}");
@@ -94,6 +112,11 @@ public class SettingsTests : GameTest
         File.WriteAllText(SettingsPath, "[70, 1]");
         Assert.False(GameOptions.Load());
         Assert.Equal(90, Option<IntOption>("CameraFov").Value);
+
+        // The same file when the options are first touched: they start at their defaults, applied.
+        typeof(GameOptions).GetMethod("Initialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        Assert.Equal(70, Option<IntOption>("CameraFov").Value);
+        Assert.False(GameOptions.HasDirtyOption());
         AssertNoErrors();
     }
 
