@@ -41,7 +41,7 @@ public class LocalizationManager : MonoBehaviour
         else if (instance != this)
         {
             // A duplicate is destroyed but Awake still runs to the end, so it also registers a
-            // listener and loads text.
+            // listener, which OnDestroy removes, and loads text.
             Destroy(gameObject);
         }
 
@@ -79,9 +79,14 @@ public class LocalizationManager : MonoBehaviour
         }
 
 
-        // The listener is on a static event, and nothing shown removes it.
+        // The listener is on a static event, so OnDestroy removes it again.
         GameOptions.OnLanguageChanged.AddListener(OnLanguageChanged);
         ChangeLanguage((int)GameOptions.Language);
+    }
+
+    void OnDestroy()
+    {
+        GameOptions.OnLanguageChanged.RemoveListener(OnLanguageChanged);
     }
 
     void OnLanguageChanged(Language language)

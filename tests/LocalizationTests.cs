@@ -34,10 +34,16 @@ public class LocalizationTests : GameTest
     {
         var text = StartWithText("option_on");
         Assert.Equal("On", text.text);
+        // A second manager wakes and is destroyed; it leaves nothing listening.
+        Object.Instantiate(LocalizationManager.instance.gameObject);
+        EngineHost.Frames(2);
+        int reloads = 0;
+        LocalizationManager.OnLanguageReloaded.AddListener(() => reloads++);
 
         ChooseLanguage(Language.Japanese);
         EngineHost.Frames(1);
 
+        Assert.Equal(1, reloads);
         Assert.Equal("オン", text.text);
         Assert.Equal(Placeholder, LocalizationManager.instance.GetLocalizedValue("no_such_line"));
         AssertNoErrors();
