@@ -103,7 +103,8 @@ public class GameInput : MonoBehaviour
         RegisterButton("CenterCamera");
         RegisterButton("Hud");
         RegisterButton("Letter");
-        _previousMousePosition = Mouse.current.position.ReadValue();
+        // Without a mouse the position stays where it was, so no move is seen.
+        _previousMousePosition = Mouse.current?.position.ReadValue() ?? _previousMousePosition;
 
         InputActionMap uiMap = Actions.FindActionMap("UI");
         if (uiMap == null)
@@ -400,7 +401,7 @@ public class GameInput : MonoBehaviour
 
     private void Update()
     {
-        Vector2 currentMousePosition = Mouse.current.position.ReadValue();
+        Vector2 currentMousePosition = Mouse.current?.position.ReadValue() ?? _previousMousePosition;
         if (MenuHelpers.GetActiveMenu())
         {
             if (!MenuHelpers.IsMouseActive)

@@ -87,8 +87,7 @@ public class scrDeviceManager : MonoBehaviour
             SpriteMap.Add("Xbox", Resources.Load<ButtonSpriteMap>("Buttons/Xbox"));
         }
 
-        // Subscribed on every enable and never removed, because OnDisable is empty. Each further
-        // enable adds one more handler.
+        // Subscribed on every enable and removed again in OnDisable.
         InputUser.onChange += OnInputDeviceChange;
     }
 
@@ -117,7 +116,7 @@ public class scrDeviceManager : MonoBehaviour
     
     void OnDisable()
     {
-        
+        InputUser.onChange -= OnInputDeviceChange;
     }
 
     void Update()

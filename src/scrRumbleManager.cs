@@ -20,15 +20,15 @@ public class scrRumbleManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs only while a gamepad is connected. The timer climbs to 1, and the motors are stopped
-    /// once it gets there.
+    /// Runs only while a gamepad is connected. The timer climbs to 1 over the rumble's duration, at
+    /// least a tenth of a second, and the motors are stopped once it gets there.
     /// </summary>
     void HandleRumbles() {
         if (rumbleType != null) {
             if (Gamepad.all.Count == 0) {
                 return;
             }
-            rumbleTimer += Time.deltaTime / Mathf.Min(0.1f, rumbleType.duration);
+            rumbleTimer += Time.deltaTime / Mathf.Max(0.1f, rumbleType.duration);
             // Clamped so the timer lands on exactly 1 and the stop branch below runs.
             rumbleTimer = Mathf.Min(rumbleTimer, 1f);
 

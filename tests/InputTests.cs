@@ -193,9 +193,24 @@ public class InputTests : GameTest
         Assert.True(GamePad.LastVibration(PlayerIndex.One).leftMotor > 0.5f);
         Assert.True(GamePad.LastVibration(PlayerIndex.One).rightMotor > 0.5f);
 
+        // The rumble lasts its 0.3 seconds.
         EngineHost.RunFor(0.2f);
+        Assert.True(GamePad.LastVibration(PlayerIndex.One).leftMotor > 0f);
 
+        EngineHost.RunFor(0.15f);
         Assert.Equal((0f, 0f), GamePad.LastVibration(PlayerIndex.One));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void WithoutAMouseTheKeysStillMoveThroughTheMenu()
+    {
+        InputSystemHost.RemoveMouse();
+        MenuTests.StartWithPauseMenu();
+        var main = MenuTests.OpenMainMenu();
+
+        MenuTests.Move(MoveDirection.Down);
+        Assert.Same(main.OptionsButton.gameObject, MenuTests.Selected);
         AssertNoErrors();
     }
 

@@ -197,7 +197,8 @@ namespace UnityEngine.InputSystem
 
     /// <summary>
     /// Host-facing: what the program or a test calls to play the player's part. A keyboard and a mouse
-    /// are always connected; a gamepad is plugged in with AddGamepad. Controls are named by path:
+    /// are connected at first (the mouse can be unplugged with RemoveMouse); a gamepad is plugged in
+    /// with AddGamepad. Controls are named by path:
     /// "&lt;Keyboard&gt;/space", "&lt;Keyboard&gt;/w", "&lt;Keyboard&gt;/1", "&lt;Mouse&gt;/leftButton",
     /// "&lt;Mouse&gt;/position", "&lt;Mouse&gt;/delta", "&lt;Mouse&gt;/scroll", "&lt;Gamepad&gt;/buttonSouth",
     /// "&lt;Gamepad&gt;/leftTrigger", "&lt;Gamepad&gt;/leftStick", "&lt;Gamepad&gt;/dpad/up"... (the current
@@ -213,6 +214,13 @@ namespace UnityEngine.InputSystem
             var pad = new Gamepad(displayName);
             InputSystem.AddDevice(pad);
             return pad;
+        }
+
+        /// <summary>Unplugs the mouse, so Mouse.current is null, as on a setup with a pad only.</summary>
+        public static void RemoveMouse()
+        {
+            InputSystem.devices.Remove(InputSystem.mouse);
+            InputSystem.mouse = null;
         }
 
         /// <summary>Presses a button, key or trigger fully (value 1).</summary>
