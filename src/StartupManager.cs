@@ -24,13 +24,10 @@ public class StartupManager : MonoBehaviour
     void Update()
     {
         scrTrainManager.snailShouldBeOn = true;
-        // Both conditions can never be true at once, so the turnOn branch never runs.
-        if (snail.state == scrSnail.States.off)
+        // A snail that is off or turning off is switched back on.
+        if (snail.state == scrSnail.States.off || snail.state == scrSnail.States.turnOff)
         {
-            if (snail.state == scrSnail.States.turnOff)
-            {
-                snail.SwitchState(scrSnail.States.turnOn);
-            }
+            snail.SwitchState(scrSnail.States.turnOn);
         }
     }
 

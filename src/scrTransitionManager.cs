@@ -164,10 +164,11 @@ public class scrTransitionManager : MonoBehaviour
         hole.transform.localScale = new Vector3(curveMul, curveMul, curveMul);
         if(transitionTimer >= 1)
         {
-            screenRevealed.Invoke();
             SwitchState(States.idle);
             // A request to keep audio playing applies to one transition only.
             muteAudio = true;
+            // Fired last, so a listener may start the next transition or keep its audio playing.
+            screenRevealed.Invoke();
         }
     }
 

@@ -71,6 +71,7 @@ namespace KinematicCharacterController.Core
             camFollowHome = cameraController.FollowTransform;
 
             camHomeAng = cameraController.transform.eulerAngles;
+            camHomeDistance = cameraController.TargetDistance;
 
 
             characterController = MyCharacterController.instance;
@@ -266,10 +267,11 @@ namespace KinematicCharacterController.Core
             {
                 Debug.LogError("Transistion Managers instance is null!");
                 End();
+                return;
             }
 
-            // If no transition manager exists, End is called directly, but the next line still
-            // dereferences the null manager.
+            // If no transition manager exists, End is called directly and there is nothing to wait
+            // for.
             transisionManager.muteAudio = false;
 
             if (transisionManager.state != scrTransitionManager.States.obscuring)
@@ -296,7 +298,7 @@ namespace KinematicCharacterController.Core
             characterController.blockMovementInput = false;
 
 
-            // camHomeDistance is never assigned, so this always sets zero.
+            // The distance the camera had before the introduction took it over.
             cameraController.TargetDistance = camHomeDistance;
 
 
@@ -323,6 +325,11 @@ namespace KinematicCharacterController.Core
 
         private void HandleEnd()
         {
+            // Without a transition manager End ran at once, and no transition is left to reveal.
+            if (transisionManager == null)
+            {
+                return;
+            }
 
             transisionManager.SwitchState(scrTransitionManager.States.releaving);
             transisionManager.screenObscured.RemoveAllListeners();

@@ -89,8 +89,8 @@ namespace KinematicCharacterController.Core
         public void UseTrain(int level,bool enableSnailUI = true)
         {
             targerLevel = level;
-            // The target is saved before the load starts, even when a load is already running and
-            // this call is ignored.
+            // The target is saved before the load starts. When a load is already running, this
+            // call starts no second one, and the running load goes to the new target.
             saveManager.gameData.generalGameData.currentLevel = level;
 
             saveManager.SaveGame();
@@ -164,10 +164,10 @@ namespace KinematicCharacterController.Core
             myTrans.SwitchState(scrTransitionManager.States.releaving);
             loadingIcon.visible = false;
 
+            currentLevel = targerLevel;
             // newIconLevels is offset by one against level numbers, so level 0 has no new icon.
             if (targerLevel > 0 && saveManager.gameData.generalGameData.newIconLevels.Count >= targerLevel)
             {
-                currentLevel = targerLevel;
                 saveManager.gameData.generalGameData.newIconLevels[targerLevel - 1] = false;
             }
 
