@@ -46,8 +46,9 @@ public class scrCursor : MonoBehaviour
     void Update()
     {
         Visible = Cursor.lockState != CursorLockMode.Locked;
-        // The pointer only follows the mouse while shown, so it stays put during a fade-out.
-        if (_visible)
+        // The pointer only follows the mouse while shown, so it stays put during a fade-out, and
+        // without a mouse.
+        if (_visible && Mouse.current != null)
         {
             RectTransformUtility.ScreenPointToLocalPointInRectangle(_canvas.transform as RectTransform, Mouse.current.position.ReadValue(), _canvas.worldCamera, out var anchoredPosition);
             transform.position = _canvas.transform.TransformPoint(anchoredPosition);

@@ -270,8 +270,7 @@ namespace KinematicCharacterController.Core
                 return;
             }
 
-            // If no transition manager exists, End is called directly and there is nothing to wait
-            // for.
+            // With a transition manager, End waits until its screen is covered.
             transisionManager.muteAudio = false;
 
             if (transisionManager.state != scrTransitionManager.States.obscuring)
