@@ -18,10 +18,10 @@ public class ResolutionOption : Option<(int, int)>
 
     public override SimpleJSON.JSONNode Serialize()
     {
-        var temp = new SimpleJSON.JSONArray();
-        temp.Add(Value.Item1);
-        temp.Add(Value.Item2);
-        return temp;
+        var array = new SimpleJSON.JSONArray();
+        array.Add(Value.Item1);
+        array.Add(Value.Item2);
+        return array;
     }
 
     /// <summary>
@@ -34,12 +34,12 @@ public class ResolutionOption : Option<(int, int)>
         {
             return;
         }
-        var temp = value.AsArray;
-        if (temp.Count < 2)
+        var array = value.AsArray;
+        if (array.Count < 2)
         {
             return;
         }
-        Value = (temp[0], temp[1]);
+        Value = (array[0], array[1]);
     }
 }
 
@@ -273,7 +273,7 @@ public static class GameOptions
         OptionsData.Options.Add("ShadowResolution", ShadowResOption);
 
         // A lower mipmap limit means sharper textures: -1 is shown as very high and 3 as very low.
-        IntOption TextureOption = new((int)QualitySettings.globalTextureMipmapLimit, (value) =>
+        IntOption TextureOption = new(QualitySettings.globalTextureMipmapLimit, (value) =>
         {
             QualitySettings.globalTextureMipmapLimit = value;
         },
@@ -335,7 +335,7 @@ public static class GameOptions
 
         // The label for a 0 to 1 volume shows it as a whole percentage, for example 0.456 gives
         // "46%".
-        Func<float, string> fl = (value) =>
+        Func<float, string> volumeFormat = (value) =>
         {
             return Mathf.Round(value * 100).ToString() + "%";
         };
@@ -345,7 +345,7 @@ public static class GameOptions
         DecimalOption masterOption = new(0.5f, (value) =>
         {
             MasterVolume = value;
-        }, fl);
+        }, volumeFormat);
         masterOption.Modifier = new MinMaxModifier<float>((0f, 1f));
 
         AudioOptions.Add("MasterVolume");
@@ -354,7 +354,7 @@ public static class GameOptions
         DecimalOption musicOption = new(1f, (value) =>
         {
             MusicVolume = value;
-        }, fl);
+        }, volumeFormat);
         musicOption.Modifier = new MinMaxModifier<float>((0f, 1f));
 
         AudioOptions.Add("MusicVolume");
@@ -363,7 +363,7 @@ public static class GameOptions
         DecimalOption SFXOption = new(1f, (value) =>
         {
             SFXVolume = value;
-        }, fl);
+        }, volumeFormat);
         SFXOption.Modifier = new MinMaxModifier<float>((0f, 1f));
 
         AudioOptions.Add("SFXVolume");
@@ -372,7 +372,7 @@ public static class GameOptions
         DecimalOption envOption = new(1f, (value) =>
         {
             EnvVolume = value;
-        }, fl);
+        }, volumeFormat);
         envOption.Modifier = new MinMaxModifier<float>((0f, 1f));
 
         AudioOptions.Add("EnvVolume");
@@ -438,8 +438,7 @@ public static class GameOptions
 
     private static void SetSavePath()
     {
-        string path = System.IO.Path.Combine(Application.persistentDataPath, "Settings.json");
-        settingsPath = path;
+        settingsPath = System.IO.Path.Combine(Application.persistentDataPath, "Settings.json");
     }
 
     /// <summary>
@@ -453,18 +452,18 @@ public static class GameOptions
             return;
         }
 
-        var temp = new SimpleJSON.JSONObject();
+        var json = new SimpleJSON.JSONObject();
 
         foreach (var (key, value) in OptionsData.Options)
         {
-            temp.Add(key, value.Serialize());
+            json.Add(key, value.Serialize());
         }
 
-        string jsonString = temp.ToString();
+        string jsonString = json.ToString();
 
-        var encoding = System.Text.Encoding.ASCII.GetBytes(jsonString);
+        var bytes = System.Text.Encoding.ASCII.GetBytes(jsonString);
 
-        System.IO.File.WriteAllBytes(settingsPath, encoding);
+        System.IO.File.WriteAllBytes(settingsPath, bytes);
     }
 
     /// <summary>
@@ -478,16 +477,16 @@ public static class GameOptions
             return;
         }
 
-        var temp = string.Empty;
+        var text = string.Empty;
         try
         {
-            temp = System.IO.File.ReadAllText(settingsPath);
+            text = System.IO.File.ReadAllText(settingsPath);
         }
         catch (Exception) { }
 
         // The cast is only valid when the parsed root is a JSON object. If it is not, the
         // exception reaches the caller: Load returns false and the options keep their values.
-        SimpleJSON.JSONObject json = (SimpleJSON.JSONObject)SimpleJSON.JSON.Parse(temp);
+        SimpleJSON.JSONObject json = (SimpleJSON.JSONObject)SimpleJSON.JSON.Parse(text);
         foreach (var entry in OptionsData.Options)
         {
             try
