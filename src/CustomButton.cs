@@ -201,7 +201,7 @@ public class CustomButton : Button
         float timer = 0f;
         float time = 0;
         Color oldColor = ButtonImage.color;
-        Color tmpColor = targetColor;
+        Color shadowColor = targetColor;
 
         while (timer < animationLength)
         {
@@ -209,10 +209,10 @@ public class CustomButton : Button
 
             ButtonImage.color = Color.Lerp(oldColor, targetColor, time);
 
-            tmpColor = Color.Lerp(oldColor, targetColor, time);
-            tmpColor *= 0.75f;
-            tmpColor.a = 1;
-            DropShadowImage.color = tmpColor;
+            shadowColor = Color.Lerp(oldColor, targetColor, time);
+            shadowColor *= 0.75f;
+            shadowColor.a = 1;
+            DropShadowImage.color = shadowColor;
 
             timer += Time.deltaTime;
             // Each step uses the deltaTime of the frame, so the fade lasts roughly animationLength
@@ -223,10 +223,10 @@ public class CustomButton : Button
         ButtonImage.color = targetColor;
 
 
-        tmpColor = targetColor;
-        tmpColor *= 0.75f;
-        tmpColor.a = 1;
-        DropShadowImage.color = tmpColor;
+        shadowColor = targetColor;
+        shadowColor *= 0.75f;
+        shadowColor.a = 1;
+        DropShadowImage.color = shadowColor;
 
         _colorCoroutine = null;
         yield break;
@@ -287,11 +287,11 @@ public class CustomButton : Button
     {
         Timer += deltaTime;
 
-        var sin2 = Mathf.Sin(4 * Timer);
+        var sin = Mathf.Sin(4 * Timer);
         var cos = Mathf.Cos(4 * Timer);
-        // With deltaTime of 4 on the timer this gives about one sway every 1.57 s, with a roll
+        // At four times the timer this gives about one sway every 1.57 s while hovered, with a roll
         // peak of about 0.7 degrees and a scale swing of 1.25%.
-        _targetRoll = sin2 * 22.5f / 32;
+        _targetRoll = sin * 22.5f / 32;
 
         _targetScale = 0.0125f * cos;
 

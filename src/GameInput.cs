@@ -241,7 +241,7 @@ public class GameInput : MonoBehaviour
     public int FindDuplicateBinding(string mask, out InputAction action)
     {
         ReadOnlyArray<InputBinding> bindings = ActionMap.bindings;
-        for (int bindingIndex = bindings.Count, i = 0; i < bindingIndex; i++)
+        for (int bindingCount = bindings.Count, i = 0; i < bindingCount; i++)
         {
             InputBinding binding = bindings[i];
 
