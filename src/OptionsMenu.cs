@@ -56,14 +56,14 @@ public class OptionsMenu : Menu
 
         System.Action<int> setConditionalNavigation = (int index) =>
         {
-            var optionContainer = _categoryButtons.ElementAt(index);
+            var button = _categoryButtons.ElementAt(index);
 
             var navigation = new Navigation();
             navigation.mode = Navigation.Mode.Explicit;
             navigation.selectOnUp = _categoryButtons.ElementAt(index - 1 < 0 ? _categoryButtons.Count - 1 : index - 1);
             navigation.selectOnDown = _categoryButtons.ElementAt((index + 1) % _categoryButtons.Count);
 
-            optionContainer.navigation = navigation;
+            button.navigation = navigation;
         };
 
         for (int i = 0; i < _categoryButtons.Count; i++)
@@ -210,21 +210,22 @@ public class OptionsMenu : Menu
 
     /// <summary>
     /// Scale runs over the first half of progress, and background fade over the second half. For
-    /// example, progress 0.75 gives p1 = 1 and p3 = 0.5. Backgrounds peak at half alpha.
+    /// example, progress 0.75 gives scaleProgress = 1 and fadeProgress = 0.5. Backgrounds peak at
+    /// half alpha.
     /// </summary>
     public override void OpenCloseAnimation(float progress)
     {
-        float p1 = Mathf.Min(1, progress * 2);
-        float p2 = OpenScaleCurve.Evaluate(p1);
+        float scaleProgress = Mathf.Min(1, progress * 2);
+        float scale = OpenScaleCurve.Evaluate(scaleProgress);
 
-        float p3 = Mathf.Max(0, progress - .5f) * 2;
-        float p4 = OpenScaleCurve.Evaluate(p3);
+        float fadeProgress = Mathf.Max(0, progress - .5f) * 2;
+        float fade = OpenScaleCurve.Evaluate(fadeProgress);
 
-        rectTransform.localScale = Vector2.one * p2;
+        rectTransform.localScale = Vector2.one * scale;
 
         for (int i = 0; i < BackgroundImages.Length; i++)
         {
-            BackgroundImages[i].color = new Color(1, 1, 1, p4 * .5f);
+            BackgroundImages[i].color = new Color(1, 1, 1, fade * .5f);
         }
     }
 }

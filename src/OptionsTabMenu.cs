@@ -348,9 +348,9 @@ public class OptionsTabMenu : Menu
 
     public override void OpenCloseAnimation(float progress)
     {
-        float p1 = OpenScaleCurve.Evaluate(progress);
+        float scale = OpenScaleCurve.Evaluate(progress);
 
-        rectTransform.localScale = Vector2.one * p1;
+        rectTransform.localScale = Vector2.one * scale;
     }
 
     public override void OnOpen(Menu previousMenu)

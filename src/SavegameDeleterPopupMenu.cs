@@ -45,16 +45,16 @@ public class SavegameDeleterPopupMenu : Menu {
     public override void OpenCloseAnimation(float progress) {
         // Scale runs over the first half of progress: at 0.25 the curve is sampled at 0.5, and
         // from 0.5 on at 1.
-        float newP = Mathf.Min(1, progress * 2);
-        float curveP = OpenScaleCurve.Evaluate(newP);
+        float scaleProgress = Mathf.Min(1, progress * 2);
+        float scale = OpenScaleCurve.Evaluate(scaleProgress);
         
         // Fade runs over the second half: at 0.75 the curve is sampled at 0.5, and below 0.5 at 0.
-        float secondP = Mathf.Max(0, progress - 0.5f) * 2;
-        float curveP2 = OpenScaleCurve.Evaluate(secondP);
+        float fadeProgress = Mathf.Max(0, progress - 0.5f) * 2;
+        float fade = OpenScaleCurve.Evaluate(fadeProgress);
 
-        CanvasGroup.alpha = curveP2;
+        CanvasGroup.alpha = fade;
 
         if (_childTransform != null)
-            _childTransform.localScale = Vector2.one * curveP;
+            _childTransform.localScale = Vector2.one * scale;
     }
 }
