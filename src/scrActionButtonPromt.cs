@@ -17,7 +17,7 @@ public class scrActionButtonPromt : MonoBehaviour
     /// Countdown from 1 after Show; falls at two per second, so the prompt starts fading half a
     /// second after the last Show unless Show is called again every frame.
     /// </summary>
-    private float isOn;
+    private float showTimer;
     private float alpha;
     private RectTransform _rectTransform;
 
@@ -29,7 +29,7 @@ public class scrActionButtonPromt : MonoBehaviour
 
     private CanvasGroup[] faders;
 
-    // Start is called before the first frame update
+    // OnEnable is called each time the prompt is enabled
     void OnEnable()
     {
         faders = GetComponentsInChildren<CanvasGroup>();
@@ -79,10 +79,10 @@ public class scrActionButtonPromt : MonoBehaviour
         // frame.
         alpha = Mathf.Clamp(alpha, 0, 1);
 
-        isOn -= 2f * Time.deltaTime;
-        isOn = Mathf.Max(isOn, 0);
+        showTimer -= 2f * Time.deltaTime;
+        showTimer = Mathf.Max(showTimer, 0);
 
-        if(isOn == 0)
+        if(showTimer == 0)
         {
             isFadingIn = false;
         }
@@ -92,7 +92,7 @@ public class scrActionButtonPromt : MonoBehaviour
     {
         textMesh.text = LocalizationManager.instance.GetLocalizedValue(key);
         newAction = isNewAction;
-        isOn = 1;
+        showTimer = 1;
         isFadingIn = true;
     }
 
@@ -104,7 +104,7 @@ public class scrActionButtonPromt : MonoBehaviour
         uiButton.SetAction(button);
         textMesh.text = LocalizationManager.instance.GetLocalizedValue(key);
         newAction = isNewAction;
-        isOn = 1;
+        showTimer = 1;
         isFadingIn = true;
     }
 }
