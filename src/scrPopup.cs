@@ -21,6 +21,6 @@ public class scrPopup : MonoBehaviour
 
         // Starts verticalDistance below home and rises as the curve goes from 0 to 1; timer may
         // overshoot 1 by one frame's step.
-        transform.transform.position = new Vector3(homepos.x, homepos.y + verticalDistance - verticalDistance * curve.Evaluate(timer), homepos.z);
+        transform.position = new Vector3(homepos.x, homepos.y + verticalDistance - verticalDistance * curve.Evaluate(timer), homepos.z);
     }
 }
