@@ -31,9 +31,6 @@ public class scrDeviceManager : MonoBehaviour
         keyboard,
         xbox,
         xbox360,
-        /// <summary>
-        /// The spelling is used as it stands across the code; renaming it touches every reference.
-        /// </summary>
         doulbeJoycon
     }
 
