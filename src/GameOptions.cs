@@ -1,407 +1,850 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-
-using JetBrains.Annotations;
-
-using SimpleJSON;
-
 using UnityEngine;
 using UnityEngine.Events;
-
-public class OptionEvent<T> : UnityEvent<T>
-{
-    
-}
-
-/// <summary>
-/// Untyped base so settings screens can handle any option through IOption; every member here does
-/// nothing.
-/// </summary>
-public class Option : IOption
-{
-    public UnityEvent<IOption> OnOptionChanged = new UnityEvent<IOption>();
-    
-    virtual public void Revert()
-    {
-        
-    }
-
-    public virtual void ResetToDefault()
-    {
-        
-    }
-
-    public virtual void Apply()
-    {
-        
-    }
-
-    public virtual void ForceUpdate()
-    {
-        
-    }
-
-    public virtual bool IsDirty()
-    {
-        return false;
-    }
-
-    public virtual string Format()
-    {
-        return string.Empty;
-    }
-
-    public virtual string GetName()
-    {
-        return string.Empty;
-    }
-
-    public virtual void SetName(string name)
-    {
-        
-    }
-
-    public virtual JSONNode Serialize()
-    {
-        return null;
-    }
-
-    public virtual void Deserialize(JSONNode value)
-    {
-        
-    }
-
-    public virtual IOptionModifier GetModifier()
-    {
-        return null;
-    }
-}
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.Utilities;
+using Zenvoto;
+using UnityEngine.Audio;
 
 /// <summary>
-/// Typed setting that remembers the value from before its first unapplied change so it can be
-/// reverted.
+/// Option holding a (width, height) pair, stored in JSON as a two-element array such as
+/// [1920,1080].
 /// </summary>
-public class Option<T> : Option
+public class ResolutionOption : Option<(int, int)>
 {
-    public OptionEvent<T> OnValueChanged;
+    public ResolutionOption((int, int) value, UnityAction<(int, int)> callback = null, Func<(int, int), string> formatFn = null) : base (value, callback, formatFn) { }
 
-    public OptionEvent<bool> OnValueReverted;
-	
-    public Modifier<T> Modifier = new Modifier<T>();
-
-    private T _previousValue;
-
-    private T _value;
-
-    private T _default;
-
-    private Func<T, string> _formatFn;
-	
-	private string _name = "";
-	
-    private bool _isDirty = false;
-
-    public T Default
+    public override SimpleJSON.JSONNode Serialize()
     {
-        get { return _default; }
-        set { _default = value; }
+        var array = new SimpleJSON.JSONArray();
+        array.Add(Value.Item1);
+        array.Add(Value.Item2);
+        return array;
     }
 
-    public T Value
+    /// <summary>
+    /// Input that is not an array, or has fewer than two elements, is ignored and the current value
+    /// is kept. Elements after the second are not read.
+    /// </summary>
+    public override void Deserialize(SimpleJSON.JSONNode value)
     {
-        get => _value;
-        set
+        if (!value.IsArray)
         {
-            // Only the first change after Apply is recorded, so Revert goes back past all later
-            // edits.
-            if (!_isDirty)
+            return;
+        }
+        var array = value.AsArray;
+        if (array.Count < 2)
+        {
+            return;
+        }
+        Value = (array[0], array[1]);
+    }
+}
+
+/// <summary>
+/// Option holding a single integer, stored in JSON as a bare number. Many options use it to hold
+/// enum values cast to int.
+/// </summary>
+public class IntOption : Option<int>
+{
+    public IntOption(int value, UnityAction<int> callback = null, Func<int, string> formatFn = null) : base(value, callback, formatFn) { }
+
+    public override SimpleJSON.JSONNode Serialize()
+    {
+        return Value;
+    }
+
+    public override void Deserialize(SimpleJSON.JSONNode value)
+    {
+        Value = value;
+    }
+}
+
+/// <summary>
+/// Name-to-option table. The first registration of a name wins.
+/// </summary>
+public class OptionsData
+{
+    public Dictionary<string, IOption> Options;
+
+    public OptionsData()
+    {
+        Options = new Dictionary<string, IOption>();
+    }
+
+    /// <summary>
+    /// A duplicate name is ignored, so the second option is not renamed and not stored.
+    /// </summary>
+    public void Add(string name, IOption option)
+    {
+        if (Options.ContainsKey(name))
+        {
+            return;
+        }
+        option.SetName(name);
+        Options.Add(name, option);
+    }
+}
+
+/// <summary>
+/// Static registry of every game setting. The static constructor builds all options and loads saved
+/// values the first time any member is touched.
+/// </summary>
+public static class GameOptions
+{
+    /// <summary>
+    /// Initialize already reads the settings file, so the Load call that follows reads and applies
+    /// the file a second time.
+    /// </summary>
+    static GameOptions()
+    {
+        Initialize();
+        Load();
+    }
+
+    /// <summary>
+    /// Builds every option in its menu group, forces each one to apply its starting value, then
+    /// reads the saved file over them.
+    /// </summary>
+    private static void Initialize()
+    {
+        Resolution[] resolutions = Screen.resolutions;
+        // Last throws on an empty sequence, so this step needs Screen.resolutions to hold at least
+        // one entry.
+        Resolution resMost = resolutions.Last();
+
+        OptionsData = new();
+
+        System.Func<(int, int), string> resFormatFunc = (value) => { return $"{value.Item1}x{value.Item2}"; };
+        ResolutionOption resolutionOption = new((Screen.currentResolution.width, Screen.currentResolution.height),
+            (value) => 
             {
-                _previousValue = _value;
+                WriteResolutionToPlayerPrefs(value.Item1, value.Item2);
+
+                // The PlayerPrefs write above still happens when the size is unchanged. Only the
+                // SetResolution call is skipped.
+                if (Screen.currentResolution.width == value.Item1 && Screen.currentResolution.height == value.Item2)
+                {
+                    return;
+                }
+
+                Screen.SetResolution(value.Item1, value.Item2, Screen.fullScreenMode);
+            }, resFormatFunc);
+
+        // Screen.resolutions can list the same size more than once, for example at different
+        // refresh rates. Duplicates are dropped here so each size is offered once, in first-seen
+        // order.
+        var resolutionList = new List<(int width, int height)>();
+        for (int i = 0; i < resolutions.Length; i++)
+        {
+            var res = (resolutions[i].width, resolutions[i].height);
+
+            if (resolutionList.Contains(res))
+            {
+                continue;
             }
 
-            // The modifier decides the stored value, so _value may differ from the value given.
-            Modifier?.Verify(ref _value, value);
-            MarkAsDirty();
-            
-            OnValueChanged?.Invoke(_value);
+            resolutionList.Add(res);
         }
-    }
+        resolutionOption.Modifier = new AllowedValuesModifier<(int, int)>(resolutionList.ToList());
 
-    public T PreviousValue => _previousValue;
+        // These calls add to the Options dictionary directly rather than through OptionsData.Add,
+        // so SetName is never called here. A repeated key would throw.
+        GraphicsOptions.Add(ResolutionOptionName);
+        OptionsData.Options.Add(ResolutionOptionName, resolutionOption);
 
-    public Option(T value, UnityAction<T> callback = null, Func<T, string> formatFn = null)
-    {
-        OnValueChanged = new OptionEvent<T>();
-        OnValueReverted = new OptionEvent<bool>();
-
-        if (callback != null)
+        IntOption fullScreenOption = new((int)FullScreenMode.FullScreenWindow, (fullscreen) =>
         {
-            OnValueChanged.AddListener(callback);
-        }
+            FullScreenMode mode = (FullScreenMode)fullscreen;
+
+            if (Screen.fullScreenMode == mode)
+            {
+                return;
+            }
+
+            Screen.fullScreenMode = mode;
+        }, (value) =>
+        {
+            switch ((FullScreenMode)value)
+            {
+                case FullScreenMode.ExclusiveFullScreen:
+                    return "option_fullscreen";
+                case FullScreenMode.FullScreenWindow:
+                    return "option_fullscreen_windowed";
+                case FullScreenMode.MaximizedWindow:
+                    return "option_maximized_window";
+                case FullScreenMode.Windowed:
+                    return "option_windowed";
+                default:
+                    return $"{(FullScreenMode)value}";
+            }
+        });
+        // MaximizedWindow has a label but is not an allowed value, so the menu cycles through
+        // exclusive, borderless and windowed only.
+        fullScreenOption.Modifier = new AllowedValuesModifier<int>(new() { (int)FullScreenMode.ExclusiveFullScreen, (int)FullScreenMode.FullScreenWindow, (int)FullScreenMode.Windowed });
+
+        GraphicsOptions.Add("FullscreenMode");
+        OptionsData.Options.Add("FullscreenMode", fullScreenOption);
+
+        IntOption vSyncOption = new(1, (vsync) =>
+        {
+            QualitySettings.vSyncCount = vsync;
+        }, (value) =>
+        {
+            return value == 1 ? "option_on" : "option_off";
+        });
+        vSyncOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1 });
+
+        GraphicsOptions.Add("VSync");
+        OptionsData.Options.Add("VSync", vSyncOption);
+
+        // The callback raises OnMaxFrameRateChanged only when the value actually changes, so
+        // re-applying the same rate does not reset the frame limiter.
+        IntOption frameRateOption = new(120, (framerate) =>
+        {
+            if (MaxFrameRate != framerate)
+            {
+
+                MaxFrameRate = framerate;
+                OnMaxFrameRateChanged?.Invoke(framerate);
+            }
+        }, (value) =>
+        {
+            return value.ToString();
+        });
+        // The frame rate is limited to the range 60 to 200 frames per second.
+        frameRateOption.Modifier = new MinMaxModifier<int>((60, 200));
+
+        GraphicsOptions.Add("MaxFramerate");
+        OptionsData.Options.Add("MaxFramerate", frameRateOption);
         
+        IntOption AAOption = new((int)ZenvotoPostProcessingStack.AntiAliasing, (value) =>
+        {
+            ZenvotoPostProcessingStack.AntiAliasing = (AntiAliasingType)value;
+        },
+        (value) =>
+        {
+            switch ((AntiAliasingType)value)
+            {
+                case AntiAliasingType.SMAAHigh:
+                    return "option_high";
+                case AntiAliasingType.SMAAMedium:
+                    return "option_medium";
+                case AntiAliasingType.SMAALow:
+                    return "option_low";
+                case AntiAliasingType.None:
+                    return "option_off";
+                default:
+                    return String.Empty;
+            }
+        });
+        // The allowed values 0 to 3 assume the AntiAliasingType enum maps those integers to None
+        // and the three SMAA levels. Any value outside them gets an empty label.
+        AAOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1, 2, 3 });
 
-        // Set through Value so the modifier applies, then previous and default are overwritten to
-        // the stored result, and the option starts with no unapplied change.
-        Value = value;
-        _isDirty = false;
-        _previousValue = value;
-        _default = value;
-        _formatFn = formatFn;
+        GraphicsOptions.Add("AntiAliasing");
+        OptionsData.Options.Add("AntiAliasing", AAOption);
+
+        IntOption ShadowResOption = new((int)QualitySettings.shadowResolution, (value) =>
+        {
+            QualitySettings.shadowResolution = (ShadowResolution)value;
+        },
+        (value) =>
+        {
+            switch ((ShadowResolution)value)
+            {
+                case ShadowResolution.VeryHigh:
+                    return "option_very_high";
+                case ShadowResolution.High:
+                    return "option_high";
+                case ShadowResolution.Medium:
+                    return "option_medium";
+                case ShadowResolution.Low:
+                    return "option_low";
+                default:
+                    return String.Empty;
+            }
+        });
+        ShadowResOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1, 2, 3 });
+
+        GraphicsOptions.Add("ShadowResolution");
+        OptionsData.Options.Add("ShadowResolution", ShadowResOption);
+
+        // A lower mipmap limit means sharper textures: -1 is shown as very high and 3 as very low.
+        IntOption TextureOption = new(QualitySettings.globalTextureMipmapLimit, (value) =>
+        {
+            QualitySettings.globalTextureMipmapLimit = value;
+        },
+        (value) =>
+        {
+            switch (value)
+            {
+                case -1:
+                    return "option_very_high";
+                case 0:
+                    return "option_high";
+                case 1:
+                    return "option_medium";
+                case 2:
+                    return "option_low";
+                case 3:
+                    return "option_very_low";
+                default:
+                    return String.Empty;
+            }
+        });
+        var textureValues = new List<int>() { -1, 0, 1, 2, 3 };
+        // The list is reversed to {3, 2, 1, 0, -1}, so stepping forward goes from the lowest
+        // quality to the highest.
+        textureValues.Reverse();
+        TextureOption.Modifier = new AllowedValuesModifier<int>(textureValues);
+
+        GraphicsOptions.Add("TextureQuality");
+        OptionsData.Options.Add("TextureQuality", TextureOption);
+
+        // The default is read from QualitySettings.lodBias, but the callback writes value + 0.5.
+        // For example, with a starting bias of 1.0, the forced apply sets 1.5. The slider range of
+        // 0.5 to 2 therefore maps to an engine bias of 1.0 to 2.5.
+        DecimalOption LODOption = new(QualitySettings.lodBias, (value) =>
+        {
+            QualitySettings.lodBias = value + 0.5f;
+        },
+        (value) =>
+        {
+            return value.ToString("N2");
+        });
+        LODOption.Modifier = new MinMaxModifier<float>((0.5f, 2f));
+
+        GraphicsOptions.Add("LevelOfDetail");
+        OptionsData.Options.Add("LevelOfDetail", LODOption);
+
+        IntOption SoftParticlesOption = new(QualitySettings.softParticles ? 1 : 0, (value) =>
+        {
+            QualitySettings.softParticles = value == 1;
+        },
+        (value) =>
+        {
+            return value == 1 ? "option_on" : "option_off";
+        });
+        SoftParticlesOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1 });
+
+        GraphicsOptions.Add("SoftParticles");
+        OptionsData.Options.Add("SoftParticles", SoftParticlesOption);
+
+        // The label for a 0 to 1 volume shows it as a whole percentage, for example 0.456 gives
+        // "46%".
+        Func<float, string> volumeFormat = (value) =>
+        {
+            return Mathf.Round(value * 100).ToString() + "%";
+        };
+
+        // The master volume option starts at 0.5, while the backing field _masterVolume starts at
+        // 1. The first forced apply sets it to 0.5.
+        DecimalOption masterOption = new(0.5f, (value) =>
+        {
+            MasterVolume = value;
+        }, volumeFormat);
+        masterOption.Modifier = new MinMaxModifier<float>((0f, 1f));
+
+        AudioOptions.Add("MasterVolume");
+        OptionsData.Options.Add("MasterVolume", masterOption);
+
+        DecimalOption musicOption = new(1f, (value) =>
+        {
+            MusicVolume = value;
+        }, volumeFormat);
+        musicOption.Modifier = new MinMaxModifier<float>((0f, 1f));
+
+        AudioOptions.Add("MusicVolume");
+        OptionsData.Options.Add("MusicVolume", musicOption);
+
+        DecimalOption SFXOption = new(1f, (value) =>
+        {
+            SFXVolume = value;
+        }, volumeFormat);
+        SFXOption.Modifier = new MinMaxModifier<float>((0f, 1f));
+
+        AudioOptions.Add("SFXVolume");
+        OptionsData.Options.Add("SFXVolume", SFXOption);
+
+        DecimalOption envOption = new(1f, (value) =>
+        {
+            EnvVolume = value;
+        }, volumeFormat);
+        envOption.Modifier = new MinMaxModifier<float>((0f, 1f));
+
+        AudioOptions.Add("EnvVolume");
+        OptionsData.Options.Add("EnvVolume", envOption);
+
+        IntOption LanguageOption = new(0, (language) =>
+        {
+            Language = (Language)language;
+        },
+        (value) =>
+        {
+            return value switch
+            {
+                0 => "gameplay_language_en",
+                1 => "gameplay_language_jp",
+                _ => ""
+            };
+        });
+        LanguageOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1 });
+
+        GameplayOptions.Add("Language");
+        OptionsData.Options.Add("Language", LanguageOption);
+
+        IntOption cameraFovOption = new(70, (fov) =>
+        {
+            CameraFOV = fov;
+        },
+        (value) =>
+        {
+            return value.ToString();
+        });
+        cameraFovOption.Modifier = new MinMaxModifier<int>((50, 90));
+
+        GameplayOptions.Add("CameraFov");
+        OptionsData.Options.Add("CameraFov", cameraFovOption);
+
+        DecimalOption cameraSensitivity = new(1f, (sensitivity) =>
+        {
+            CameraSensitivity = sensitivity;
+        },
+        (value) =>
+        {
+            return value.ToString("N2");
+        });
+        cameraSensitivity.Modifier = new MinMaxModifier<float>((0.1f, 2f));
+
+        GameplayOptions.Add("CameraSensitivity");
+        OptionsData.Options.Add("CameraSensitivity", cameraSensitivity);
+
+        // Pushes each option's starting value to the engine and to listeners before the saved file
+        // is read.
+        foreach (var option in OptionsData.Options)
+        {
+            option.Value.ForceUpdate();
+        }
+
+        SetSavePath();
+        Load();
     }
 
-    public override void Revert()
-    {
-        Debug.Log("Reverting value from " + _value + " to " + _previousValue);
-        // Revert writes the field directly, skipping the modifier; ForceUpdate hands the old value
-        // back to the option's callback and listeners.
-        _value = _previousValue;
-        Apply();
-        OnValueReverted?.Invoke(true);
-        ForceUpdate();
-    }
+    #region Save & Load
+    private static string settingsPath = string.Empty;
 
-    public override void ResetToDefault()
+    private static void SetSavePath()
     {
-        Value = _default;
-        ForceUpdate();
-        Apply();
-    }
-
-    public void MarkAsDirty()
-    {
-        _isDirty = true;
-    }
-
-    public override bool IsDirty()
-    {
-        return _isDirty;
-    }
-
-    public override void Apply()
-    {
-        _isDirty = false;
-    }
-
-    public override void ForceUpdate()
-    {
-        OnValueChanged.Invoke(_value);
-        OnOptionChanged.Invoke(this);
+        settingsPath = System.IO.Path.Combine(Application.persistentDataPath, "Settings.json");
     }
 
     /// <summary>
-    /// Skips the modifier, the dirty flag and all events.
+    /// Writes every option under its own name as a JSON key. The text is encoded as ASCII, so
+    /// non-ASCII characters cannot survive the trip to disk.
     /// </summary>
-    public void SetValueWithoutNotify(T value)
+    private static void SaveJSON()
     {
-        _value = value;
-    }
-
-    public override string Format()
-    {
-        if (_formatFn != null)
+        if (settingsPath == string.Empty)
         {
-            return _formatFn(_value);
+            return;
         }
 
-        return _value.ToString();
-    }
+        var json = new SimpleJSON.JSONObject();
 
-    public override string GetName()
-    {
-        return _name;
-    }
+        foreach (var (key, value) in OptionsData.Options)
+        {
+            json.Add(key, value.Serialize());
+        }
 
-    public override void SetName(string name)
-    {
-        _name = name;
-    }
+        string jsonString = json.ToString();
 
-    public override JSONNode Serialize()
-    {
-        return new JSONString(_value.ToString());
-    }
-    public override void Deserialize(JSONNode value)
-    {
-        
-    }
+        var bytes = System.Text.Encoding.ASCII.GetBytes(jsonString);
 
-    public Option<T> SetModifier(Modifier<T> _modifier)
-    {
-        Modifier = _modifier;
-        return this;
-    }
-
-    public override IOptionModifier GetModifier()
-    {
-        return Modifier;
-    }
-}
-
-
-public class Modifier<T> : IOptionModifier
-{
-    public virtual T[] GetValues()
-    {
-        return null;
+        System.IO.File.WriteAllBytes(settingsPath, bytes);
     }
 
     /// <summary>
-    /// Base behaviour accepts any value; subclasses may clamp it or refuse it.
+    /// Reads the file and applies each saved value. An option that is absent or fails to read or
+    /// apply is reset to its default.
     /// </summary>
-    public virtual void Verify(ref T oldValue, T newValue)
+    private static void LoadJSON()
     {
-        oldValue = newValue;
-    }
-}
+        if (settingsPath == string.Empty)
+        {
+            return;
+        }
 
-public class MinMaxModifier<T> : Modifier<T> where T : IComparable<T>
-{
-	public (T Min, T Max) Range;
+        var text = string.Empty;
+        try
+        {
+            text = System.IO.File.ReadAllText(settingsPath);
+        }
+        catch (Exception) { }
 
-	public MinMaxModifier((T Min, T Max) _constraints)
-	{
-		Range = _constraints;
-	}
-	
-	public override T[] GetValues()
-	{
-		return new T[] { Range.Min, Range.Max };
-	}
-	
-    public override void Verify(ref T oldValue, T newValue)
-    {
-	    // With range 0 to 1, setting 1.5 stores 1 and -0.2 stores 0.
-	    if (newValue.CompareTo(Range.Min) == -1)
-	    {
-		    oldValue = Range.Min;
-		    return;
-	    }
-
-	    if (newValue.CompareTo(Range.Max) == 1)
-	    {
-		    oldValue = Range.Max;
-		    return;
-	    }
-	    
-        oldValue = newValue;
-    }
-}
-
-public class AllowedValuesModifier<T> : Modifier<T>, IAllowedValuesModifier
-{
-    public List<T> AllowedValues;
-
-    public AllowedValuesModifier(List<T> _allowedValues)
-    {
-        AllowedValues = _allowedValues;
-    }
-
-    public override T[] GetValues()
-    {
-        return AllowedValues.ToArray();
+        // The cast is only valid when the parsed root is a JSON object. If it is not, the
+        // exception reaches the caller: Load returns false and the options keep their values.
+        SimpleJSON.JSONObject json = (SimpleJSON.JSONObject)SimpleJSON.JSON.Parse(text);
+        foreach (var entry in OptionsData.Options)
+        {
+            try
+            {
+                entry.Value.Deserialize(json[entry.Key]);
+                entry.Value.Apply();
+            }
+            catch (Exception)
+            {
+                // One bad entry only resets its own option; the rest still load.
+                entry.Value.ResetToDefault();
+            }
+        }
     }
 
     /// <summary>
-    /// A value outside the list is refused and the old value stays.
+    /// These keys are the ones the Unity player uses to remember window size at startup, so the
+    /// chosen resolution also carries over to the next launch.
     /// </summary>
-    public override void Verify(ref T oldValue, T newValue)
+    public static void WriteResolutionToPlayerPrefs(int width, int height)
     {
-        if (AllowedValues.Contains(newValue))
-        {
-            oldValue = newValue;
-        }
+        PlayerPrefs.SetInt(SCREENMANAGER_RESOLUTION_WIDTH, width);
+        PlayerPrefs.SetInt(SCREENMANAGER_RESOLUTION_HEIGHT, height);
     }
+    #endregion
 
-    public int GetIndex(IOption option)
+    #region Public Functions
+
+    public static OptionsData OptionsData;
+    /// <summary>
+    /// Returns the value of an option.
+    /// </summary>
+    /// <typeparam name="T">Type of the option.</typeparam>
+    /// <param name="name">The name of the option.</param>
+    /// <param name="value">The variable that the value should be stored in.</param>
+    /// <returns>True if the value was successfully accessed. Else, false.</returns>
+    public static bool GetOptionValue<T>(string name, ref T value)
     {
-        Option<T> basic = option as Option<T>;
-        if (basic == null)
-        {
-            return -1;
-        }
-
-        return AllowedValues.IndexOf(basic.Value);
-    }
-
-    public int Count()
-    {
-        return AllowedValues.Count;
-    }
-
-    public bool TryGetValue(int index, ref T value)
-    {
-        if (index < 0 || index >= AllowedValues.Count)
+        if (!(OptionsData.Options.ContainsKey(name)))
         {
             return false;
         }
 
-        value = AllowedValues.ElementAt(index);
+        // The type check fails unless T exactly matches the option's type argument. For example,
+        // asking for float on an IntOption returns false and leaves value unchanged.
+        if (OptionsData.Options[name] is not Option<T> explicitOption)
+        {
+            return false;
+        }
+
+        value = explicitOption.Value;
         return true;
     }
 
-    void IAllowedValuesModifier.Decrement(IOption option)
+    /// <summary>
+    /// Loads settings from disk.
+    /// </summary>
+    /// <returns>True if the options were successfully loaded. Else, false.</returns>
+    public static bool Load()
     {
-        Option<T> basic = option as Option<T>;
-        if (basic == null)
+        try
         {
-            return;
+            LoadJSON(); 
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Saves settings to disk.
+    /// </summary>
+    /// <returns>True if the options were successfully saved. Else, false.</returns>
+    public static bool Save()
+    {
+        try
+        {
+            SaveJSON();
+        }
+        catch (Exception ex)
+        {
+            Debug.Log(ex);
+            return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Applies all changes made to all options.
+    /// </summary>
+    public static void ApplyAllChanges()
+    {
+        foreach (var option in OptionsData.Options)
+        {
+            if (!option.Value.IsDirty())
+            {
+                continue;
+            }
+            option.Value.Apply();
+        }
+    }
+
+    /// <summary>
+    /// Reverts all changes made to all options.
+    /// </summary>
+    public static void RevertAllChanges()
+    {
+        foreach (var option in OptionsData.Options)
+        {
+            if (!option.Value.IsDirty())
+            {
+                continue;
+            }
+            option.Value.Revert();
+        }
+    }
+
+    /// <summary>
+    /// Returns the option with the specified key.
+    /// </summary>
+    /// <param name="name">Name of the option.</param>
+    /// <returns>IOption class if the name was found. Else, null.</returns>
+    public static IOption GetOption(string name)
+    {
+        if (!OptionsData.Options.ContainsKey(name))
+        {
+            return null;
+        }
+        return OptionsData.Options[name];
+    }
+
+    /// <summary>
+    /// Adds a listener to an option to listen for value changes.
+    /// </summary>
+    /// <typeparam name="T">The type of the option to listen to.</typeparam>
+    /// <param name="name">The name of the option.</param>
+    /// <param name="action">The action to occur upon the value change.</param>
+    /// <returns>True if the name is found. Else, false.</returns>
+    public static bool AddListener<T>(string name, UnityAction<T> action)
+    {
+        if (!OptionsData.Options.ContainsKey(name))
+        {
+            return false;
         }
 
-        // A value not in the list gives an index of -1, so Decrement picks the first entry and
-        // Increment also the first.
-        int index = Mathf.Min(Mathf.Max(GetIndex(option) - 1, 0), Count() - 1);
-        basic.Value = AllowedValues[index];
-    }
-
-    void IAllowedValuesModifier.Increment(IOption option)
-    {
-        Option<T> basic = option as Option<T>;
-        if (basic == null)
+        if (OptionsData.Options[name] is not Option<T> explicitOption)
         {
-            return;
+            return false;
         }
 
-        // Stops at the last entry instead of wrapping around.
-        int index = Mathf.Min(Mathf.Max(GetIndex(option) + 1, 0), Count() - 1);
-        basic.Value = AllowedValues[index];
-    }
-}
-
-public class ToggleOption : Option<bool>
-{
-    public ToggleOption(bool value, UnityAction<bool> callback = null, Func<bool, string> formatFn = null) : base(value, callback, formatFn)
-    {
-        
+        explicitOption.OnValueChanged.AddListener(action);
+        return true;
     }
 
-    public override JSONNode Serialize()
+    /// <summary>
+    /// Removes a specified listener for an option.
+    /// </summary>
+    /// <typeparam name="T">The type of the option to remove the listener.</typeparam>
+    /// <param name="name">The name of the option.</param>
+    /// <param name="action">The action paired to the specified listener.</param>
+    /// <returns>True if the name is found. Else, false.</returns>
+    public static bool RemoveListener<T>(string name, UnityAction<T> action)
     {
-        return Value;
+        if (!OptionsData.Options.ContainsKey(name))
+        {
+            return false;
+        }
+
+        if (OptionsData.Options[name] is not Option<T> explicitOption)
+        {
+            return false;
+        }
+
+        explicitOption.OnValueChanged.RemoveListener(action);
+        return true;
     }
 
-    public override void Deserialize(JSONNode value)
+    /// <summary>
+    /// Checks if any options have been changed. 
+    /// </summary>
+    /// <returns>True if any options have been changed. Else, false.</returns>
+    public static bool HasDirtyOption()
     {
-        // Goes through Value, so the loaded value is range-checked and marks the option dirty.
-        Value = value;
-    }
-}
-
-public class DecimalOption : Option<float>
-{
-    public DecimalOption(float value, UnityAction<float> callback = null, Func<float, string> formatFn = null) : base(value, callback, formatFn)
-    {
-        
-    }
-
-    public override JSONNode Serialize()
-    {
-        return Value;
+        foreach (var option in OptionsData.Options)
+        {
+            if (!option.Value.IsDirty())
+            {
+                continue;
+            }
+            return true;
+        }
+        return false;
     }
 
-    public override void Deserialize(JSONNode value)
+    /// <summary>
+    /// Checks if a specified option has been dirtied.
+    /// </summary>
+    /// <param name="name">The name of the option.</param>
+    /// <returns>True if the option has been modified. Else, false.</returns>
+    public static bool IsOptionDirty(string name)
     {
-        Value = value;
+        if (!OptionsData.Options.ContainsKey(name))
+        {
+            return false;
+        }
+        return OptionsData.Options[name].IsDirty();
+    } 
+    #endregion
+
+    private const string
+    SCREENMANAGER_RESOLUTION_WIDTH = "Screenmanager Resolution Width",
+    SCREENMANAGER_RESOLUTION_HEIGHT = "Screenmanager Resolution Height";
+
+    #region Options Keys
+    /// <summary>
+    /// The group lists are filled in by Initialize and drive which options each reset button
+    /// restores.
+    /// </summary>
+    public static List<string> GraphicsOptions = new()
+    {
+
+    };
+
+    public static List<string> AudioOptions = new()
+    {
+
+    };
+
+    public static List<string> GameplayOptions = new()
+    {
+
+    };
+    #endregion
+
+    public static string ResolutionOptionName = "Resolution";
+
+    #region Camera Settings
+    private static float _cameraFOV = 70;
+    public static float CameraFOV
+    {
+        get
+        {
+            return _cameraFOV;
+        }
+        set
+        {
+            _cameraFOV = value;
+            OnCameraFOVChanged.Invoke(_cameraFOV);
+        }
     }
+    public static UnityEvent<float> OnCameraFOVChanged = new();
+
+    private static float _cameraSensitivity = 1;
+    public static float CameraSensitivity
+    {
+        get
+        {
+            return _cameraSensitivity;
+        }
+        set
+        {
+            _cameraSensitivity = value;
+            OnCameraSensitivityChanged.Invoke(_cameraSensitivity);
+        }
+    }
+    public static UnityEvent<float> OnCameraSensitivityChanged = new();
+    #endregion
+
+    #region Language
+    private static Language _language = Language.English;
+    public static Language Language
+    {
+        get
+        {
+            return _language;
+        }
+        set
+        {
+            _language = value;
+            OnLanguageChanged.Invoke(_language);
+        }
+    }
+    /// <summary>
+    /// OnLanguageChanged is declared as UnityEvent&lt;Language&gt; but holds an
+    /// OptionEvent&lt;Language&gt; instance.
+    /// </summary>
+    public static UnityEvent<Language> OnLanguageChanged = new OptionEvent<Language>();
+    #endregion
+
+    #region Audio Levels
+    private static float _masterVolume = 1;
+    public static float MasterVolume
+    {
+        get
+        {
+            return _masterVolume;
+        }
+        set
+        {
+            _masterVolume = value;
+            OnMasterVolumeChanged.Invoke(_masterVolume);
+        }
+    }
+    public static UnityEvent<float> OnMasterVolumeChanged = new();
+
+    private static float _sfxVolume = 1;
+    public static float SFXVolume
+    {
+        get
+        {
+            return _sfxVolume;
+        }
+        set
+        {
+            _sfxVolume = value;
+            OnSFXVolumeChanged.Invoke(_sfxVolume);
+        }
+    }
+    public static UnityEvent<float> OnSFXVolumeChanged = new();
+
+    private static float _musicVolume = 1;
+    public static float MusicVolume
+    {
+        get
+        {
+            return _musicVolume;
+        }
+        set
+        {
+            _musicVolume = value;
+            OnMusicVolumeChanged.Invoke(_musicVolume);
+        }
+    }
+    public static UnityEvent<float> OnMusicVolumeChanged = new();
+
+    private static float _envVolume = 1;
+    public static float EnvVolume
+    {
+        get
+        {
+            return _envVolume;
+        }
+        set
+        {
+            _envVolume = value;
+            OnEnvironmentVolumeChanged.Invoke(_envVolume);
+        }
+    }
+    public static UnityEvent<float> OnEnvironmentVolumeChanged = new();
+    #endregion
+
+    #region Display
+    public static int MaxFrameRate = 120;
+
+    public static UnityEvent<int> OnMaxFrameRateChanged = new();
+
+    public static int VSync = 1;
+    #endregion
 }
