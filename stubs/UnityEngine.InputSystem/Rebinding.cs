@@ -44,9 +44,10 @@ namespace UnityEngine.InputSystem
             return InputControlPath.ToHumanReadableString(binding.effectivePath, out deviceLayoutName, out controlPath, InputControlPath.HumanReadableStringOptions.OmitDevice);
         }
 
-        /// <summary>Takes the overrides off every binding of the action that the mask matches.</summary>
+        /// <summary>Sets the override path of the binding at bindingIndex (an index within the action's bindings).</summary>
         public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path) => action.SetOverride(bindingIndex, path);
 
+        /// <summary>Takes the overrides off every binding of the action that the mask matches.</summary>
         public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask)
         {
             foreach (int i in action.bindingIndices)
