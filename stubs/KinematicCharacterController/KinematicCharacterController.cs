@@ -396,5 +396,3 @@ namespace KinematicCharacterController
         }
     }
 }
-
-namespace KinematicCharacterController.Examples { }
