@@ -174,10 +174,10 @@ namespace Example
 
             var prompt = UI(canvas, "ActionButtonPromt");
             prompt.tag = "ActionButtonPromt";
-            var promt = prompt.AddComponent<scrActionButtonPromt>();
-            promt.image = prompt.AddComponent<Image>();
-            promt.textMesh = UI(prompt, "Text").AddComponent<TextMeshProUGUI>();
-            promt.uiButton = Button(prompt, "Action");
+            var actionPrompt = prompt.AddComponent<scrActionButtonPromt>();
+            actionPrompt.image = prompt.AddComponent<Image>();
+            actionPrompt.textMesh = UI(prompt, "Text").AddComponent<TextMeshProUGUI>();
+            actionPrompt.uiButton = Button(prompt, "Action");
 
             var waypoint = UI(canvas, "Waypoint").AddComponent<scrWaypointSystem>();
             waypoint.iconImage = UI(waypoint.gameObject, "Icon");
