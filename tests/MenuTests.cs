@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class MenuTests : GameTest
 {
-    /// <summary>Starts level 1 with the pause menu in it.</summary>
+    /// <summary>Starts level 2 with the pause menu in it.</summary>
     internal static scrPauseMenu StartWithPauseMenu()
     {
         scrPauseMenu pause = null;
@@ -102,7 +102,7 @@ public class MenuTests : GameTest
     /// <summary>Steps the selected list row with Left or Right; returns once its arrow's press has run.</summary>
     internal static void Step(ListOptionContainer row, MoveDirection direction)
     {
-        var before = ((IOption)GameOptions.GetOption(row.OptionName)).Format();
+        var before = GameOptions.GetOption(row.OptionName).Format();
         Move(direction);
         RunUntil(() => GameOptions.GetOption(row.OptionName).Format() != before, 60, "the step of " + row.OptionName);
         EngineHost.Frames(15);
