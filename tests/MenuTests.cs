@@ -129,7 +129,8 @@ public class MenuTests : GameTest
     [Fact]
     public void PauseOpensTheMainMenuInALevelAndPauseClosesIt()
     {
-        var player = StartWithPauseMenu();
+        StartWithPauseMenu();
+        var player = MyCharacterController.instance;
         var main = MainMenu.Instance;
         Assert.False(main.gameObject.activeSelf);
 
