@@ -64,9 +64,9 @@ namespace KinematicCharacterController.Core
                 {
                     if (audioClipsReleaseSound.Count > 0)
                     {
-                        GameObject temp = Instantiate(audioOneShot);
-                        temp.transform.position = transform.position;
-                        temp.GetComponent<scrAudioOneShot>().setup(audioClipsReleaseSound, maxVolume, Random.Range(0.8f, 1.2f));
+                        GameObject sfx = Instantiate(audioOneShot);
+                        sfx.transform.position = transform.position;
+                        sfx.GetComponent<scrAudioOneShot>().setup(audioClipsReleaseSound, maxVolume, Random.Range(0.8f, 1.2f));
                     }                             
                 }
                 rb.isKinematic = false;
@@ -96,9 +96,9 @@ namespace KinematicCharacterController.Core
             // gives 0.5.
             if (Vector3.Distance(rb.velocity, oldVelocity) > 4)
             {
-                GameObject temp = Instantiate(audioOneShot);
-                temp.transform.position = transform.position;
-                temp.GetComponent<scrAudioOneShot>().setup(audioClips, Mathf.Clamp(Vector3.Distance(rb.velocity, oldVelocity) / kickForce * maxVolume, 0, maxVolume), Random.Range(0.5f, 1.5f));
+                GameObject sfx = Instantiate(audioOneShot);
+                sfx.transform.position = transform.position;
+                sfx.GetComponent<scrAudioOneShot>().setup(audioClips, Mathf.Clamp(Vector3.Distance(rb.velocity, oldVelocity) / kickForce * maxVolume, 0, maxVolume), Random.Range(0.5f, 1.5f));
             }
             oldVelocity = rb.velocity;
 
@@ -119,12 +119,12 @@ namespace KinematicCharacterController.Core
 
                     if (!splashed)
                     {
-                        GameObject aaaa = splash.Instantiate();
-                        aaaa.transform.position = new Vector3(transform.position.x, waterSurface.transform.position.y, transform.position.z);
+                        GameObject splashObject = splash.Instantiate();
+                        splashObject.transform.position = new Vector3(transform.position.x, waterSurface.transform.position.y, transform.position.z);
                         // Splash intensity is speed relative to kickForce. For example, 12 / 24
                         // gives 0.5.
-                        aaaa.GetComponent<scrSplashAnimator>().intencity = rb.velocity.magnitude / kickForce;
-                        aaaa.GetComponent<scrSplashAnimator>().Activate();
+                        splashObject.GetComponent<scrSplashAnimator>().intencity = rb.velocity.magnitude / kickForce;
+                        splashObject.GetComponent<scrSplashAnimator>().Activate();
                         splashed = true;
                     }
                     
@@ -185,9 +185,9 @@ namespace KinematicCharacterController.Core
             // splash has happened since entering.
             if (waterSurface != null && bottom.position.y < waterSurface.transform.position.y && inWater && !splashed)
             {
-                GameObject aaaa = splash.Instantiate();
-                aaaa.transform.position = new Vector3(transform.position.x, waterSurface.transform.position.y, transform.position.z);
-                aaaa.GetComponent<scrSplashAnimator>().Activate();
+                GameObject splashObject = splash.Instantiate();
+                splashObject.transform.position = new Vector3(transform.position.x, waterSurface.transform.position.y, transform.position.z);
+                splashObject.GetComponent<scrSplashAnimator>().Activate();
                 splashed = true;
             }
         }
