@@ -51,9 +51,9 @@ namespace KinematicCharacterController.Core
                 // is added to every axis, so 0.5 at intensity 4 grows the object by 2 per axis.
                 animationTimer += Time.deltaTime / enterAnimationDuration;
 
-                float num = objectEnterAnimation.Evaluate(animationTimer);
-                num *= enterAnimationIntencity;
-                objectToEnter.transform.localScale = homeScale + new Vector3(num, num, num);
+                float scaleGrowth = objectEnterAnimation.Evaluate(animationTimer);
+                scaleGrowth *= enterAnimationIntencity;
+                objectToEnter.transform.localScale = homeScale + new Vector3(scaleGrowth, scaleGrowth, scaleGrowth);
 
                 if(animationTimer > 1)
                 {
@@ -117,7 +117,7 @@ namespace KinematicCharacterController.Core
                 }
                 else if (useWipe)
                 {
-                    // Input stays blocked until MoveCharacter runs behind the obscured screen.
+                    // Movement stays blocked until MoveCharacter runs behind the obscured screen.
                     characterController.blockMovement = true;
                     // Only this path takes newShouldShoot; the other paths reuse the last stored
                     // value, which starts as true.
@@ -163,10 +163,10 @@ namespace KinematicCharacterController.Core
         {
             if(cameraEffect != null)
             {
-                GameObject thing = GameObject.Instantiate(cameraEffect);
+                GameObject effect = GameObject.Instantiate(cameraEffect);
                 // Runs after MoveCharacter, so the effect appears at the camera's new pose.
-                thing.transform.position = cam.transform.position;
-                thing.transform.eulerAngles = cam.transform.eulerAngles;
+                effect.transform.position = cam.transform.position;
+                effect.transform.eulerAngles = cam.transform.eulerAngles;
             }
         }
 
