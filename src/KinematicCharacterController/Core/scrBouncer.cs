@@ -88,11 +88,11 @@ public class scrBouncer : MonoBehaviour
     {
         // Starts at 10 degrees per frame and shrinks by a factor of 1.05 each frame, so the total
         // turn approaches 210 degrees.
-        float force = 10;
-        while (force > 0.01f)
+        float spinSpeed = 10;
+        while (spinSpeed > 0.01f)
         {
-            objectToAnimate.transform.localEulerAngles += new Vector3(0, force, 0);
-            force = force / 1.05f;
+            objectToAnimate.transform.localEulerAngles += new Vector3(0, spinSpeed, 0);
+            spinSpeed = spinSpeed / 1.05f;
             yield return 0;
         }
     }
