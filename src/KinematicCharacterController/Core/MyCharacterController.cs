@@ -467,21 +467,21 @@ namespace KinematicCharacterController.Core
 
                         canLandHard = false;
 
-                        GameObject player = Instantiate(audioOneShot);
-                        player.transform.position = transform.position;
-                        player.GetComponent<scrAudioOneShot>().setup(SuperSquishSounds, SuperSquishSoundVolume, 0.7f);
+                        GameObject audioPlayer = Instantiate(audioOneShot);
+                        audioPlayer.transform.position = transform.position;
+                        audioPlayer.GetComponent<scrAudioOneShot>().setup(SuperSquishSounds, SuperSquishSoundVolume, 0.7f);
                     }
                     else
                     {
                         squisher.Squish();
 
                         dustParticleFeet.Emit(3);
-                        GameObject player = Instantiate(audioOneShot);
-                        player.transform.position = transform.position;
+                        GameObject audioPlayer = Instantiate(audioOneShot);
+                        audioPlayer.transform.position = transform.position;
                         // The impact volume has a floor. Falling at 40 gives 40/160 = 0.25, raised
                         // to 0.5, times 0.4 = 0.2. Only falls faster than 80 get louder, e.g. 120
                         // gives 0.75 * 0.4 = 0.3.
-                        player.GetComponent<scrAudioOneShot>().setup(impactSounds, Mathf.Max(-readCurrentVelocity.y / 160,0.5f)*0.4f, Random.Range(1.3f, 1.8f));
+                        audioPlayer.GetComponent<scrAudioOneShot>().setup(impactSounds, Mathf.Max(-readCurrentVelocity.y / 160,0.5f)*0.4f, Random.Range(1.3f, 1.8f));
                     }
 
                     canLand = false;
@@ -769,8 +769,8 @@ namespace KinematicCharacterController.Core
                         // The existing speed is redirected along the ground tangent at the same
                         // magnitude, so walking over slope changes keeps its speed.
                         currentVelocity = Motor.GetDirectionTangentToSurface(currentVelocity, Motor.GroundingStatus.GroundNormal) * currentVelocity.magnitude;
-                        Vector3 targetMovementVelocity2 = Vector3.Cross(_moveInputVector, Motor.CharacterUp);
-                        targetMovementVelocity = Vector3.Cross(Motor.GroundingStatus.GroundNormal, targetMovementVelocity2).normalized * _moveInputVector.magnitude * MaxStableMoveSpeed;
+                        Vector3 inputRight = Vector3.Cross(_moveInputVector, Motor.CharacterUp);
+                        targetMovementVelocity = Vector3.Cross(Motor.GroundingStatus.GroundNormal, inputRight).normalized * _moveInputVector.magnitude * MaxStableMoveSpeed;
                         // 1 - exp(-k * dt) makes the blend independent of frame rate. With k 15 at
                         // 60 fps about 22% of the gap closes per frame.
                         currentVelocity = Vector3.Lerp(currentVelocity, targetMovementVelocity, 1f - Mathf.Exp(-StableMovementSharpness * deltaTime));
