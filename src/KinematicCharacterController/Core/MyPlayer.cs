@@ -65,7 +65,6 @@ namespace KinematicCharacterController.Core {
         }
 
         private void HandleCharacterInput() {
-            bool inMenu = MenuHelpers.GetActiveMenu() != null;
             PlayerCharacterInputs characterInputs = new PlayerCharacterInputs();
             characterInputs.MoveAxisForward = GameInput.GetVerticalAxis(GameInputFilter.GAME);
             characterInputs.MoveAxisRight = GameInput.GetHorizontalAxis(GameInputFilter.GAME);
