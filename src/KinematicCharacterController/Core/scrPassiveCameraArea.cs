@@ -273,7 +273,7 @@ namespace KinematicCharacterController.Core
             if (other.gameObject.CompareTag("CharacterController"))
             {
 
-                // A character returning to the hub is ignored, so it never gets flagged as in this
+                // A character returning to a daisy is ignored, so it never gets flagged as in this
                 // water.
                 if (characterController.state != MyCharacterController.States.backToDaisy)
                 {
