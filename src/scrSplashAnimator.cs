@@ -83,7 +83,7 @@ public class scrSplashAnimator : MonoBehaviour {
         audioSource.Play();
 
         // For example, 20 drops at intencity 1.5 emit 30.
-        drips.Emit(Mathf.RoundToInt((float)dripCount * intencity));
+        drips.Emit(Mathf.RoundToInt(dripCount * intencity));
 
         yScaleVelocity = yScaleStartVelocity * intencity;
 
