@@ -212,10 +212,10 @@ namespace KinematicCharacterController.Core
             }
 
             // A currentPass of -1, meaning no rally, is shown as 0.
-            int sc = Mathf.Clamp(currentPass, 0, 99);
-            if (_previousScore != sc)
+            int score = Mathf.Clamp(currentPass, 0, 99);
+            if (_previousScore != score)
             {
-                var tens = sc / 10;
+                var tens = score / 10;
                 _scoreCharL.Clear();
                 if (tens == 0)
                 {
@@ -226,13 +226,13 @@ namespace KinematicCharacterController.Core
                     _scoreCharL.Append((char)('0' + tens % 10));
                 }
 
-                var ones = sc % 10;
+                var ones = score % 10;
                 _scoreCharR.Clear();
                 _scoreCharR.Append((char)('0' + ones % 10));
 
                 scoreText.SetText(_scoreCharL);
                 scoreTextRight.SetText(_scoreCharR);
-                _previousScore = sc;
+                _previousScore = score;
             }
 
             // This mirrors the best value into the world data. Writing to the save file happens in
@@ -461,17 +461,17 @@ namespace KinematicCharacterController.Core
 
         void HitEffect()
         {
-            GameObject temp = Instantiate(audioOneShot);
-            temp.transform.position = transform.position;
-            temp.GetComponent<scrAudioOneShot>().setup(audioClips, sfxVolume, Random.Range(0.5f, 1.5f));
+            GameObject sound = Instantiate(audioOneShot);
+            sound.transform.position = transform.position;
+            sound.GetComponent<scrAudioOneShot>().setup(audioClips, sfxVolume, Random.Range(0.5f, 1.5f));
         }
 
         void HitShake()
         {
             if (hitEffect != null)
             {
-                GameObject temp = Instantiate(hitEffect);
-                temp.transform.position = transform.position;
+                GameObject effect = Instantiate(hitEffect);
+                effect.transform.position = transform.position;
             }
         }
 
@@ -484,17 +484,17 @@ namespace KinematicCharacterController.Core
             // On a water court a splash replaces the crash sound.
             if (waterVolley)
             {
-                GameObject temp = sfxSplash.Instantiate();
-                temp.GetComponent<scrSplashAnimator>().Activate();
-                temp.transform.position = transform.position;
-                temp.GetComponent<scrSplashAnimator>().intencity = 1;
-                temp.transform.localScale = new Vector3(5, temp.transform.localScale.y, 5);
+                GameObject splash = sfxSplash.Instantiate();
+                splash.GetComponent<scrSplashAnimator>().Activate();
+                splash.transform.position = transform.position;
+                splash.GetComponent<scrSplashAnimator>().intencity = 1;
+                splash.transform.localScale = new Vector3(5, splash.transform.localScale.y, 5);
                 return;
             }
 
-            GameObject temp2 = Instantiate(audioOneShot);
-            temp2.transform.position = transform.position;
-            temp2.GetComponent<scrAudioOneShot>().setup(audioClipsCrash, sfxVolume, Random.Range(0.3f, 1.2f));
+            GameObject sound = Instantiate(audioOneShot);
+            sound.transform.position = transform.position;
+            sound.GetComponent<scrAudioOneShot>().setup(audioClipsCrash, sfxVolume, Random.Range(0.3f, 1.2f));
         }
 
         void ResetMaterialPostHop()
