@@ -130,8 +130,8 @@ namespace KinematicCharacterController.Core
             trigger.ResetPlayerDetection();
 
             // SFX and Effect.
-            GameObject temp = Instantiate(SmokeParticle);
-            temp.transform.position = playerAnimator.meshRendererCarry.transform.position;
+            GameObject smoke = Instantiate(SmokeParticle);
+            smoke.transform.position = playerAnimator.meshRendererCarry.transform.position;
             GameObject soundTemp = Instantiate(audioOneshot); soundTemp.GetComponent<scrAudioOneShot>().setup(sndPutdown, 0.6f); soundTemp.transform.position = playerAnimator.meshRendererCarry.transform.position;
 
             rePickupTimer = 1;
@@ -157,8 +157,8 @@ namespace KinematicCharacterController.Core
         public void ReturnOriginal()
         {
             transform.GetChild(0).gameObject.SetActive(true);
-            GameObject temp = Instantiate(SmokeParticle);
-            temp.transform.position = transform.position;
+            GameObject smoke = Instantiate(SmokeParticle);
+            smoke.transform.position = transform.position;
         }
     }
 }

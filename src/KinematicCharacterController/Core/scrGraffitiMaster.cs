@@ -171,8 +171,8 @@ namespace KinematicCharacterController.Core
 
                     GameObject newSplash = Instantiate(splahEffect);
                     newSplash.transform.position = characterController.transform.position;
-                    ParticleSystem.MainModule tempColor = newSplash.GetComponent<ParticleSystem>().main;
-                    tempColor.startColor = spraycanMaterials[spraycanBeingCarried].color;
+                    ParticleSystem.MainModule splashMain = newSplash.GetComponent<ParticleSystem>().main;
+                    splashMain.startColor = spraycanMaterials[spraycanBeingCarried].color;
                 }
             }
         }

@@ -395,7 +395,7 @@ namespace KinematicCharacterController.Core
             {
                 seedUIParent.GetChild(i).gameObject.SetActive(false);
             }
-            int previousSeedCount = sunflowerSeedsParent.transform.childCount;
+            int remainingSeedCount = sunflowerSeedsParent.transform.childCount;
             for (int i = 0; i < sunflowerSeedsParent.transform.childCount; i++)
             {
                 scrSunflowerSeed seed = sunflowerSeedsParent.transform.GetChild(i).GetComponent<scrSunflowerSeed>();
@@ -403,10 +403,10 @@ namespace KinematicCharacterController.Core
                 // isPickedUp keeps it from being counted.
                 if (seed == null || seed.isPickedUp)
                 {
-                    previousSeedCount--;
+                    remainingSeedCount--;
                 }
             }
-            for (int i = 0; i < seedUIParent.childCount - previousSeedCount; i++)
+            for (int i = 0; i < seedUIParent.childCount - remainingSeedCount; i++)
             {
                 // Clamped so more collected seeds than icons still hits a valid index.
                 seedUIParent.GetChild(Mathf.Clamp(i, 0, seedUIParent.childCount - 1)).gameObject.SetActive(true);
