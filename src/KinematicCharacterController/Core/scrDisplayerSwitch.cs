@@ -62,7 +62,7 @@ namespace KinematicCharacterController.Core
                                // Restarting the timer gives a full Duration from this press, 8
                                // seconds by default.
                                timer = 0;
-                            GameObject obj = Instantiate(audioOneshot) as GameObject;
+                            GameObject obj = Instantiate(audioOneshot);
                             obj.GetComponent<scrAudioOneShot>().setup(sndDown, 0.5f, 1);
                         }
                         else
@@ -70,7 +70,7 @@ namespace KinematicCharacterController.Core
                             isDown = false;
                             SetDisplayerVisiability(false);                     
                             timer = 0;
-                            GameObject obj = Instantiate(audioOneshot) as GameObject;
+                            GameObject obj = Instantiate(audioOneshot);
                             obj.GetComponent<scrAudioOneShot>().setup(sndDown, 0.5f, 0.8f);
                         }
                     }
@@ -95,7 +95,7 @@ namespace KinematicCharacterController.Core
                     {
                         SetDisplayerVisiability(false);                 
                         isDown = false;
-                        GameObject obj = Instantiate(audioOneshot) as GameObject;
+                        GameObject obj = Instantiate(audioOneshot);
                         obj.GetComponent<scrAudioOneShot>().setup(sndDown, 0.6f, 0.8f);
                     }
                 }
