@@ -471,8 +471,7 @@ namespace KinematicCharacterController.Core
                 }
                 if (!gotCoin)
                 {
-                    GameObject c = Instantiate(coinObtainer);
-                    c.GetComponent<scrObtainCoin>().myFlag = "fishing";
+                    Instantiate(coinObtainer).GetComponent<scrObtainCoin>().myFlag = "fishing";
                     gotCoin = true;
                 }
             }

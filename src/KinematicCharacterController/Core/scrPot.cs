@@ -67,8 +67,7 @@ namespace KinematicCharacterController.Core
                 // the frame time.
                 flowerAnimation += Time.deltaTime * 2f;
                 
-                float tempScale = animationCurve.Evaluate(flowerAnimation);
-                objFlower.transform.localScale = flowerHomeScale * tempScale;
+                objFlower.transform.localScale = flowerHomeScale * animationCurve.Evaluate(flowerAnimation);
             }
         }
 

@@ -81,8 +81,7 @@ namespace KinematicCharacterController.Core
             // keeps this from spawning a second coin.
             if (functionality.activeSelf == true && textbox.isOn == false && gotAllConversations == true)
             {
-                var coinRet = Instantiate(coinObtainer);
-                coinRet.GetComponent<scrObtainCoin>().myFlag = myFlag;
+                Instantiate(coinObtainer).GetComponent<scrObtainCoin>().myFlag = myFlag;
                 
                 CompleteQuest();
             }
