@@ -106,7 +106,7 @@ public class scrPepperAdvice : MonoBehaviour
 				currentFocus = j + 1;
 				continue;
 			}
-			bool flag = false;
+			bool collected = false;
 			for (int k = 0; k < worldData.coinFlags.Count; k++)
 			{
 				try
@@ -114,16 +114,16 @@ public class scrPepperAdvice : MonoBehaviour
 					if (worldData.coinFlags[k] == coinFlags[j])
 					{
 						currentFocus = j + 1;
-						flag = true;
+						collected = true;
 					}
 				}
-				catch (System.Exception message)
+				catch (System.Exception exception)
 				{
-					Debug.Log(message);
+					Debug.Log(exception);
 				}
 			}
 			// Stops at the first coin not yet collected; currentFocus is that coin's index.
-			if (!flag)
+			if (!collected)
 			{
 				break;
 			}
