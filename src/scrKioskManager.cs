@@ -156,8 +156,7 @@ public class scrKioskManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Loops over the list but checks the same index every time. hasBought is set but not read in
-    /// the shown code.
+    /// Loops over the list but checks the same index every time. hasBought is set but never read.
     /// </summary>
     IEnumerator RemoveIfObtained()
     {
