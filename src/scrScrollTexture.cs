@@ -45,16 +45,16 @@ public class scrScrollTexture : MonoBehaviour
 
         if (!isUI)
         {
-            Vector4 vector4 = mpb.GetVector(textureTypeST);
+            Vector4 scaleOffset = mpb.GetVector(textureTypeST);
 
             // An empty block reports zero tiling, so the material's own tiling is used instead to
             // avoid collapsing the texture.
-            if (vector4.x == 0 || vector4.y == 0)
+            if (scaleOffset.x == 0 || scaleOffset.y == 0)
             {
-                vector4 = renderer.sharedMaterials[materialIndex].GetVector(textureTypeST);
+                scaleOffset = renderer.sharedMaterials[materialIndex].GetVector(textureTypeST);
             }
 
-            mpb.SetVector(textureTypeST, new Vector4(vector4.x, vector4.y, currentPos.x, currentPos.y));
+            mpb.SetVector(textureTypeST, new Vector4(scaleOffset.x, scaleOffset.y, currentPos.x, currentPos.y));
 
              renderer.SetPropertyBlock(mpb, materialIndex);
         }
