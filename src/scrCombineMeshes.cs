@@ -8,7 +8,7 @@ public class scrCombineMeshes : MonoBehaviour
 	void Start () {
 
 		// This also returns this object's own MeshFilter. It is combined and deactivated too, and
-		// line 174 reactivates it.
+		// the SetActive(true) at the end reactivates it.
 		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
 		CombineInstance[] combine = new CombineInstance[meshFilters.Length];
 
