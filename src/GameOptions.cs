@@ -378,7 +378,7 @@ public static class GameOptions
         AudioOptions.Add("EnvVolume");
         OptionsData.Options.Add("EnvVolume", envOption);
 
-        IntOption LanguageOption = new(0, (language) =>
+        IntOption LanguageOption = new((int)Language.English, (language) =>
         {
             Language = (Language)language;
         },
@@ -386,12 +386,12 @@ public static class GameOptions
         {
             return value switch
             {
-                0 => "gameplay_language_en",
-                1 => "gameplay_language_jp",
+                (int)Language.English => "gameplay_language_en",
+                (int)Language.Japanese => "gameplay_language_jp",
                 _ => ""
             };
         });
-        LanguageOption.Modifier = new AllowedValuesModifier<int>(new() { 0, 1 });
+        LanguageOption.Modifier = new AllowedValuesModifier<int>(new() { (int)Language.English, (int)Language.Japanese });
 
         GameplayOptions.Add("Language");
         OptionsData.Options.Add("Language", LanguageOption);

@@ -61,13 +61,13 @@ public class LocalizationManager : MonoBehaviour
                 {
                     // Any Steam language other than English or Japanese leaves the option as it
                     // was, but Apply is still called.
-                    option.Default = 0;
-                    option.Value = 0;
+                    option.Default = (int)Language.English;
+                    option.Value = (int)Language.English;
                 }
                 else if (lang == "japanese")
                 {
-                    option.Default = 1;
-                    option.Value = 1;
+                    option.Default = (int)Language.Japanese;
+                    option.Value = (int)Language.Japanese;
                 }
 
                 option.Apply();
