@@ -144,6 +144,7 @@ namespace UnityEngine
 
     public static class Physics
     {
+        public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool autoSyncTransforms { get; set; }
         /// <summary>Colliders and bodies read their transforms live here, so there is nothing to sync.</summary>

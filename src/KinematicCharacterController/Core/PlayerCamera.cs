@@ -351,7 +351,7 @@ namespace KinematicCharacterController.Core
             for (int i = 0; i < MaxRaycastSteps && travelled < distance; i++)
             {
                 RaycastHit hit;
-                if (!Physics.Raycast(origin, direction, out hit, distance - travelled, -1, QueryTriggerInteraction.Ignore))
+                if (!Physics.Raycast(origin, direction, out hit, distance - travelled, Physics.AllLayers, QueryTriggerInteraction.Ignore))
                 {
                     return distance;
                 }
